@@ -179,7 +179,7 @@ public class BattleActorMonster : BattleActor
             skillIds.AddRange(testSetBossSkills);
         }
 
-        if (ScriptableSingleton<GameSettings>.Instance.Mode == GameSettings.BattleMode.DEBUG && TestSetBossSkills.testSkillIds.Count > 0)
+        if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Debug && TestSetBossSkills.testSkillIds.Count > 0)
         {
             Debug.Log("<color=yellow>指定测试用的Boss技能id</color>");
             skillIds.Clear();
@@ -202,7 +202,7 @@ public class BattleActorMonster : BattleActor
             skillLvs = new byte[totalSkillLv];
 
             // A debug skill list, when present, is kept as-is; only the levels are assigned.
-            if (ScriptableSingleton<GameSettings>.Instance.Mode != GameSettings.BattleMode.DEBUG || TestSetBossSkills.testSkillIds.Count <= 0)
+            if (ScriptableSingleton<GameSettings>.Instance.Mode != RuntimeMode.Debug || TestSetBossSkills.testSkillIds.Count <= 0)
             {
                 skillIds.Clear();
                 List<int> skillNum = new List<int>(bossData.bossConfig.inbornSkills);

@@ -1198,7 +1198,7 @@ public class BattleGridsManager : MonoBehaviour
         // The layer data is told which grid was entered. The kill handler later reads currentPoint
         // from it to check the award rows and columns.
         battleMapLayerData.EnterGrid(obj.gridData.indexX, obj.gridData.indexY);
-        if (GameSettings.Instance.Mode == RunMode.Dev)
+        if (GameSettings.Instance.Mode == RuntimeMode.Editor)
         {
             TestSetBossSkills.testSkillIds.Clear();
         }

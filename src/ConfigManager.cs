@@ -125,7 +125,7 @@ public class ConfigManager
             var text = item.text;
             
             //游戏在编辑器下会帮助写入测试文件，进而读取
-            if (ScriptableSingleton<GameSettings>.Instance.Mode == GameSettings.EnumMode.TEST)
+            if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Debug)
             {
                 //方便测试配置，读取测试文件内的配置
                 text = TestCanChangeConfig.GetOrWrite_TestConfig(item.name, text);
@@ -142,7 +142,7 @@ public class ConfigManager
         }
         
         //如果不是测试模式，删除可能存在的测试配置文件
-        if (ScriptableSingleton<GameSettings>.Instance.Mode != GameSettings.EnumMode.TEST)
+        if (ScriptableSingleton<GameSettings>.Instance.Mode != RuntimeMode.Debug)
         {
             // Runs after every resource is read, so a later run outside test mode removes the
             // editable copies.

@@ -264,7 +264,7 @@ public class UIBattleErrorAward : UIBase
             PlayerData.allItems.AddItem(item.itemID, item.itemCount);
         }
         //自动更新资源UI
-        Messenger.Broadcast(EventName.UpdateTopAssetUI);
+        Messenger.Broadcast(MsgKey.UpdateTopAssetUI);
 
         //要求存储
         PlayerData.Save(true);

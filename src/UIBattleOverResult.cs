@@ -194,7 +194,7 @@ public class UIBattleOverResult : UIBase
 
         textPrompt.transform.DOKill();
         AssetManager.Instance.Close<UIBattleOverResult>();
-        Messenger.Broadcast(EventName.Battle_EndReturnMain);
+        Messenger.Broadcast(MsgKey.Battle_EndReturnMain);
         AssetManager.Instance.Open<UIMain>();
         
     }

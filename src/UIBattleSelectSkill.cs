@@ -223,7 +223,7 @@ public class UIBattleSelectSkill : UIBase
     {
         // The tester list only appears in debug mode and is built once per panel instance, since
         // the item array is kept afterwards.
-        if (ScriptableSingleton<GameSettings>.Instance.Mode == GameMode.GameDebug)
+        if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Debug)
         {
             if (debugSkillItemAry != null)
                 return;

@@ -90,7 +90,7 @@ public class UIMain : UIBase
 
         UpdateHeroIcon();
 
-        if (ScriptableSingleton<GameSettings>.Instance.Mode == ProjectMode.Development && inputText_TestConfigPath != null)
+        if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Editor && inputText_TestConfigPath != null)
         {
             inputText_TestConfigPath.text = TestCanChangeConfig.FolderPath;
         }

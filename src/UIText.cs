@@ -1,0 +1,12 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// Text that the scripts set through SetText.
+/// </summary>
+public class UIText : Text
+{
+    public void SetText(string text)
+    {
+        this.text = text;
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in: the namespaces that the scripts only import (Spine.Unity, QFramework); compiled into src/Game.csproj.
+namespace Spine.Unity
+{
+}
+
+namespace QFramework
+{
+}
