@@ -312,7 +312,7 @@ public class BaseRoleData {
     /// <summary>
     /// Calculates the actual damage done, subtracting reduction.
     /// </summary>
-    public double Get_LastDamage(double damage, double damageOther) {
+    public double Get_LastDamage(double damage, double damageOther = 0) {
         double lastDamage = damage + damageOther - reduceDamage;
         // Every hit deals at least 1, even when the reduction exceeds the incoming damage.
         if (lastDamage < 1) lastDamage = 1;
@@ -322,7 +322,7 @@ public class BaseRoleData {
     /// <summary>
     /// Calculates the lifesteal value for HP from attack.
     /// </summary>
-    public double Get_suckBloodValue(double lastDamage, double suckBloodRatio, double suckBloodOtherValue) => 
+    public double Get_suckBloodValue(double lastDamage, double suckBloodRatio, double suckBloodOtherValue = 0) => 
         lastDamage * suckBloodRatio / 100 + suckBloodOtherValue;
 
     /// <summary>

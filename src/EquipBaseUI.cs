@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 using DG.Tweening;
 using JalleLix.UI;
 using static UnitConfigHelper;
+using static Lobby;
 
 /// <summary>
 /// Icon view for an equipment or item, with quality badge, stars and press feedback; assetType

@@ -47,7 +47,7 @@ public class GroMoreConfig : ScriptableObject
     
 
 
-    private GroMoreConfig()
+    private void OnEnable()
     {
 #if UNITY_ANDROID
 

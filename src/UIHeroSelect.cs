@@ -842,7 +842,7 @@ public class UIHeroSelect : UIBase
                     SetData(heroLobbyData, isUnlock);
                     Saveable<PlayerData>.Save(true);
                     break;
-                case UIEquipInfo.ClickType.EquipUpgrade:
+                case UIEquipInfo.ClickType.EquipIntensify:
                     break;
             }
         }

@@ -20,13 +20,31 @@ namespace UnityEngine
         public static GameObject Find(string path)
         {
             path = path.Trim().Trim('/');
-            List<GameObject> active = AllSceneObjects().Where(go => go.activeInHierarchy).ToList();
+            List<GameObject> active = AllSceneObjects().Where(go => IsShown(go, true)).ToList();
             GameObject exact = active.LastOrDefault(go => PathOf(go) == path);
             if (exact != null)
             {
                 return exact;
             }
             return active.LastOrDefault(go => PathOf(go).EndsWith("/" + path, StringComparison.Ordinal));
+        }
+
+        /// <summary>Active, and no CanvasGroup above it hides it (or, for the pointer, lets it through).</summary>
+        private static bool IsShown(GameObject go, bool forPointer)
+        {
+            if (!go.activeInHierarchy)
+            {
+                return false;
+            }
+            for (Transform t = go.transform; t != null; t = t.parentValue)
+            {
+                CanvasGroup group = t.gameObject.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && (group.alpha <= 0 || (forPointer && !group.blocksRaycasts)))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private static GameObject Require(string path) => Find(path) ?? throw new ArgumentException("no active object at " + path);
@@ -204,13 +222,13 @@ namespace UnityEngine
             return pressed;
         }
 
-        /// <summary>The active UI tree: each active node's path, with what it shows.</summary>
+        /// <summary>The active UI tree: each shown node's path, with what it shows.</summary>
         public static string Dump()
         {
             var sb = new StringBuilder();
             foreach (GameObject go in AllSceneObjects())
             {
-                if (!go.activeInHierarchy)
+                if (!IsShown(go, false))
                 {
                     continue;
                 }

@@ -55,12 +55,13 @@ namespace UnityEngine
                     {
                         return null;
                     }
-                    var instance = ScriptableObject.CreateInstance(type);
+                    var instance = ScriptableObject.CreateRaw(type);
                     instance.name = Path.GetFileName(path);
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file + ".json")))
                     {
                         Populate(instance, doc.RootElement);
                     }
+                    instance.SendLoaded();
                     assets[key] = asset = instance;
                 }
                 return asset;
@@ -269,6 +270,11 @@ namespace UnityEngine
             if (left == "active")
             {
                 go.activeSelfValue = bool.Parse(value);
+                return;
+            }
+            if (left == "tag")
+            {
+                go.tag = value;
                 return;
             }
             int dot = left.LastIndexOf('.');

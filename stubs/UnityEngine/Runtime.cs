@@ -276,11 +276,32 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 
+        /// <summary>A new instance; Awake and OnEnable are called, as Unity does.</summary>
         public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject instance = CreateRaw(type);
+            instance.SendLoaded();
+            return instance;
+        }
+
+        internal static ScriptableObject CreateRaw(Type type)
         {
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = type.Name;
             return instance;
+        }
+
+        /// <summary>Awake and OnEnable, after the fields are set.</summary>
+        internal void SendLoaded()
+        {
+            foreach (string message in new[] { "Awake", "OnEnable" })
+            {
+                System.Reflection.MethodInfo method = Engine.FindMethod(GetType(), message);
+                if (method != null && method.GetParameters().Length == 0)
+                {
+                    Engine.Guard(() => method.Invoke(this, null));
+                }
+            }
         }
     }
 

@@ -1,0 +1,44 @@
+// The startup scene as the scene file held it, built in code: the engine's part, no game logic.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.PlayerIdentity.UI;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class StartupScene
+    {
+        /// <summary>Launch with its serialized fields, the sign-in objects, the enter-game button wired to Launch, and a MessengerHelper.</summary>
+        public static Launch Build()
+        {
+            new GameObject("MessengerHelper").AddComponent<MessengerHelper>();
+
+            var canvas = new GameObject("LoginCanvas");
+            canvas.AddComponent<Canvas>();
+            canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+
+            var loginStatus = new GameObject("LoginStatus");
+            loginStatus.transform.SetParent(canvas.transform, false);
+            loginStatus.AddComponent<LoginStatusController>();
+
+            var enterGame = new GameObject("btnEnterGame");
+            enterGame.transform.SetParent(loginStatus.transform, false);
+            var label = new GameObject("Text");
+            label.transform.SetParent(enterGame.transform, false);
+            label.AddComponent<Text>().text = "进入游戏";
+            Button button = enterGame.AddComponent<Button>();
+
+            Launch launch = new GameObject("Launch").AddComponent<Launch>();
+            SetField(launch, "isJumpPlayerIdV", false);
+            SetField(launch, "playerIdObj_1", loginStatus);
+            SetField(launch, "playerIdObj_2", enterGame);
+            button.onClick.AddListener(launch.OnClick_btnEnterGame);
+            return launch;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+    }
+}
