@@ -14,7 +14,14 @@ namespace Host
         public static int Main(string[] args)
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
-            StartupScene.Build();
+            if (args.Length > 0 && args[0] == "adtest")
+            {
+                StartupScene.BuildAdTest();
+            }
+            else
+            {
+                StartupScene.Build();
+            }
             Engine.Step(2);
             Console.WriteLine(Help);
             Show();

@@ -36,6 +36,24 @@ namespace Host
             return launch;
         }
 
+        /// <summary>The ad test scene: a camera, a canvas with the ADActionTest panel, and GroMoreExample.</summary>
+        public static ADActionTest BuildAdTest()
+        {
+            var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
+            Camera camera = cameraObject.AddComponent<Camera>();
+
+            var canvas = new GameObject("Canvas");
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+            canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+            ADActionTest panel = Object.Instantiate(Resources.Load<ADActionTest>("ADActionTest"), canvas.transform, false);
+
+            GroMoreExample example = new GameObject("GroMoreExample").AddComponent<GroMoreExample>();
+            SetField(example, "m_Camera", camera);
+            SetField(example, "m_Canvas", canvas.GetComponent<Canvas>());
+            return panel;
+        }
+
         private static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
