@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
-            string file = Path.Combine(Root, path);
+            string file = FilePath(path);
             if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type) || (type == typeof(Object) && File.Exists(file + ".view")))
             {
                 GameObject view = LoadView(path);
@@ -89,6 +89,20 @@ namespace UnityEngine
             return result.Distinct().ToArray();
         }
 
+        /// <summary>The path under Root, its folders matched regardless of case as Unity does ("ui/Equip" finds "UI/Equip").</summary>
+        private static string FilePath(string path)
+        {
+            string dir = Root;
+            string[] parts = path.Replace('\\', '/').Split('/');
+            for (int i = 0; i < parts.Length - 1; i++)
+            {
+                string exact = Path.Combine(dir, parts[i]);
+                dir = Directory.Exists(exact) || !Directory.Exists(dir) ? exact
+                    : Directory.GetDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase)) ?? exact;
+            }
+            return Path.Combine(dir, parts[parts.Length - 1]);
+        }
+
         public static void UnloadUnusedAssets()
         {
         }
@@ -121,7 +135,7 @@ namespace UnityEngine
             {
                 return cached;
             }
-            string file = Path.Combine(Root, path + ".view");
+            string file = FilePath(path) + ".view";
             if (!File.Exists(file))
             {
                 return null;

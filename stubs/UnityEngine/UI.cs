@@ -250,6 +250,19 @@ namespace UnityEngine.UI
 
         public void SetValueWithoutNotify(float input) => Set(input, false);
 
+        /// <summary>As in Unity, a press moves the value to the pointer: here along the slider's own rect, left to right.</summary>
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            Rect area = ((RectTransform)transform).rect;
+            if (!IsActive() || area.width <= 0 || transform.lossyScale.x == 0)
+            {
+                return;
+            }
+            float local = (eventData.position.x - Screen.width / 2f - transform.position.x) / transform.lossyScale.x;
+            value = Mathf.Lerp(minValue, maxValue, (local - area.x) / area.width);
+        }
+
         private void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
