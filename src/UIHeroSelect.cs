@@ -624,7 +624,7 @@ public class UIHeroSelect : UIBase
             }
             else
             {
-                string msg = $"Lv:{heroLobbyData.heroLvData.heroLv}\\n<color=yellow>【已满级】</color>";
+                string msg = $"Lv:{heroLobbyData.heroLvData.heroLv}\n<color=yellow>【已满级】</color>";
                 textHeroLv.SetText(msg);
                 textCoin.gameObject.SetActive(false);
                 textExp.gameObject.SetActive(false);
