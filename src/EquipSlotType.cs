@@ -1,1 +1,7 @@
-public enum EquipSlotType {}
+/// <summary>
+/// The kind of an equipment slot, held by EquipSlot and EquipBaseUI; none of its values is read
+/// yet.
+/// </summary>
+public enum EquipSlotType
+{
+}

@@ -1,1 +1,7 @@
-public static class UnitConfigHelper {}
+/// <summary>
+/// Config helpers that EquipBaseUI and EquipParamsUI import with `using static`; they call none
+/// of its members yet.
+/// </summary>
+public static class UnitConfigHelper
+{
+}
