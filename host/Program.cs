@@ -18,6 +18,10 @@ namespace Host
             {
                 StartupScene.BuildAdTest();
             }
+            else if (args.Length > 0 && args[0] == "testconfig")
+            {
+                StartupScene.BuildConfigTest();
+            }
             else
             {
                 StartupScene.Build();

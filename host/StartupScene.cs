@@ -8,7 +8,7 @@ namespace Host
 {
     public static class StartupScene
     {
-        /// <summary>Launch with its serialized fields, the sign-in objects, the enter-game button wired to Launch, and a MessengerHelper.</summary>
+        /// <summary>Launch with its serialized fields, the sign-in objects, the enter-game button wired to Launch, a MessengerHelper and the Debug-mode time-scale window.</summary>
         public static Launch Build()
         {
             new GameObject("MessengerHelper").AddComponent<MessengerHelper>();
@@ -28,12 +28,29 @@ namespace Host
             label.AddComponent<Text>().text = "进入游戏";
             Button button = enterGame.AddComponent<Button>();
 
+            // Inactive while its fields are set, so that Awake sees them, as when a scene loads.
+            var debugTools = new GameObject("DebugTools");
+            debugTools.SetActive(false);
+            var timeScaleWindow = new GameObject("ChangeTimeScaleOnGUI");
+            timeScaleWindow.transform.SetParent(debugTools.transform, false);
+            timeScaleWindow.AddComponent<JalleLix.ChangeTimeScaleOnGUI>();
+            RuntimeModeShow debugOnly = debugTools.AddComponent<RuntimeModeShow>();
+            debugOnly.runtimeMode = RuntimeMode.Debug;
+            debugOnly.showObjs.Add(timeScaleWindow);
+            debugTools.SetActive(true);
+
             Launch launch = new GameObject("Launch").AddComponent<Launch>();
             SetField(launch, "isJumpPlayerIdV", false);
             SetField(launch, "playerIdObj_1", loginStatus);
             SetField(launch, "playerIdObj_2", enterGame);
             button.onClick.AddListener(launch.OnClick_btnEnterGame);
             return launch;
+        }
+
+        /// <summary>The config check scene: a TestConfig object.</summary>
+        public static TestConfig BuildConfigTest()
+        {
+            return new GameObject("TestConfig").AddComponent<TestConfig>();
         }
 
         /// <summary>The ad test scene: a camera, a canvas with the ADActionTest panel, and GroMoreExample.</summary>

@@ -123,7 +123,12 @@ namespace UnityEngine
                 case Object unityObject:
                     return map.TryGetValue(unityObject, out Object mapped) ? mapped : unityObject;
                 case UnityEventBase unityEvent:
-                    return Activator.CreateInstance(unityEvent.GetType());
+                    var freshEvent = (UnityEventBase)Activator.CreateInstance(unityEvent.GetType());
+                    foreach (var (target, method) in unityEvent.persistentCalls)
+                    {
+                        freshEvent.persistentCalls.Add(((Object)CloneValue(target, map), method));
+                    }
+                    return freshEvent;
                 case string _:
                     return value;
             }

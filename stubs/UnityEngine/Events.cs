@@ -11,6 +11,8 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
+        // Calls set in the view (Unity's persistent calls): a target and a public method's name.
+        internal readonly List<(Object target, string method)> persistentCalls = new List<(Object, string)>();
 
         protected void Add(Delegate listener) => listeners.Add(listener);
 
@@ -29,6 +31,14 @@ namespace UnityEngine.Events
 
         protected void InvokeAll(params object[] args)
         {
+            foreach (var (target, method) in persistentCalls.ToArray())
+            {
+                if (target != null)
+                {
+                    System.Reflection.MethodInfo info = target.GetType().GetMethod(method, Type.EmptyTypes);
+                    Engine.Guard(() => info.Invoke(target, null));
+                }
+            }
             foreach (Delegate listener in listeners.ToArray())
             {
                 Engine.Guard(() => listener.DynamicInvoke(args));

@@ -448,6 +448,18 @@ namespace UnityEngine
                 float[] f = Floats(value);
                 return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1);
             }
+            if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type))
+            {
+                // "path/Component.Method" (the root when no path): a persistent call.
+                int slash = value.LastIndexOf('/');
+                string node = slash < 0 ? "." : value.Substring(0, slash);
+                string[] call = value.Substring(slash + 1).Split('.');
+                var unityEvent = (UnityEngine.Events.UnityEventBase)Activator.CreateInstance(type);
+                GameObject target = node == "." ? root : root.transform.Find(node)?.gameObject ?? throw new FormatException("no node " + node);
+                Component component = target.components.FirstOrDefault(c => IsNamed(c.GetType(), call[0])) ?? throw new FormatException(node + " has no " + call[0]);
+                unityEvent.persistentCalls.Add((component, call[1]));
+                return unityEvent;
+            }
             if (type == typeof(TextAsset))
             {
                 return Resources.Load<TextAsset>(value);
