@@ -198,7 +198,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads a *.view file: a prefab in its plainest form (see DESIGN.md, "Views").</summary>
+    /// <summary>
+    /// Reads a *.view file: a prefab in its plainest form (see DESIGN.md, "Views"). Besides
+    /// `.active = false`, a node takes `.tag = NAME`; an event field takes `path/Component.Method`,
+    /// a call set in the prefab (the root's component when there is no path).
+    /// </summary>
     internal static class ViewParser
     {
         private static readonly Dictionary<string, Type> componentTypes = new Dictionary<string, Type>();
