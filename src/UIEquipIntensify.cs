@@ -135,10 +135,9 @@ public class UIEquipIntensify : UIBase
   {
     if (currentEquipData != null)
     {
-      // The last* values are negative when the player pays and positive when surplus is refunded;
-      // Cost is called with them either way.
-      PlayerData.coin.Cost(lastCostOrGetCoin);
-      PlayerData.diamond.Cost(lastCostOrGetDiamond);
+      // The last* values are negative when the player pays and positive when surplus is refunded.
+      CostOrGet(PlayerData.coin, lastCostOrGetCoin);
+      CostOrGet(PlayerData.diamond, lastCostOrGetDiamond);
       ClearCostConsumables();
       // previewExp is current starExp plus material experience; reaching this star's requirement
       // raises exactly one star, and the rest is refunded as stones.
@@ -182,8 +181,8 @@ public class UIEquipIntensify : UIBase
   {
     if (currentEquipData != null)
     {
-      PlayerData.coin.Cost(lastCostOrGetCoin);
-      PlayerData.diamond.Cost(lastCostOrGetDiamond);
+      CostOrGet(PlayerData.coin, lastCostOrGetCoin);
+      CostOrGet(PlayerData.diamond, lastCostOrGetDiamond);
       ClearCostConsumables();
       if (previewExp >= upgradeCostEquipExp_Max)
       {
@@ -227,6 +226,15 @@ public class UIEquipIntensify : UIBase
         ShowConsumablesList();
       }
     }
+  }
+
+  /// <summary> 负数花费，正数返还 </summary>
+  private void CostOrGet(PlayerData_Currency currency, int value)
+  {
+    if (value < 0)
+      currency.Cost(value);
+    else
+      currency.Add(value);
   }
 
   /// <summary>
