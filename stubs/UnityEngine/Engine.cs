@@ -306,12 +306,15 @@ namespace UnityEngine
 
         internal static int RootIndex(GameObject go) => roots.IndexOf(go);
 
+        /// <summary>The names from the root down; a node that shares its name with earlier siblings gets "#2", "#3"…</summary>
         internal static string PathOf(GameObject go)
         {
             var names = new List<string>();
             for (Transform t = go.transform; t != null; t = t.parentValue)
             {
-                names.Add(t.name);
+                List<Transform> siblings = t.parentValue != null ? t.parentValue.childList : roots.Select(r => r.transform).ToList();
+                int same = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name);
+                names.Add(same > 0 ? t.name + "#" + (same + 1) : t.name);
             }
             names.Reverse();
             return string.Join("/", names);
