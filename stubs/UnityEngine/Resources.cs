@@ -388,6 +388,30 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>A comma list; commas inside {…} belong to the item.</summary>
+        private static IEnumerable<string> SplitList(string value)
+        {
+            int depth = 0;
+            int start = 0;
+            for (int i = 0; i < value.Length; i++)
+            {
+                if (value[i] == '{')
+                {
+                    depth++;
+                }
+                else if (value[i] == '}')
+                {
+                    depth--;
+                }
+                else if (value[i] == ',' && depth == 0)
+                {
+                    yield return value.Substring(start, i - start);
+                    start = i + 1;
+                }
+            }
+            yield return value.Substring(start);
+        }
+
         private static float[] Floats(string value) => value.Split(',').Select(s => float.Parse(s.Trim(), CultureInfo.InvariantCulture)).ToArray();
 
         /// <summary>A literal, an art name, or a path from the view's root, as the field's type wants.</summary>
@@ -400,7 +424,7 @@ namespace UnityEngine
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 Type elementType = ElementType(type);
-                var items = value.Length == 0 ? new List<object>() : value.Split(',').Select(v => Convert(v.Trim(), elementType, root)).ToList();
+                var items = value.Length == 0 ? new List<object>() : SplitList(value).Select(v => Convert(v.Trim(), elementType, root)).ToList();
                 return MakeCollection(type, elementType, items);
             }
             if (type.IsEnum)
@@ -433,6 +457,26 @@ namespace UnityEngine
                 }
                 float[] f = Floats(value);
                 return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1);
+            }
+            if (value.StartsWith("{") && !typeof(Object).IsAssignableFrom(type))
+            {
+                // A plain serializable class: {field = value; field = value}.
+                object nested = Activator.CreateInstance(type, true);
+                foreach (string pair in value.Trim('{', '}').Split(';').Where(p => p.Contains('=')))
+                {
+                    int eq = pair.IndexOf('=');
+                    MemberInfo member = FindMember(type, pair.Substring(0, eq).Trim()) ?? throw new FormatException("no field " + pair.Substring(0, eq).Trim() + " on " + type.Name);
+                    object fieldValue = Convert(pair.Substring(eq + 1).Trim(), member is FieldInfo fi ? fi.FieldType : ((PropertyInfo)member).PropertyType, root);
+                    if (member is FieldInfo field)
+                    {
+                        field.SetValue(nested, fieldValue);
+                    }
+                    else
+                    {
+                        ((PropertyInfo)member).SetValue(nested, fieldValue);
+                    }
+                }
+                return nested;
             }
             if (type == typeof(TextAsset))
             {
