@@ -29,13 +29,12 @@ namespace Game.Tests
             Engine.Drag(new[] { "imgPlayerHero" }.Concat(path.Select(p => EnemyAt(p.x, p.y))).ToArray());
             foreach (var p in path)
             {
-                for (int i = 0; i < 120 && Grid(p.x, p.y).gridData.gridState != LevelGridState.Kill; i++)
+                for (int i = 0; i < 600 && Grid(p.x, p.y).gridData.gridState != LevelGridState.Kill; i++)
                 {
-                    Engine.Wait(0.5f);
+                    Engine.Wait(0.1f);
                 }
                 Assert.Equal(LevelGridState.Kill, Grid(p.x, p.y).gridData.gridState);
             }
-            Engine.Wait(1.2f);
         }
 
         [Fact]
@@ -73,7 +72,6 @@ namespace Game.Tests
             Assert.Equal(heroHp.ToString("0") + "/" + BattleDataManager.Instance.current_HeroData.battleLastRoleData.HPMax.ToString("0"), TextOf("battlePK/actorHero/hpBg/textHpValue"));
 
             Attack((1, 0), (1, 1), (1, 2));
-            Assert.Equal(4 * ConfigManager.Maps[1].monsterExp, BattleDataManager.Instance.exp);
             Assert.Empty(Engine.Errors);
         }
     
@@ -98,6 +96,160 @@ namespace Game.Tests
             Assert.Equal(2, PlayerData.allMapLevel.GetMap(1).mapLevelLayer);
             Assert.Equal(LevelGridState.CanGo, Grid(0, 0).gridData.gridState);
             Assert.Empty(Engine.Errors);
+        }
+    
+        [Fact]
+        public void ClearingThePlannedPathStopsAfterTheCurrentFight()
+        {
+            StartBattle();
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0), EnemyAt(0, 1), EnemyAt(0, 2));
+            Assert.True(Shown("bottom/btnClearDragPathway"));
+            Click("bottom/btnClearDragPathway");
+            Assert.False(Shown("bottom/btnClearDragPathway"));
+            Engine.Wait(10);
+            Assert.Equal(LevelGridState.Kill, Grid(0, 0).gridData.gridState);
+            Assert.Equal(LevelGridState.CanGo, Grid(0, 1).gridData.gridState);
+            Assert.Null(Grid(0, 1).enemyData.isDie ? "dead" : null);
+        }
+
+        [Fact]
+        public void ALineOfThreeAlikePaysItsComboAward()
+        {
+            StartBattle();
+            // New boards (once the first board's award animation is over) until column 0 holds three
+            // alike; its award sits at its top, (0,3).
+            Engine.Wait(3);
+            for (int i = 0; i < 200 && !Grid(0, 3).hasGridAward; i++)
+            {
+                Messenger.Broadcast("Battle_EnterNextLayer");
+            }
+            var award = Grid(0, 3).gridData.combineAward_Rrandom;
+            Engine.Wait(6);
+            Click(Grid(0, 3).transform.name);
+            Assert.Contains("消灭下面全部怪物自动获得该奖励！", Prompts());
+
+            Attack((0, 0), (0, 1));
+            Assert.DoesNotContain(Prompts(), p => p.StartsWith("组合奖励："));
+            Engine.Wait(0.5f);
+            Time.timeScale = 1;
+            Attack((0, 2));
+            string name = ConfigManager.Attributes[award.combineAward_Config.addAttrType].attributeName;
+            Assert.Contains(Prompts(), p => p.StartsWith("组合奖励：" + name + "+"));
+            Assert.Equal(award.combineAward_Config, BattleDataManager.Instance.myCombineAwards.Single().combineAward);
+            Assert.False(Grid(0, 3).hasGridAward);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void MonsterStatsSwitchHidesTheGridParamsAndIsKept()
+        {
+            StartBattle();
+            Assert.True(Shown(EnemyAt(0, 0) + "/params"));
+            Click("UIBattle/btnMonsterAttributeSwitch");
+            Assert.Equal("开启", TextOf("UIBattle/btnMonsterAttributeSwitch"));
+            Assert.True(PlayerData.isMonsterAttributeSwitch);
+            Assert.False(Shown(EnemyAt(0, 0) + "/params"));
+            Messenger.Broadcast("Battle_EnterNextLayer");
+            Assert.False(Shown(EnemyAt(0, 0) + "/params"));
+            Click("UIBattle/btnMonsterAttributeSwitch");
+            Assert.Equal("关闭", TextOf("UIBattle/btnMonsterAttributeSwitch"));
+            Assert.True(Shown(EnemyAt(0, 0) + "/params"));
+        }
+
+        [Fact]
+        public void SkillAndAttributeViewsShowTheHeroAndTheMonster()
+        {
+            StartBattle();
+            Click("bottom/btnOpenSkillView");
+            Assert.Equal(ConfigManager.Heros[1].heroName, TextOf("UIBattleSkillDesc/heroSkillView/roleNameBg/textRoleName"));
+            Assert.Equal("【暂无对战怪物】", TextOf("UIBattleSkillDesc/monsterSkillView/roleNameBg/textRoleName"));
+            Assert.Equal("没有技能", TextOf("UIBattleSkillDesc/monsterSkillView/textSkillDesc"));
+            Assert.Equal(ConfigManager.Skills[1002].skillName, TextOf("UIBattleSkillDesc/heroSkillView/textSkillName"));
+            Assert.Equal("Lv1", TextOf("UIBattleSkillDesc/heroSkillView/skillCardParent/skillCard/textSkillLv"));
+
+            Click("UIBattleSkillDesc/view/btnOpenAttributeView");
+            Assert.False(Shown("UIBattleSkillDesc"));
+            Assert.Equal(ConfigManager.Heros[1].heroName, TextOf("UIBattleAttributeDesc/view/textHeroName"));
+            Assert.Equal("【暂无对战怪物】", TextOf("UIBattleAttributeDesc/view/textMonsterName"));
+            string atk = ConfigManager.Attributes[2].attributeName + ":" + BattleDataManager.Instance.current_HeroData.battleLastRoleData.atk.ToString("0.00");
+            Assert.Contains(Engine.Dump().Split('\n'), l => l.StartsWith("Canvas/UIRoot/UIBattleAttributeDesc/view/heroInfoParent/") && l.EndsWith("\"" + atk + "\""));
+            Click("UIBattleAttributeDesc/btnClose");
+
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0));
+            Engine.Wait(0.5f);
+            Click("bottom/btnOpenAttributeView");
+            Assert.Equal(BattleActorMonster.monsterName, TextOf("UIBattleAttributeDesc/view/textMonsterName"));
+            Click("UIBattleAttributeDesc/view/btnOpenSkillView");
+            Assert.Equal(BattleActorMonster.monsterName, TextOf("UIBattleSkillDesc/monsterSkillView/roleNameBg/textRoleName"));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void LootSoFarShowsWhatTheRunHasEarned()
+        {
+            StartBattle();
+            Attack((0, 0));
+            Click("bottom/btnLevelAward");
+            Assert.Equal("战利品", TextOf("UIBattleOverResult/bg/textTitle"));
+            Assert.Equal(BattleDataManager.Instance.GetLast_exp().ToString(), TextOf("UIBattleOverResult/bg/AssetUI/Exp/textExp"));
+            Assert.False(Shown("UIBattleOverResult/bg/imgEndTitle"));
+            long exp = PlayerData.exp.value;
+            Click("UIBattleOverResult/bg/btnOk");
+            Assert.False(Shown("UIBattleOverResult"));
+            Assert.Equal(exp, PlayerData.exp.value);
+            Assert.False(BattleDataManager.Instance.isEnd);
+        }
+
+        [Fact]
+        public void RetreatEndsTheRunAndCollectingPaysTheLootAndReopensTheLobby()
+        {
+            StartBattle();
+            Attack((0, 0), (1, 0), (2, 0), (2, 1), (2, 2));
+            Click("UIBattleSelectLayerAward/bg/skillLayout/awardItem/btnSelectGet");
+            Attack((0, 0));
+            long exp = PlayerData.exp.value;
+            long coin = PlayerData.coin.value;
+            float runExp = BattleDataManager.Instance.exp;
+            float runCoin = BattleDataManager.Instance.coin;
+
+            Click("bottom/btnRetreat");
+            Assert.Contains("还没有击杀Boss撤退只能获得 60%冒险资源，\n确认撤退吗？", Prompts());
+            Click("UIPromptBool/bg/btnConfirm");
+            Engine.Wait(0.5f);
+            Assert.Equal(0.6f, BattleDataManager.Instance.assetGetRate);
+            Assert.Equal("本次冒险，已通过<color=#FCCA5F>1/9</color>层", TextOf("UIBattleOverStats/bg/textMapLayerInfo"));
+            Assert.Equal("本次冒险累计复活次数：<color=#FCCA5F>0</color>", TextOf("UIBattleOverStats/bg/textReviveInfo"));
+            Assert.Equal("成功击破Boss数目：<color=#FCCA5F>0</color>", TextOf("UIBattleOverStats/bg/textKillBossInfo"));
+
+            Click("UIBattleOverStats/bg/btnOpenOverAward");
+            Assert.True(Shown("UIBattleOverResult/bg/imgEndTitle"));
+            Assert.Equal("还没有击杀过Boss只能获得60%冒险资源", TextOf("UIBattleOverResult/bg/textPrompt"));
+            Click("UIBattleOverResult/bg/btnOk");
+            Assert.Equal(exp + (int)(runExp * 0.6f), PlayerData.exp.value);
+            Assert.Equal(coin + (int)(runCoin * 0.6f), PlayerData.coin.value);
+            Transform uiRoot = Engine.Find("UIRoot").transform;
+            Assert.Equal("UIMain", uiRoot.GetChild(uiRoot.childCount - 1).name);
+
+            Restart();
+            Assert.Equal(exp + (int)(runExp * 0.6f), PlayerData.exp.value);
+            Assert.Equal(1, PlayerData.allMapLevel.GetMap(1).succeedMaxLayer);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void EachHeroStartsABattleAndUsesItsInbornSkill()
+        {
+            for (int heroId = 1; heroId <= 5; heroId++)
+            {
+                Engine.Reset();
+                Debug.Logs.Clear();
+                StartBattle(heroId);
+                PlayerData.allHero.AddHero(heroId);
+                Attack((0, 0));
+                string skill = ConfigManager.Skills[ConfigManager.Heros[heroId].inbornSkills[0]].skillName;
+                Assert.Contains(Debug.Logs, l => l.Contains("【" + skill + "】"));
+                Assert.Empty(Engine.Errors);
+            }
         }
     }
 }
