@@ -251,5 +251,176 @@ namespace Game.Tests
                 Assert.Empty(Engine.Errors);
             }
         }
+    
+        [Fact]
+        public void BeatingALayerThreeBossCountsInTheSummaryAndARetreatPaysInFull()
+        {
+            StartBattle();
+            // Straight to layer 3 (once the first board's award animation is over), as
+            // BattleGridsManager.TestJumpToLayer does.
+            Engine.Wait(3);
+            BattleDataManager.Instance.currentMapLayer.mapLevelLayer = 3;
+            Messenger.Broadcast("Battle_EnterNextLayer");
+            var boss = Grid(3, 3).gridData.bossData;
+            Assert.Contains(boss.bossConfig.bossId, ConfigManager.Maps[1].smallBossIds);
+            Attack((0, 0), (1, 0), (2, 0), (2, 1), (2, 2));
+            Assert.Equal(LevelGridState.CanGo, Grid(3, 3).gridData.gridState);
+            Attack((3, 3));
+            Assert.Equal(1, BattleDataManager.Instance.clearBossCount);
+            Assert.Equal(ConfigManager.Maps[1].bossCoin[0], BattleDataManager.Instance.coin);
+            float runExp = BattleDataManager.Instance.exp;
+
+            Click("bottom/btnRetreat");
+            Assert.Contains("击杀过boss撤退能获得100%冒险资源，\n确认撤退吗？", Prompts());
+            Click("UIPromptBool/bg/btnConfirm");
+            Engine.Wait(0.5f);
+            Assert.Equal(1f, BattleDataManager.Instance.assetGetRate);
+            Assert.Equal("成功击破Boss数目：<color=#FCCA5F>1</color>", TextOf("UIBattleOverStats/bg/textKillBossInfo"));
+            long exp = PlayerData.exp.value;
+            Click("UIBattleOverStats/bg/btnOpenOverAward");
+            int loot = BattleDataManager.Instance.last_battleGetEquips.equips.Count + 1;
+            Assert.Equal(loot, Engine.Dump().Split('\n').Count(l => l.StartsWith("Canvas/UIRoot/UIBattleOverResult/") && l.Contains("/equipPointOffset/equipBaseUI(Clone)  ")));
+            Click("UIBattleOverResult/bg/btnOk");
+            Assert.Equal(exp + (long)runExp, PlayerData.exp.value);
+            Assert.Equal(ConfigManager.Maps[1].bossStone[0], PlayerData.allItems.items.Single(i => i.itemID == 1).itemCount);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ADeadHeroWhoDeclinesTheAdRevivePaysThirtyPercent()
+        {
+            StartBattle();
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0));
+            var hero = BattleDataManager.Instance.current_HeroData;
+            hero.battleLastRoleData.HP = 1;
+            hero.battleLastRoleData.dodge = 0;
+            hero.battleLastRoleData.suckBlood = 0;
+            for (int i = 0; i < 100 && !hero.isDie; i++)
+            {
+                Engine.Wait(0.1f);
+            }
+            Engine.Wait(0.1f);
+            Assert.Contains("观看广告可以满血复活，\n是否复活？", Prompts());
+            Click("bottom/btnRetreat");
+            Assert.Contains("英雄阵亡收益只有30%，\n确认撤退吗？", Prompts());
+            Click("UIPromptBool/bg/btnCancel");
+
+            Click("UIPromptAD/bg/btnCancel");
+            Engine.Wait(1);
+            Assert.Equal(0.3f, BattleDataManager.Instance.assetGetRate);
+            Click("UIBattleOverStats/bg/btnOpenOverAward");
+            Assert.Equal("英雄阵亡只有30%冒险资源", TextOf("UIBattleOverResult/bg/textPrompt"));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void DamageFollowsCritDodgeDefenceLifestealAndReflect()
+        {
+            StartBattle();
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0));
+            var actorMonster = AssetManager.Instance.GetUI<UIBattle>().GetComponentInChildren<BattlePlayPK>().actorMonster;
+            var heroData = BattleDataManager.Instance.current_HeroData;
+            var monsterData = BattleDataManager.Instance.current_MonsterData;
+            BaseRoleData hero = heroData.battleLastRoleData;
+            BaseRoleData monster = monsterData.lastEnemyData;
+            hero.atk = 100; hero.crit = 0; hero.addDamage = 0; hero.suckBlood = 20; hero.HP = 300;
+            monster.def = 100; monster.dodge = 0; monster.reduceDamage = 0; monster.reflect = 50; monster.HP = monster.HPMax = 10000;
+
+            // 100 against defence 100 is 50; reflect 50 % sends 25 back, lifesteal 20 % heals 10.
+            BeHurtInfo hit = actorMonster.BeHurt(heroData);
+            Assert.Equal(50, hit.lastDamage, 3);
+            Assert.Equal(9950, monster.HP, 3);
+            Assert.Equal(300 - 25 + 10, hero.HP, 3);
+
+            // Crit 150 always crits at 2.5 times.
+            hero.crit = 150;
+            hit = monsterData.BeHurt(heroData);
+            Assert.True(hit.isCrit);
+            Assert.Equal(125, hit.lastDamage, 3);
+
+            monster.dodge = 1e9;
+            hit = monsterData.BeHurt(heroData);
+            Assert.True(hit.isDodge);
+            Assert.Equal(0, hit.lastDamage);
+
+            // The hero's side: defence, then the attacker's bonus less the reduction, at least 1.
+            monster.atk = 60; monster.crit = 0; monster.addDamage = 5;
+            hero.def = 50; hero.dodge = 0; hero.reduceDamage = 10; hero.reflect = 10; hero.HP = 300;
+            hit = heroData.BeHurt(monsterData);
+            Assert.Equal(35, hit.lastDamage, 3);
+            Assert.Equal(3.5, hit.reflectDamage, 3);
+            Assert.Equal(265, hero.HP, 3);
+            hero.reduceDamage = 1000;
+            Assert.Equal(1, heroData.BeHurt(monsterData).lastDamage);
+        }
+
+        [Fact]
+        public void APathMustStartOnAnOpenGridStepOnAndAvoidClearedGrids()
+        {
+            StartBattle();
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 1), EnemyAt(0, 2));
+            Assert.Contains("预设路径错误！", Prompts());
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0), EnemyAt(0, 2));
+            Assert.Equal(2, Prompts().Count(p => p == "预设路径错误！"));
+            Assert.Null(BattleDataManager.Instance.current_MonsterData);
+
+            Attack((0, 0), (0, 1));
+            Engine.Drag("imgPlayerHero", EnemyAt(1, 1), Grid(0, 1).transform.name);
+            Assert.Contains("不能走已通过区域！", Prompts());
+            Assert.Equal(LevelGridState.CanGo, Grid(1, 1).gridData.gridState);
+        }
+
+        [Fact]
+        public void ComboAwardsMarkEveryLineOfThreeAlike()
+        {
+            StartGame();
+            BattleDataManager.CreateNewData().Set_mapConfig(ConfigManager.Maps[1]);
+            for (int n = 0; n < 50; n++)
+            {
+                var layer = new BattleMapLayerData();
+                layer.InitEnemyDatas(1);
+                for (int line = 0; line < 3; line++)
+                {
+                    AssertAwards(Enumerable.Range(0, 3).Select(i => layer.gridDatas[line, i].enemyData.monsterConfig), layer.gridDatas[line, 3]);
+                    AssertAwards(Enumerable.Range(0, 3).Select(i => layer.gridDatas[i, line].enemyData.monsterConfig), layer.gridDatas[3, line]);
+                }
+            }
+        }
+
+        private static void AssertAwards(System.Collections.Generic.IEnumerable<Configs.Monster> line, BattleMapGridData awardGrid)
+        {
+            var monsters = line.ToList();
+            var expected = new System.Collections.Generic.List<int>();
+            for (int i = 1; i <= 3; i++)
+            {
+                if (monsters.All(m => m.color == i)) expected.Add(i);
+                if (monsters.All(m => m.shape == i)) expected.Add(3 + i);
+                if (monsters.All(m => m.type == i)) expected.Add(6 + i);
+            }
+            Assert.Equal(expected, awardGrid.combineAwards.Select(a => a.combineId));
+            Assert.Equal(expected.Count > 0, awardGrid.combineAward_Rrandom != null);
+        }
+
+        [Fact]
+        public void MonstersGrowWithTheLayerAndBossesWithTheirBossLayer()
+        {
+            StartGame();
+            BattleDataManager.CreateNewData().Set_mapConfig(ConfigManager.Maps[1]);
+            Configs.Monster config = ConfigManager.Monsters[1];
+            BaseRoleData layer1 = LevelEnemyData.CreateNewMonsterData(1, 1).lastEnemyData;
+            Assert.Equal(config.initAttributes[0], layer1.HPMax, 3);
+            Assert.Equal(layer1.HPMax, layer1.HP, 3);
+            // Layer 4: three layer steps and one boss step (bossLayers[0] = 3).
+            BaseRoleData layer4 = LevelEnemyData.CreateNewMonsterData(1, 4).lastEnemyData;
+            Assert.Equal(config.initAttributes[0] + 3 * config.layerGrowthAttributes[0] + config.bossNumGrowthAttributes[0], layer4.HPMax, 3);
+            Assert.Equal(config.initAttributes[1] + 3 * config.layerGrowthAttributes[1] + config.bossNumGrowthAttributes[1], layer4.atk, 3);
+
+            Configs.Boss boss = ConfigManager.Bosss[1];
+            Assert.Equal(boss.initAttributes[0], LevelBossData.CreateNewBossData(boss, 3, 3).lastEnemyData.HPMax, 3);
+            Assert.Equal(boss.initAttributes[0] + boss.bossNumGrowthAttributes[0], LevelBossData.CreateNewBossData(boss, 6, 3).lastEnemyData.HPMax, 3);
+
+            BattleDataManager.Instance.Set_mapConfig(ConfigManager.Maps[2]);
+            Assert.Equal(config.initAttributes[0] * ConfigManager.Maps[2].monsterAttrRate, LevelEnemyData.CreateNewMonsterData(1, 1).lastEnemyData.HPMax, 3);
+        }
     }
 }
