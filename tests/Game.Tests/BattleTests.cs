@@ -185,6 +185,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BattleSettingTogglesTheMusicAndSavesItOnClose()
+        {
+            StartBattle();
+            Click("top/btnOpenSetting");
+            Assert.Equal("开", TextOf("UIBattleSetting/bg/toggleMusicVolume"));
+            Click("UIBattleSetting/bg/toggleMusicVolume");
+            Assert.Equal("关", TextOf("UIBattleSetting/bg/toggleMusicVolume"));
+            Assert.Equal(0, SoundManager.Instance.MusicVolume);
+            Click("UIBattleSetting/bg/btnClose");
+            Assert.False(Shown("UIBattleSetting"));
+            Restart();
+            Assert.Equal(0, SoundManager.Instance.MusicVolume);
+            Assert.Equal(1, SoundManager.Instance.SoundVolume);
+        }
+
+        [Fact]
         public void LootSoFarShowsWhatTheRunHasEarned()
         {
             StartBattle();
@@ -229,6 +245,13 @@ namespace Game.Tests
             Assert.Equal(coin + (int)(runCoin * 0.6f), PlayerData.coin.value);
             Transform uiRoot = Engine.Find("UIRoot").transform;
             Assert.Equal("UIMain", uiRoot.GetChild(uiRoot.childCount - 1).name);
+
+            // A second run from the same lobby starts afresh on layer 1.
+            Click("center/btnStartGame");
+            Engine.Wait(1);
+            Assert.Equal("第1层", TextOf("UIBattle/top/textMapLayer"));
+            Attack((0, 0));
+            Assert.Equal(ConfigManager.Maps[1].monsterExp, BattleDataManager.Instance.exp);
 
             Restart();
             Assert.Equal(exp + (int)(runExp * 0.6f), PlayerData.exp.value);
