@@ -40,6 +40,8 @@ namespace Game.Tests
         [Fact]
         public void StartShowsTheBoardOfLayerOneAndTheNewPlayersHint()
         {
+            // The hint shows once a process; a new process starts with the flag clear.
+            typeof(UIBattle).GetField("isPromptNewPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             StartBattle();
             Assert.Equal(ConfigManager.Maps[1].mapName, TextOf("UIBattle/top/textMapName"));
             Assert.Equal("第1层", TextOf("UIBattle/top/textMapLayer"));
@@ -109,7 +111,7 @@ namespace Game.Tests
             Engine.Wait(10);
             Assert.Equal(LevelGridState.Kill, Grid(0, 0).gridData.gridState);
             Assert.Equal(LevelGridState.CanGo, Grid(0, 1).gridData.gridState);
-            Assert.Null(Grid(0, 1).enemyData.isDie ? "dead" : null);
+            Assert.False(Grid(0, 1).enemyData.isDie);
         }
 
         [Fact]
@@ -233,7 +235,7 @@ namespace Game.Tests
             Click("UIPromptBool/bg/btnConfirm");
             Engine.Wait(0.5f);
             Assert.Equal(0.6f, BattleDataManager.Instance.assetGetRate);
-            Assert.Equal("本次冒险，已通过<color=#FCCA5F>1/9</color>层", TextOf("UIBattleOverStats/bg/textMapLayerInfo"));
+            Assert.Equal("本次冒险，已通过<color=#FCCA5F>1/" + ConfigManager.Maps[1].bossLayers[2] + "</color>层", TextOf("UIBattleOverStats/bg/textMapLayerInfo"));
             Assert.Equal("本次冒险累计复活次数：<color=#FCCA5F>0</color>", TextOf("UIBattleOverStats/bg/textReviveInfo"));
             Assert.Equal("成功击破Boss数目：<color=#FCCA5F>0</color>", TextOf("UIBattleOverStats/bg/textKillBossInfo"));
 
