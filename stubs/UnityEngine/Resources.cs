@@ -201,7 +201,8 @@ namespace UnityEngine
     /// <summary>
     /// Reads a *.view file: a prefab in its plainest form (see DESIGN.md, "Views"). Besides
     /// `.active = false`, a node takes `.tag = NAME`; an event field takes `path/Component.Method`,
-    /// a call set in the prefab (the root's component when there is no path).
+    /// a call set in the prefab (the root's component when there is no path); a plain serializable
+    /// class takes `{field = value; field = value}`, and a list of them a comma list of those.
     /// </summary>
     internal static class ViewParser
     {
@@ -406,6 +407,30 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>A comma list; commas inside {…} belong to the item.</summary>
+        private static IEnumerable<string> SplitList(string value)
+        {
+            int depth = 0;
+            int start = 0;
+            for (int i = 0; i < value.Length; i++)
+            {
+                if (value[i] == '{')
+                {
+                    depth++;
+                }
+                else if (value[i] == '}')
+                {
+                    depth--;
+                }
+                else if (value[i] == ',' && depth == 0)
+                {
+                    yield return value.Substring(start, i - start);
+                    start = i + 1;
+                }
+            }
+            yield return value.Substring(start);
+        }
+
         private static float[] Floats(string value) => value.Split(',').Select(s => float.Parse(s.Trim(), CultureInfo.InvariantCulture)).ToArray();
 
         /// <summary>A literal, an art name, or a path from the view's root, as the field's type wants.</summary>
@@ -418,7 +443,7 @@ namespace UnityEngine
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 Type elementType = ElementType(type);
-                var items = value.Length == 0 ? new List<object>() : value.Split(',').Select(v => Convert(v.Trim(), elementType, root)).ToList();
+                var items = value.Length == 0 ? new List<object>() : SplitList(value).Select(v => Convert(v.Trim(), elementType, root)).ToList();
                 return MakeCollection(type, elementType, items);
             }
             if (type.IsEnum)
@@ -463,6 +488,26 @@ namespace UnityEngine
                 Component component = target.components.FirstOrDefault(c => IsNamed(c.GetType(), call[0])) ?? throw new FormatException(node + " has no " + call[0]);
                 unityEvent.persistentCalls.Add((component, call[1]));
                 return unityEvent;
+            }
+            if (value.StartsWith("{") && !typeof(Object).IsAssignableFrom(type))
+            {
+                // A plain serializable class: {field = value; field = value}.
+                object nested = Activator.CreateInstance(type, true);
+                foreach (string pair in value.Trim('{', '}').Split(';').Where(p => p.Contains('=')))
+                {
+                    int eq = pair.IndexOf('=');
+                    MemberInfo member = FindMember(type, pair.Substring(0, eq).Trim()) ?? throw new FormatException("no field " + pair.Substring(0, eq).Trim() + " on " + type.Name);
+                    object fieldValue = Convert(pair.Substring(eq + 1).Trim(), member is FieldInfo fi ? fi.FieldType : ((PropertyInfo)member).PropertyType, root);
+                    if (member is FieldInfo field)
+                    {
+                        field.SetValue(nested, fieldValue);
+                    }
+                    else
+                    {
+                        ((PropertyInfo)member).SetValue(nested, fieldValue);
+                    }
+                }
+                return nested;
             }
             if (type == typeof(TextAsset))
             {
