@@ -68,7 +68,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CurrencyBarFollowsUpdatesAndItsPlusOpensTheShopInRelease()
+        public void CurrencyBarShowsTheTotalsAndFollowsUpdates()
         {
             EnterLobby();
             Assert.Equal("200", TextOf("TopAssetUI/Coin/textCoin"));
