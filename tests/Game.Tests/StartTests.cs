@@ -76,5 +76,21 @@ namespace Game.Tests
             Engine.Wait(1);
             Assert.Equal("500", TextOf("TopAssetUI/Coin/textCoin"));
         }
+    
+
+        [Fact]
+        public void BottomTabsShowOneCentreViewAtATime()
+        {
+            EnterLobby();
+            Transform centre = AssetManager.Instance.GetUI<UIMain>().centerViewParent;
+            foreach (string tab in new[] { "btnHero", "btnAchievement", "btnEquip", "btnCampsite" })
+            {
+                Click("bottom/" + tab);
+                Assert.Same(centre, Assert.Single(centre.GetComponentsInChildren<UIBase>()).transform.parent);
+            }
+            Assert.True(Shown("centerViewParent/UICampsite"));
+            Click("bottom/btnBattle");
+            Assert.Empty(centre.GetComponentsInChildren<UIBase>());
+        }
     }
 }
