@@ -290,9 +290,10 @@ namespace Game.Tests
             Assert.Contains(boss.bossConfig.bossId, ConfigManager.Maps[1].smallBossIds);
             Attack((0, 0), (1, 0), (2, 0), (2, 1), (2, 2));
             Assert.Equal(LevelGridState.CanGo, Grid(3, 3).gridData.gridState);
+            float coin = BattleDataManager.Instance.coin;
             Attack((3, 3));
             Assert.Equal(1, BattleDataManager.Instance.clearBossCount);
-            Assert.Equal(ConfigManager.Maps[1].bossCoin[0], BattleDataManager.Instance.coin);
+            Assert.Equal(coin + ConfigManager.Maps[1].bossCoin[0], BattleDataManager.Instance.coin);
             float runExp = BattleDataManager.Instance.exp;
 
             Click("bottom/btnRetreat");

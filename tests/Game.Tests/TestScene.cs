@@ -21,6 +21,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
             PlayerPrefs.Reload();
             Engine.Reset();
+            UnityEngine.Random.InitState(1);
         }
 
         public void Dispose()
