@@ -124,9 +124,9 @@ namespace UnityEngine
                     return map.TryGetValue(unityObject, out Object mapped) ? mapped : unityObject;
                 case UnityEventBase unityEvent:
                     var freshEvent = (UnityEventBase)Activator.CreateInstance(unityEvent.GetType());
-                    foreach (var (target, method) in unityEvent.persistentCalls)
+                    foreach (var (target, method, argument) in unityEvent.persistentCalls)
                     {
-                        freshEvent.persistentCalls.Add(((Object)CloneValue(target, map), method));
+                        freshEvent.persistentCalls.Add(((Object)CloneValue(target, map), method, argument));
                     }
                     return freshEvent;
                 case string _:

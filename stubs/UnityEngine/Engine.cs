@@ -93,7 +93,7 @@ namespace UnityEngine
             // Start runs before the first Update of each enabled behaviour.
             for (int pass = 0; pass < 8; pass++)
             {
-                var toStart = LiveBehaviours().Where(b => b.onEnabled && !b.started).ToList();
+                var toStart = LiveBehaviours().Where(b => b.onEnabled && !b.started && !b.destroyPending).ToList();
                 if (toStart.Count == 0)
                 {
                     break;
@@ -141,7 +141,7 @@ namespace UnityEngine
         {
             foreach (Behaviour b in LiveBehaviours().ToList())
             {
-                if (b.onEnabled && b.started && !b.destroyed && b.gameObject.IsLive)
+                if (b.onEnabled && b.started && !b.destroyed && !b.destroyPending && b.gameObject.IsLive)
                 {
                     SendMessage(b, message);
                 }

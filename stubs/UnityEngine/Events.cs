@@ -12,7 +12,7 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
         // Calls set in the view (Unity's persistent calls): a target and a public method's name.
-        internal readonly List<(Object target, string method)> persistentCalls = new List<(Object, string)>();
+        internal readonly List<(Object target, string method, object argument)> persistentCalls = new List<(Object, string, object)>();
 
         protected void Add(Delegate listener) => listeners.Add(listener);
 
@@ -31,12 +31,12 @@ namespace UnityEngine.Events
 
         protected void InvokeAll(params object[] args)
         {
-            foreach (var (target, method) in persistentCalls.ToArray())
+            foreach (var (target, method, argument) in persistentCalls.ToArray())
             {
                 if (target != null)
                 {
-                    System.Reflection.MethodInfo info = target.GetType().GetMethod(method, Type.EmptyTypes);
-                    Engine.Guard(() => info.Invoke(target, null));
+                    System.Reflection.MethodInfo info = argument == null ? target.GetType().GetMethod(method, Type.EmptyTypes) : target.GetType().GetMethod(method, new[] { argument.GetType() });
+                    Engine.Guard(() => info.Invoke(target, argument == null ? null : new[] { argument }));
                 }
             }
             foreach (Delegate listener in listeners.ToArray())

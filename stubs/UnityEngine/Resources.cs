@@ -200,8 +200,9 @@ namespace UnityEngine
 
     /// <summary>
     /// Reads a *.view file: a prefab in its plainest form (see DESIGN.md, "Views"). Besides
-    /// `.active = false`, a node takes `.tag = NAME`; an event field takes `path/Component.Method`,
-    /// a call set in the prefab (the root's component when there is no path); a plain serializable
+    /// `.active = false`, a node takes `.tag = NAME`; an event field takes `path/Component.Method`
+    /// or `path/GameObject.SetActive(true)`, a call set in the prefab (the root's when there is no
+    /// path); a plain serializable
     /// class takes `{field = value; field = value}`, and a list of them a comma list of those.
     /// </summary>
     internal static class ViewParser
@@ -479,14 +480,18 @@ namespace UnityEngine
             }
             if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type))
             {
-                // "path/Component.Method" (the root when no path): a persistent call.
-                int slash = value.LastIndexOf('/');
-                string node = slash < 0 ? "." : value.Substring(0, slash);
-                string[] call = value.Substring(slash + 1).Split('.');
+                // "path/Component.Method" or "path/GameObject.SetActive(true)" (the root when no
+                // path): a persistent call, with one bool argument at most.
+                int open = value.IndexOf('(');
+                string callText = open < 0 ? value : value.Substring(0, open);
+                object argument = open < 0 ? null : (object)bool.Parse(value.Substring(open + 1).TrimEnd(')'));
+                int slash = callText.LastIndexOf('/');
+                string node = slash < 0 ? "." : callText.Substring(0, slash);
+                string[] call = callText.Substring(slash + 1).Split('.');
                 var unityEvent = (UnityEngine.Events.UnityEventBase)Activator.CreateInstance(type);
                 GameObject target = node == "." ? root : root.transform.Find(node)?.gameObject ?? throw new FormatException("no node " + node);
-                Component component = target.components.FirstOrDefault(c => IsNamed(c.GetType(), call[0])) ?? throw new FormatException(node + " has no " + call[0]);
-                unityEvent.persistentCalls.Add((component, call[1]));
+                Object callee = call[0] == "GameObject" ? target : (Object)target.components.FirstOrDefault(c => IsNamed(c.GetType(), call[0])) ?? throw new FormatException(node + " has no " + call[0]);
+                unityEvent.persistentCalls.Add((callee, call[1], argument));
                 return unityEvent;
             }
             if (value.StartsWith("{") && !typeof(Object).IsAssignableFrom(type))
