@@ -212,7 +212,7 @@ public class BattlePlayPK : MonoBehaviour
         // The level data is recomputed first and the battle data after it, and the display is
         // refreshed last. This order matches every other handler in this file.
         heroBattleData.UpdateLevelRoleData();
-        heroBattleData.UpdateBattleRoleData();
+        heroBattleData.UpdateBattleRoleData(true);
         actorHero.UpdateShowAll();
     }
 

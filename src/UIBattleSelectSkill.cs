@@ -104,7 +104,7 @@ public class UIBattleSelectSkill : UIBase
             // The builder is static and shared by all debug items, so it is cleared before each
             // use.
             stringBuilder.Append(configSkill.skillName).Append(configSkill.skillId).AppendLine();
-            this.transform.GetComponentInChildren<Text>().text = stringBuilder.ToString();
+            this.transform.GetComponentInChildren<Text>(true).text = stringBuilder.ToString();
         }
 
         protected override void OnClick_btnItem()
