@@ -163,10 +163,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheAdReRollOffersThreeNewAwardsAndCountsTheAd()
+        public void TheAdReRollOffersThreeNewAwardsCountsTheAdAndStopsTheAutoPick()
         {
             StartBattle();
-            ClearLayer();
+            PlayerData.battleAD.battleAuto_AdCount = 1;
+            Click("bottom/btnAuto");
+            WaitFor("UIBattleSelectLayerAward");
+            Assert.True(Shown("UIBattleSelectLayerAward/bg/autoCD"));
             string[] cards = Cards("UIBattleSelectLayerAward");
             Click("UIBattleSelectLayerAward/bg/btnADRandom");
             Engine.Wait(0.2f);
@@ -174,6 +177,9 @@ namespace Game.Tests
             string[] rerolled = Cards("UIBattleSelectLayerAward");
             Assert.Equal(3, rerolled.Select(c => ParseAward(c).name).Distinct().Count());
             Assert.NotEqual(cards, rerolled);
+            Assert.False(Shown("UIBattleSelectLayerAward/bg/autoCD"));
+            Engine.Wait(4);
+            Assert.Equal(rerolled, Cards("UIBattleSelectLayerAward"));
 
             Click("UIBattleSelectLayerAward/bg/skillLayout/awardItem/btnSelectGet");
             Engine.Wait(1.5f);
@@ -384,7 +390,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpeedAndAutoAdsCountForTheDayAndX2ForProgress()
+        public void SpeedAndAutoAdsCountForTheDay()
         {
             StartGame();
             var ad = new PlayerData_BattleAD();
