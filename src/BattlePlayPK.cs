@@ -264,7 +264,7 @@ public class BattlePlayPK : MonoBehaviour
                 }
             }
             heroBattleData.UpdateLevelRoleData();
-            heroBattleData.UpdateBattleRoleData();
+            heroBattleData.UpdateBattleRoleData(true);
             actorHero.UpdateShowAll();
         }
     }

@@ -273,9 +273,12 @@ namespace Game.Tests
             string owned = "防御+" + "10=>" + (10 * rate);
             Assert.Equal(new[] { owned, Describe(ConfigManager.Skills[905]) }.OrderBy(c => c), Cards("UIBattleSelectSkill").OrderBy(c => c));
 
+            // Picking it levels it; the revives the hero holds are kept.
+            Hero.battleLastRoleData.revive = 0.5;
             string card = Engine.Dump().Split('\n').First(l => l.EndsWith("\"" + owned + "\""));
             Click(card.Substring(0, card.IndexOf("/textSkill_Info")) + "/btnSelectGet");
             Assert.Equal(2, BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(904).skill_Lv);
+            Assert.Equal(0.5, Hero.battleLastRoleData.revive, 4);
             Assert.False(Shown("UIBattleSelectSkill"));
             Assert.Empty(Engine.Errors);
         }
