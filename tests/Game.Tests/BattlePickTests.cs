@@ -395,7 +395,6 @@ namespace Game.Tests
         [Fact]
         public void SpeedAndAutoAdsCountForTheDay()
         {
-            StartGame();
             var ad = new PlayerData_BattleAD();
             ad.Init();
             Assert.Equal(new[] { 1, 0, 0, 0 }, ad.battleSpeed_AdCounts);
