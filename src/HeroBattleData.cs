@@ -237,7 +237,7 @@ public class HeroBattleData
     }
 
     // Test offsets are added after the buffs, so they land on top of the finished stats.
-    if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Editor)
+    if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Debug)
     {
       for (int i = 0; i < 14; i++)
       {

@@ -165,7 +165,7 @@ public class LevelEnemyData
         + debuffDataSumValue[i] + cacheLastEnemyData[i] * debuffDataRateSumValue[i];
     }
 
-    if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Editor)
+    if (ScriptableSingleton<GameSettings>.Instance.Mode == RuntimeMode.Debug)
     {
       for (int i = 1; i < 13; i++)
       {

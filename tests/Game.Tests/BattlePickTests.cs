@@ -10,7 +10,7 @@ namespace Game.Tests
     /// <summary>
     /// Layer awards, skill picks, auto battle, battle speed and revive.
     /// </summary>
-    public class BattlePickTests : GameTest
+    public class BattlePickTests : BattleTest
     {
         // The seven layer awards by name: attribute index and whether the value is a percent.
         private static readonly Dictionary<string, (int type, bool isRate)> layerAwards = new Dictionary<string, (int, bool)>
@@ -20,45 +20,6 @@ namespace Game.Tests
         };
 
         private static HeroBattleData Hero => BattleDataManager.Instance.current_HeroData;
-
-        /// <summary>Enters the lobby and starts a battle on map 1.</summary>
-        private void StartBattle()
-        {
-            EnterLobby();
-            Click("center/btnStartGame");
-            Engine.Wait(1.5f);
-            // The battle's own x4 speed keeps the duels short on the test clock.
-            Time.timeScale = 4;
-        }
-
-        /// <summary>Starts a battle and goes straight to the layer given, as BattleGridsManager.TestJumpToLayer does.</summary>
-        private void StartBattleOnLayer(int layer)
-        {
-            StartBattle();
-            Engine.Wait(3);
-            BattleDataManager.Instance.currentMapLayer.mapLevelLayer = layer;
-            Messenger.Broadcast("Battle_EnterNextLayer");
-        }
-
-        private static BattleGridsManager Board => AssetManager.Instance.GetUI<UIBattle>().GetComponentInChildren<BattleGridsManager>();
-
-        private static BattleGridsManager.GridItem Grid(int x, int y) => Board.grids.Cast<BattleGridsManager.GridItem>().First(g => g.gridData.indexX == x && g.gridData.indexY == y);
-
-        private static string EnemyAt(int x, int y) => Grid(x, y).transform.name + "/battleGridEnemy";
-
-        /// <summary>Drags the hero over the grids given, then waits until each is cleared.</summary>
-        private static void Attack(params (int x, int y)[] path)
-        {
-            Engine.Drag(new[] { "imgPlayerHero" }.Concat(path.Select(p => EnemyAt(p.x, p.y))).ToArray());
-            foreach (var p in path)
-            {
-                for (int i = 0; i < 600 && Grid(p.x, p.y).gridData.gridState != LevelGridState.Kill; i++)
-                {
-                    Engine.Wait(0.1f);
-                }
-                Assert.Equal(LevelGridState.Kill, Grid(p.x, p.y).gridData.gridState);
-            }
-        }
 
         private static void ClearLayer() => Attack((0, 0), (1, 0), (2, 0), (2, 1), (2, 2));
 

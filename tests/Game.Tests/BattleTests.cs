@@ -4,39 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class BattleTests : GameTest
+    public class BattleTests : BattleTest
     {
-        /// <summary>Enters the lobby and starts a battle on map 1 with the hero given.</summary>
-        private void StartBattle(int heroId = 1)
-        {
-            EnterLobby();
-            PlayerData.currentSelectedHeroID = heroId;
-            Click("center/btnStartGame");
-            Engine.Wait(1.5f);
-            // The battle's own x4 speed keeps the duels short on the test clock.
-            Time.timeScale = 4;
-        }
-
-        private static BattleGridsManager Board => AssetManager.Instance.GetUI<UIBattle>().GetComponentInChildren<BattleGridsManager>();
-
-        private static BattleGridsManager.GridItem Grid(int x, int y) => Board.grids.Cast<BattleGridsManager.GridItem>().First(g => g.gridData.indexX == x && g.gridData.indexY == y);
-
-        private static string EnemyAt(int x, int y) => Grid(x, y).transform.name + "/battleGridEnemy";
-
-        /// <summary>Drags the hero over the grids given, then waits until each is cleared.</summary>
-        private static void Attack(params (int x, int y)[] path)
-        {
-            Engine.Drag(new[] { "imgPlayerHero" }.Concat(path.Select(p => EnemyAt(p.x, p.y))).ToArray());
-            foreach (var p in path)
-            {
-                for (int i = 0; i < 600 && Grid(p.x, p.y).gridData.gridState != LevelGridState.Kill; i++)
-                {
-                    Engine.Wait(0.1f);
-                }
-                Assert.Equal(LevelGridState.Kill, Grid(p.x, p.y).gridData.gridState);
-            }
-        }
-
         [Fact]
         public void StartShowsTheBoardOfLayerOneAndTheNewPlayersHint()
         {

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    public class DebugTests : GameTest
+    public class DebugTests : BattleTest
     {
         private static void InMode(RuntimeMode mode, Action action)
         {
@@ -91,6 +92,65 @@ namespace Game.Tests
         {
             UnityEngine.PlayerIdentity.PlayerIdentityManager.SignIn("tester");
             Click("btnEnterGame");
+        }
+    
+
+        [Fact]
+        public void BoardGeneratorDrawsTheLayerItComputes()
+        {
+            InMode(RuntimeMode.Debug, () =>
+            {
+                StartBattle();
+                BattleMapLayerData layer = Find("debug/testBattle").GetComponent<TestBattle>().battleMapLayerData;
+                Assert.True(Engine.PressGui("随机怪物数据"));
+                string[] cells = layer.gridDatas.Cast<BattleMapGridData>().OrderBy(d => d.indexX * 4 + d.indexY)
+                    .Select(d => d.enemyData != null ? "" + d.enemyData.monsterConfig.type + d.enemyData.monsterConfig.color + d.enemyData.monsterConfig.shape
+                        : d.combineAwards != null ? "A" + d.combineAwards.Count : "□").ToArray();
+                Assert.Equal(cells, Engine.GuiButtons.SkipWhile(b => b != "随机怪物数据").Skip(1));
+            });
+        }
+
+        [Fact]
+        public void BossSkillsChosenInThePickerAreTheNextBosssSkills()
+        {
+            InMode(RuntimeMode.Debug, () =>
+            {
+                StartBattleOnLayer(3);
+                Attack((0, 0), (1, 0), (2, 0), (2, 1), (2, 2));
+                Click("testSettingRoleParam/btnOpenSetBossSkiil");
+                Click("DebugSetBossSkills/debugSkillParent/item(Clone)#3");
+                Click("DebugSetBossSkills/debugSkillParent/item(Clone)#5");
+                Click("DebugSetBossSkills/btnSetBossSkillOK");
+                Assert.Contains("设置成功", Prompts());
+                int[] chosen = TestSetBossSkills.testSkillIds.ToArray();
+                Assert.Equal(2, chosen.Length);
+                Attack((3, 3));
+                Assert.Equal(chosen.OrderBy(id => id), BattleActorMonster.bossSkillDatas.dicSkillIdAndSkillDatas.Keys.OrderBy(id => id));
+            });
+        }
+
+        [Fact]
+        public void RoleParameterEditorChangesTheFightersValues()
+        {
+            InMode(RuntimeMode.Debug, () =>
+            {
+                StartBattle();
+                Time.timeScale = 0;
+                Engine.Drag("imgPlayerHero", EnemyAt(0, 0));
+                Click("testSettingRoleParam/btnOpen");
+                double atk = BattleDataManager.Instance.current_HeroData.battleLastRoleData.atk;
+                Engine.Type("paramParent/item(Clone)#2/InputField", "100");
+                Click("paramParent/item(Clone)#2/btnAdd");
+                Assert.Equal(atk + 100, BattleDataManager.Instance.current_HeroData.battleLastRoleData.atk);
+                Assert.Equal((atk + 100).ToString("0.00"), TextOf("paramParent/item(Clone)#2/textValue"));
+
+                Click("changeTargets/togMonster");
+                BaseRoleData monster = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
+                double hp = monster.HP;
+                Engine.Type("paramParent/item/InputField", "50");
+                Click("paramParent/item/btnReduce");
+                Assert.Equal(hp - 50, monster.HP);
+            });
         }
     }
 }
