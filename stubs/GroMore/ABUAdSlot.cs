@@ -75,4 +75,28 @@ namespace ByteDance.Union
             return info;
         }
     }
+
+    /// <summary>
+    /// The base of each ad kind: its one slot (one per kind, as T differs) and the getters the
+    /// scripts read after a show.
+    /// </summary>
+    public abstract class ABUAd<T>
+    {
+        internal static readonly ABUAdSlot slot = new ABUAdSlot();
+
+        public static string GetPreEcpm()
+        {
+            return slot.PreEcpm();
+        }
+
+        public static string GetAdNetworkRitId()
+        {
+            return slot.RitId();
+        }
+
+        public static string GetAdRitInfoAdnName()
+        {
+            return slot.RitAdnName();
+        }
+    }
 }

@@ -1,22 +1,11 @@
-// Stand-in for the GroMore ad SDK (ByteDance.Union): the ad unit request and its builder, which only hold the values set.
+// Stand-in for the GroMore ad SDK (ByteDance.Union): the ad unit request and its builder; only the unit id and the reward asked for are kept.
 namespace ByteDance.Union
 {
     public sealed class ABUAdUnit
     {
         internal string codeId = "";
-        internal int imageWidth;
-        internal int imageHeight;
-        internal float expressViewWidth;
-        internal float expressViewHeight;
-        internal bool expressIfCan;
-        internal bool useExpress2IfCanForGDT;
-        internal ABUSplashButtonType splashButtonType;
-        internal ABUDownloadType downloadType;
-        internal ABUTTVideoOption videoOption;
         internal string rewardName = "";
         internal int rewardAmount;
-        internal string userId = "";
-        internal string mediaExtra = "";
 
         private ABUAdUnit()
         {
@@ -24,12 +13,12 @@ namespace ByteDance.Union
 
         public static ABUTTVideoOption getFullVideoOrFeedTTVideoOption(bool express, bool muted)
         {
-            return new ABUTTVideoOption(express, muted);
+            return new ABUTTVideoOption();
         }
 
         public static ABUTTVideoOption getRewardVideoTTVideoOption(bool muted)
         {
-            return new ABUTTVideoOption(true, muted);
+            return new ABUTTVideoOption();
         }
 
         public sealed class Builder
@@ -44,45 +33,36 @@ namespace ByteDance.Union
 
             public Builder SetImageAcceptedSize(int width, int height)
             {
-                unit.imageWidth = width;
-                unit.imageHeight = height;
                 return this;
             }
 
             public Builder SetExpressViewAcceptedSize(float width, float height)
             {
-                unit.expressViewWidth = width;
-                unit.expressViewHeight = height;
                 return this;
             }
 
             public Builder SetExpressIfCan(bool express)
             {
-                unit.expressIfCan = express;
                 return this;
             }
 
             public Builder SetUseExpress2IfCanForGDT(bool express)
             {
-                unit.useExpress2IfCanForGDT = express;
                 return this;
             }
 
             public Builder setSplashButtonType(ABUSplashButtonType type)
             {
-                unit.splashButtonType = type;
                 return this;
             }
 
             public Builder setDownloadType(ABUDownloadType type)
             {
-                unit.downloadType = type;
                 return this;
             }
 
             public Builder SetTTVideoOption(ABUTTVideoOption option)
             {
-                unit.videoOption = option;
                 return this;
             }
 
@@ -100,13 +80,11 @@ namespace ByteDance.Union
 
             public Builder SetUserID(string userId)
             {
-                unit.userId = userId;
                 return this;
             }
 
             public Builder SetMediaExtra(string mediaExtra)
             {
-                unit.mediaExtra = mediaExtra;
                 return this;
             }
 
@@ -117,15 +95,11 @@ namespace ByteDance.Union
         }
     }
 
+    /// <summary>The video options of a unit: nothing here plays a video, so none is kept.</summary>
     public sealed class ABUTTVideoOption
     {
-        internal bool express;
-        internal bool muted;
-
-        internal ABUTTVideoOption(bool express, bool muted)
+        internal ABUTTVideoOption()
         {
-            this.express = express;
-            this.muted = muted;
         }
     }
 }

@@ -15,10 +15,8 @@ namespace ByteDance.Union
         void OnAdShow();
     }
 
-    public sealed class ABUBannerAd
+    public sealed class ABUBannerAd : ABUAd<ABUBannerAd>
     {
-        private static ABUAdSlot slot = new ABUAdSlot();
-
         private ABUBannerAd()
         {
         }
@@ -37,21 +35,6 @@ namespace ByteDance.Union
                     interactionCallback.OnAdDismiss();
                 }, (code, message) => { });
             });
-        }
-
-        public static string GetPreEcpm()
-        {
-            return slot.PreEcpm();
-        }
-
-        public static string GetAdNetworkRitId()
-        {
-            return slot.RitId();
-        }
-
-        public static string GetAdRitInfoAdnName()
-        {
-            return slot.RitAdnName();
         }
     }
 }

@@ -16,10 +16,8 @@ namespace ByteDance.Union
         void OnWaterfallRitFillFail(string fillFailMessageInfo);
     }
 
-    public sealed class ABUInterstitialAd
+    public sealed class ABUInterstitialAd : ABUAd<ABUInterstitialAd>
     {
-        private static ABUAdSlot slot = new ABUAdSlot();
-
         private ABUInterstitialAd()
         {
         }
@@ -39,21 +37,6 @@ namespace ByteDance.Union
                 callback.OnAdShow();
                 callback.OnAdDismiss();
             }, callback.OnAdShowFailed);
-        }
-
-        public static string GetPreEcpm()
-        {
-            return slot.PreEcpm();
-        }
-
-        public static string GetAdNetworkRitId()
-        {
-            return slot.RitId();
-        }
-
-        public static string GetAdRitInfoAdnName()
-        {
-            return slot.RitAdnName();
         }
     }
 }

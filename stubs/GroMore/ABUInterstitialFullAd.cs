@@ -21,10 +21,8 @@ namespace ByteDance.Union
         void OnWaterfallRitFillFail(string fillFailMessageInfo);
     }
 
-    public sealed class ABUInterstitialFullAd
+    public sealed class ABUInterstitialFullAd : ABUAd<ABUInterstitialFullAd>
     {
-        private static ABUAdSlot slot = new ABUAdSlot();
-
         private ABUInterstitialFullAd()
         {
         }
@@ -49,21 +47,6 @@ namespace ByteDance.Union
                 callback.OnVideoComplete();
                 callback.OnAdClose();
             }, callback.OnAdShowFailed);
-        }
-
-        public static string GetPreEcpm()
-        {
-            return slot.PreEcpm();
-        }
-
-        public static string GetAdNetworkRitId()
-        {
-            return slot.RitId();
-        }
-
-        public static string GetAdRitInfoAdnName()
-        {
-            return slot.RitAdnName();
         }
     }
 }

@@ -23,10 +23,8 @@ namespace ByteDance.Union
         void OnWaterfallRitFillFail(string fillFailMessageInfo);
     }
 
-    public sealed class ABURewardVideoAd
+    public sealed class ABURewardVideoAd : ABUAd<ABURewardVideoAd>
     {
-        private static ABUAdSlot slot = new ABUAdSlot();
-
         private ABURewardVideoAd()
         {
         }
@@ -52,21 +50,6 @@ namespace ByteDance.Union
                 callback.OnRewardVerify(true, slot.RewardInfo());
                 callback.OnAdClose();
             }, callback.OnAdShowFailed);
-        }
-
-        public static string GetPreEcpm()
-        {
-            return slot.PreEcpm();
-        }
-
-        public static string GetAdNetworkRitId()
-        {
-            return slot.RitId();
-        }
-
-        public static string GetAdRitInfoAdnName()
-        {
-            return slot.RitAdnName();
         }
     }
 }

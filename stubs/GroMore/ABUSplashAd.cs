@@ -19,10 +19,8 @@ namespace ByteDance.Union
         void OnWaterfallRitFillFail(string fillFailMessageInfo);
     }
 
-    public sealed class ABUSplashAd
+    public sealed class ABUSplashAd : ABUAd<ABUSplashAd>
     {
-        private static ABUAdSlot slot = new ABUAdSlot();
-
         private ABUSplashAd()
         {
         }
@@ -52,21 +50,6 @@ namespace ByteDance.Union
                 listener.OnAdShow();
                 listener.OnAdClose();
             }, listener.OnAdShowFailed);
-        }
-
-        public static string GetPreEcpm()
-        {
-            return slot.PreEcpm();
-        }
-
-        public static string GetAdNetworkRitId()
-        {
-            return slot.RitId();
-        }
-
-        public static string GetAdRitInfoAdnName()
-        {
-            return slot.RitAdnName();
         }
     }
 }
