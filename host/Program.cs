@@ -50,6 +50,8 @@ namespace Host
                     Console.WriteLine("! " + e.Message);
                 }
             }
+            // Unity writes PlayerPrefs when the game quits.
+            PlayerPrefs.Save();
             return 0;
         }
 

@@ -50,23 +50,20 @@ namespace UnityEngine
         private static GameObject Require(string path) => Find(path) ?? throw new ArgumentException("no active object at " + path);
 
         /// <summary>Pointer down, up and click on the object at the path, each sent to the nearest handler up the hierarchy.</summary>
-        public static void Click(string path)
-        {
-            GameObject target = Require(path);
-            PointerEventData data = PointerAt(target);
-            Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-            Step();
-        }
+        public static void Click(string path) => Press(path, 0);
 
         /// <summary>Presses the object at the path, holds it for the seconds given, then releases it.</summary>
-        public static void Hold(string path, float seconds)
+        public static void Hold(string path, float seconds) => Press(path, seconds);
+
+        private static void Press(string path, float seconds)
         {
             GameObject target = Require(path);
             PointerEventData data = PointerAt(target);
             Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            Wait(seconds);
+            if (seconds > 0)
+            {
+                Wait(seconds);
+            }
             Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
             Step();

@@ -59,13 +59,14 @@ namespace UnityEngine
             Step(frames);
         }
 
-        /// <summary>Destroys every object, stops every routine and resets the clock: a fresh scene for a test.</summary>
+        /// <summary>Ends the run as a quit does (objects destroyed, PlayerPrefs written), stops every routine and resets the clock: a fresh scene for a test.</summary>
         public static void Reset()
         {
             foreach (GameObject go in roots.ToArray())
             {
                 DestroyNow(go);
             }
+            PlayerPrefs.SaveOnQuit();
             roots.Clear();
             pendingDestroys.Clear();
             nextFrameActions.Clear();
@@ -109,32 +110,29 @@ namespace UnityEngine
             }
             CallOnLive("Update");
 
-            foreach (MonoBehaviour mb in LiveBehaviours().OfType<MonoBehaviour>().ToList())
-            {
-                foreach (Coroutine c in mb.coroutines.ToArray())
-                {
-                    if (!c.done && !c.atEndOfFrame && IsDue(c))
-                    {
-                        StepCoroutine(c);
-                    }
-                }
-            }
+            ResumeCoroutines(false);
             RunInvocations();
             Tick?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
             CallOnLive("LateUpdate");
             RunGui();
+            ResumeCoroutines(true);
+            ProcessDestroys();
+        }
+
+        /// <summary>Resumes the coroutines that are due: those waiting for the frame's end, or the others.</summary>
+        private static void ResumeCoroutines(bool endOfFrame)
+        {
             foreach (MonoBehaviour mb in LiveBehaviours().OfType<MonoBehaviour>().ToList())
             {
                 foreach (Coroutine c in mb.coroutines.ToArray())
                 {
-                    if (!c.done && c.atEndOfFrame)
+                    if (!c.done && c.atEndOfFrame == endOfFrame && (endOfFrame || IsDue(c)))
                     {
                         c.atEndOfFrame = false;
                         StepCoroutine(c);
                     }
                 }
             }
-            ProcessDestroys();
         }
 
         private static void CallOnLive(string message)

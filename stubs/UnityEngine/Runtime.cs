@@ -101,11 +101,16 @@ namespace UnityEngine
         /// <summary>Stand-in only: forgets the cached values so the file is read again (another "run").</summary>
         public static void Reload() => values = null;
 
-        private static void Set(string key, object value)
+        /// <summary>Stand-in only: what a quit does, as Unity writes the values on quit.</summary>
+        internal static void SaveOnQuit()
         {
-            Values[key] = JsonSerializer.SerializeToElement(value);
-            Save();
+            if (values != null)
+            {
+                Save();
+            }
         }
+
+        private static void Set(string key, object value) => Values[key] = JsonSerializer.SerializeToElement(value);
 
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
@@ -122,17 +127,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
+        public static void DeleteKey(string key) => Values.Remove(key);
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
+        public static void DeleteAll() => Values.Clear();
 
         public static void Save()
         {
