@@ -34,8 +34,7 @@ namespace Game.Tests
 
             InMode(RuntimeMode.Debug, () =>
             {
-                Restart();
-                PlayerIdentityManagerSignIn();
+                RestartIntoLobby();
                 Assert.Contains("设置TimeScale-○", Engine.GuiButtons);
                 Assert.True(Shown("debug/btnClearConfigs"));
             });
@@ -87,13 +86,6 @@ namespace Game.Tests
                 Assert.False(Directory.Exists(Path.GetDirectoryName(mapFile)));
             });
         }
-
-        private static void PlayerIdentityManagerSignIn()
-        {
-            UnityEngine.PlayerIdentity.PlayerIdentityManager.SignIn("tester");
-            Click("btnEnterGame");
-        }
-    
 
         [Fact]
         public void BoardGeneratorDrawsTheLayerItComputes()

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.PlayerIdentity;
 using Xunit;
 
 namespace Game.Tests
@@ -17,14 +16,6 @@ namespace Game.Tests
             PlayerData.allEquips.ClearAllEquips();
             PlayerData.allItems.ClearAll();
             EnterLobby();
-        }
-
-        private void RestartIntoLobby()
-        {
-            Restart();
-            PlayerIdentityManager.SignIn("tester");
-            Click("btnEnterGame");
-            Engine.Step(3);
         }
 
         /// <summary>The icons (equipId, or the stone's sprite) that the bag shows, in order.</summary>

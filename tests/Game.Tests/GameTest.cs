@@ -32,10 +32,22 @@ namespace Game.Tests
             StartGame();
         }
 
-        /// <summary>Signs in and enters the lobby.</summary>
+        /// <summary>Starts, signs in and enters the lobby.</summary>
         protected void EnterLobby()
         {
             StartGame();
+            SignInAndEnter();
+        }
+
+        /// <summary>Quits, starts again on the same data and enters the lobby.</summary>
+        protected void RestartIntoLobby()
+        {
+            Restart();
+            SignInAndEnter();
+        }
+
+        private static void SignInAndEnter()
+        {
             PlayerIdentityManager.SignIn("tester");
             Engine.Click("btnEnterGame");
             Engine.Step(3);

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.PlayerIdentity;
 using Xunit;
 
 namespace Game.Tests
@@ -9,15 +8,6 @@ namespace Game.Tests
     {
         private const string MapCard1 = "mapCardParent/card";
         private const string MapCard2 = "mapCardParent/card(Clone)";
-
-        /// <summary>Quits, starts again on the same data and enters the lobby.</summary>
-        private void RestartIntoLobby()
-        {
-            Restart();
-            PlayerIdentityManager.SignIn("tester");
-            Click("btnEnterGame");
-            Engine.Step(3);
-        }
 
         [Fact]
         public void MapListSelectsAnUnlockedMapAndTheChoiceSurvivesARestart()

@@ -24,13 +24,6 @@ namespace Game.Tests
         /// <summary>The equipment and item icons a screen shows.</summary>
         private static int Icons(string screen) => Engine.Dump().Split('\n').Count(l => l.Contains("/" + screen + "/") && l.Contains("/imgEquipIcon"));
 
-        private void RestartInLobby()
-        {
-            Engine.Reset();
-            PlayerPrefs.Reload();
-            EnterLobby();
-        }
-
         [Fact]
         public void ShopAdGrantsTheMultipliedRewardCountsItAndStopsAtTheDailyLimit()
         {
@@ -56,7 +49,7 @@ namespace Game.Tests
             Assert.Contains("该奖励领取已达到今日上限！~", Prompts());
             Assert.False(Shown("UIPromptAD"));
 
-            RestartInLobby();
+            RestartIntoLobby();
             Assert.Equal(1, PlayerData.shops.Get(2).getCount);
             PlayerData.shops.lastGetTime = Now(-1);
             Click("center/btnOpenShop");
@@ -137,7 +130,7 @@ namespace Game.Tests
             Click("UICDKeyAward/bg/btnReceiveAward");
             Assert.False(Shown("UICDKeyAward"));
 
-            RestartInLobby();
+            RestartIntoLobby();
             Click("center/btnOpenShop");
             Click("UIShop/btnOpenCDKey");
             Engine.Type("UICDKey/bg/inputField_CDKey", "NEWHERO");
@@ -167,7 +160,7 @@ namespace Game.Tests
             Assert.Equal("未达成", TextOf("item6/btnGet/text_btnGet"));
             Assert.False(Shown("bottom/btnAchievement/redDot"));
 
-            RestartInLobby();
+            RestartIntoLobby();
             Assert.Equal(new[] { 601 }, PlayerData.allEquips.achievements.Single(a => a.taskType == 6).getAwardTaskIDs);
             Assert.Equal(diamonds + 5, PlayerData.diamond.value);
         }
@@ -217,7 +210,7 @@ namespace Game.Tests
                 equipIds = new List<int> { 12 * 100000 + 3 }, itemIds = new List<int> { 1 * 100000 + 7 }
             };
             PlayerData.Save(true);
-            RestartInLobby();
+            RestartIntoLobby();
             Assert.False(Shown("UIBattleErrorAward"));
             Engine.Wait(1.6f);
             Assert.Equal("33", TextOf("UIBattleErrorAward/bg/AssetUI/Coin/textCoin"));
@@ -232,7 +225,7 @@ namespace Game.Tests
             Assert.Equal(4, PlayerData.allItems.items.Single().itemCount);
             Assert.InRange(PlayerData.allEquips.equips.Sum(e => e.equipCount), 0, 1);
 
-            RestartInLobby();
+            RestartIntoLobby();
             Engine.Wait(1.6f);
             Assert.False(Shown("UIBattleErrorAward"));
             Assert.Equal(233, PlayerData.coin.value);
