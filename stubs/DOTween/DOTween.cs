@@ -83,21 +83,6 @@ namespace DG.Tweening
             return count;
         }
 
-        /// <summary>Completes every live tween whose target is the given object; returns how many.</summary>
-        internal static int Complete(object target)
-        {
-            int count = 0;
-            foreach (Tween t in tweens.ToArray())
-            {
-                if (t.active && ReferenceEquals(t.target, target))
-                {
-                    count++;
-                    t.CompleteTween();
-                }
-            }
-            return count;
-        }
-
         private static void OnTick(float deltaTime, float unscaledDeltaTime)
         {
             // Tweens made during this pass (by callbacks) start on the next frame.

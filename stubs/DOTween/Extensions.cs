@@ -68,7 +68,7 @@ namespace DG.Tweening
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
 
         /// <summary>Completes the tweens whose target is this component: end values set, OnComplete fired; returns how many.</summary>
-        public static int DOComplete(this Component target) => DOTween.Complete(target);
+        public static int DOComplete(this Component target) => DOTween.Kill(target, true);
     }
 
     /// <summary>The chained settings; each returns the tween it was called on.</summary>
