@@ -97,10 +97,7 @@ namespace DG.Tweening
                     t.KillTween(false);
                     continue;
                 }
-                if (t.playing)
-                {
-                    t.Advance(deltaTime);
-                }
+                t.Advance(deltaTime);
             }
         }
 
@@ -128,7 +125,6 @@ namespace DG.Tweening
         internal TweenCallback onUpdate;
         internal TweenCallback onComplete;
         internal bool active = true;
-        internal bool playing = true;
         private bool started;
         private float delayElapsed;
         private float loopTime;

@@ -147,23 +147,5 @@ namespace DG.Tweening
 
         /// <summary>Sets the end value, then fires OnUpdate and OnComplete; infinite loops end too.</summary>
         public static void Complete(this Tween t) => t?.CompleteTween();
-
-        public static T Play<T>(this T t) where T : Tween
-        {
-            if (t != null)
-            {
-                t.playing = true;
-            }
-            return t;
-        }
-
-        public static T Pause<T>(this T t) where T : Tween
-        {
-            if (t != null)
-            {
-                t.playing = false;
-            }
-            return t;
-        }
     }
 }
