@@ -319,7 +319,7 @@ namespace DG.Tweening.Plugins
         internal override T Lerp(T from, T to, float position) => lerp(from, to, position);
     }
 
-    /// <summary>Unclamped, so overshooting eases (Back, Elastic) go past the end as they should.</summary>
+    /// <summary>How each value type moves between its start and end.</summary>
     internal static class TweenPlugins
     {
         internal static readonly LerpPlugin<float> Float = new LerpPlugin<float>((a, b, t) => a + (b - a) * t);
