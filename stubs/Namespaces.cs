@@ -1,8 +1,12 @@
-// Stand-in: the namespaces that the scripts only import (Spine.Unity, QFramework); compiled into src/Game.csproj.
+// Stand-in: the namespaces that the scripts only import (Spine.Unity, QFramework, UnityEngine.SceneManagement); compiled into src/Game.csproj.
 namespace Spine.Unity
 {
 }
 
 namespace QFramework
+{
+}
+
+namespace UnityEngine.SceneManagement
 {
 }

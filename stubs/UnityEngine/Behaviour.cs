@@ -129,8 +129,6 @@ namespace UnityEngine
             }
             invocations.Add(new Engine.Invocation { methodName = methodName, method = method, dueTime = Time.time + time, repeatRate = repeatRate });
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction

@@ -23,7 +23,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta;
         public Vector2 pressPosition;
         public PointerButton button;
-        public int clickCount = 1;
         public GameObject pointerEnter;
         public GameObject pointerPress;
         public GameObject pointerDrag;

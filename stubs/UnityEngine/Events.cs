@@ -27,8 +27,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => listeners.Clear();
 
-        public int GetPersistentEventCount() => 0;
-
         protected void InvokeAll(params object[] args)
         {
             foreach (var (target, method, argument) in persistentCalls.ToArray())

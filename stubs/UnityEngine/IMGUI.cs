@@ -63,14 +63,6 @@ namespace UnityEngine
         {
         }
 
-        public static void BeginVertical(params GUILayoutOption[] options)
-        {
-        }
-
-        public static void EndVertical()
-        {
-        }
-
         /// <summary>Each cell is a button; pressing one selects its index.</summary>
         public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options)
         {
@@ -91,9 +83,5 @@ namespace UnityEngine
             func(id);
             return screenRect;
         }
-
-        public static GUILayoutOption Width(float width) => new GUILayoutOption();
-
-        public static GUILayoutOption Height(float height) => new GUILayoutOption();
     }
 }

@@ -64,14 +64,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-            {
-                Engine.DestroyNow(obj);
-            }
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target is Component c ? c.gameObject : target as GameObject;
@@ -313,10 +305,6 @@ namespace UnityEngine
         {
             return Engine.AllSceneObjects().FirstOrDefault(go => go.activeInHierarchy && (go.name == name || Engine.PathOf(go).EndsWith("/" + name)));
         }
-
-        public static GameObject FindWithTag(string tag) => Engine.AllSceneObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllSceneObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
     }
 
     public class Component : Object

@@ -103,10 +103,6 @@ namespace UnityEngine
             return Path.Combine(dir, parts[parts.Length - 1]);
         }
 
-        public static void UnloadUnusedAssets()
-        {
-        }
-
         /// <summary>A blank named asset for art that has no file.</summary>
         internal static Object Placeholder(Type type, string name)
         {
@@ -561,7 +557,5 @@ namespace UnityEngine.U2D
         }
 
         public Sprite GetSprite(string name) => new Sprite(name);
-
-        public int spriteCount => 0;
     }
 }

@@ -14,9 +14,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount => Engine.FrameCount;
 
         public static float timeScale
         {
@@ -112,12 +109,8 @@ namespace UnityEngine
 
         private static void Set(string key, object value) => Values[key] = JsonSerializer.SerializeToElement(value);
 
-        public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
-
-        public static int GetInt(string key, int defaultValue = 0) =>
-            Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : defaultValue;
 
         public static float GetFloat(string key, float defaultValue = 0) =>
             Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : defaultValue;
@@ -153,9 +146,7 @@ namespace UnityEngine
         public static string productName => "Game";
         public static string version => "1.0.0";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate { get; set; } = 30;
 
         /// <summary>GAME_DATA_DIR when set, else a folder under the user's home.</summary>
         public static string persistentDataPath
@@ -171,8 +162,6 @@ namespace UnityEngine
                 return dir;
             }
         }
-
-        public static string dataPath => AppContext.BaseDirectory;
 
         /// <summary>Logs the address; the host does not open a browser.</summary>
         public static void OpenURL(string url)
@@ -216,7 +205,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public bool orthographic = true;
 
         /// <summary>The first enabled camera tagged MainCamera; one is made on first use.</summary>
         public static Camera main
@@ -241,24 +229,10 @@ namespace UnityEngine
 
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
-    }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
     }
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode;
-        public Camera worldCamera;
-        public int sortingOrder;
-        public bool overrideSorting;
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -357,8 +331,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         private float endTime = float.NegativeInfinity;
 
         public bool isPlaying => loop ? endTime == float.PositiveInfinity : Time.unscaledTime < endTime;
@@ -369,8 +341,6 @@ namespace UnityEngine
         }
 
         public void Stop() => endTime = float.NegativeInfinity;
-
-        public void Pause() => Stop();
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1);
 
@@ -464,18 +434,5 @@ namespace UnityEngine.Scripting
     [AttributeUsage(AttributeTargets.All)]
     public sealed class PreserveAttribute : Attribute
     {
-    }
-}
-
-namespace UnityEngine.SceneManagement
-{
-    public struct Scene
-    {
-        public string name => "Launch";
-    }
-
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => new Scene();
     }
 }

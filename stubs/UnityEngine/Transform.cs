@@ -24,22 +24,10 @@ namespace UnityEngine
             set => m_LocalScale = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => m_LocalEulerAngles;
-            set => m_LocalEulerAngles = value;
-        }
-
         public Vector3 eulerAngles
         {
             get => m_LocalEulerAngles;
             set => m_LocalEulerAngles = value;
-        }
-
-        public Quaternion localRotation
-        {
-            get => Quaternion.identity;
-            set { }
         }
 
         public Quaternion rotation
@@ -64,8 +52,6 @@ namespace UnityEngine
             Vector3 d = world - position;
             return new Vector3(scale.x == 0 ? 0 : d.x / scale.x, scale.y == 0 ? 0 : d.y / scale.y, scale.z == 0 ? 0 : d.z / scale.z);
         }
-
-        public void Translate(Vector3 translation) => position += translation;
 
         /// <summary>No rotation is kept: turning towards a target changes nothing.</summary>
         public void LookAt(Transform target, Vector3 worldUp)
@@ -155,18 +141,6 @@ namespace UnityEngine
             return current;
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public int GetSiblingIndex() => parentValue == null ? Engine.RootIndex(gameObject) : parentValue.childList.IndexOf(this);
 
         public void SetSiblingIndex(int index)
@@ -183,14 +157,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in childList.ToArray())
-            {
-                child.SetParent(null);
-            }
-        }
 
         public IEnumerator GetEnumerator() => childList.ToArray().GetEnumerator();
 

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         public RectTransform rectTransform => (RectTransform)transform;
 
@@ -31,19 +30,8 @@ namespace UnityEngine.UI
             Filled
         }
 
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod;
-        public bool preserveAspect;
         private float m_FillAmount = 1;
 
         public float fillAmount
@@ -56,18 +44,13 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
-        public Font font;
         public int fontSize = 14;
-        public bool supportRichText = true;
 
         public virtual string text
         {
             get => m_Text;
             set => m_Text = value ?? "";
         }
-
-        public float preferredWidth => m_Text.Length * fontSize;
-        public float preferredHeight => fontSize * (1 + m_Text.Split('\n').Length - 1);
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
@@ -246,10 +229,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public float normalizedValue => maxValue == minValue ? 0 : (m_Value - minValue) / (maxValue - minValue);
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
-
         /// <summary>As in Unity, a press moves the value to the pointer: here along the slider's own rect, left to right.</summary>
         public override void OnPointerDown(PointerEventData eventData)
         {
@@ -298,7 +277,6 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
-        public bool readOnly;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
@@ -328,36 +306,10 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode
-        {
-            Unconstrained,
-            MinSize,
-            PreferredSize
-        }
-
-        public FitMode horizontalFit;
-        public FitMode verticalFit;
-
-        public void SetLayoutHorizontal()
-        {
-        }
-
-        public void SetLayoutVertical()
-        {
-        }
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode
-        {
-            ConstantPixelSize,
-            ScaleWithScreenSize,
-            ConstantPhysicalSize
-        }
-
-        public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(750, 1334);
-        public float matchWidthOrHeight;
     }
 }
