@@ -50,8 +50,8 @@ namespace Host
                     Console.WriteLine("! " + e.Message);
                 }
             }
-            // Unity writes PlayerPrefs when the game quits.
-            PlayerPrefs.Save();
+            // Unity ends the scene when the game quits: objects are disabled and destroyed, then PlayerPrefs is written.
+            Engine.Reset();
             return 0;
         }
 

@@ -398,7 +398,7 @@ public class BattlePlayPK : MonoBehaviour
                 }
             }
             heroBattleData.UpdateLevelRoleData();
-            heroBattleData.UpdateBattleRoleData();
+            heroBattleData.UpdateBattleRoleData(true);
             actorHero.UpdateShowAll();
         }
         else

@@ -226,7 +226,7 @@ public class TestSettingRoleParamUI : MonoBehaviour
                 }
                 // Derived data is recomputed before the display is refreshed, so the view shows
                 // the new totals.
-                hero.heroBattleData.UpdateBattleRoleData();
+                hero.heroBattleData.UpdateBattleRoleData(true);
                 hero.UpdateShowAll();
             }
             else if (monster != null)

@@ -195,6 +195,7 @@ public class UIBattleOverResult : UIBase
         textPrompt.transform.DOKill();
         AssetManager.Instance.Close<UIBattleOverResult>();
         Messenger.Broadcast(MsgKey.Battle_EndReturnMain);
+        AssetManager.Instance.Close<UIBattle>();
         AssetManager.Instance.Open<UIMain>();
         
     }

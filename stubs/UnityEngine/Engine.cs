@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs frames until the given (scaled) seconds have passed on the engine's clock.</summary>
+        /// <summary>Runs frames for the given seconds of real time; game time advances by that times Time.timeScale.</summary>
         public static void Wait(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Ceiling(seconds / FrameStep - 1e-4));

@@ -84,13 +84,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALineOfThreeAlikePaysItsComboAward()
+        public void ALineOfThreeAlikePaysItsComboAwardAndKeepsStoredRevives()
         {
             StartBattle();
             // New boards (once the first board's award animation is over) until column 0 holds three
-            // alike; its award sits at its top, (0,3).
+            // alike with a stat award (neither the heal nor revives); its award sits at its top, (0,3).
             Engine.Wait(3);
-            for (int i = 0; i < 200 && !Grid(0, 3).hasGridAward; i++)
+            for (int i = 0; i < 200 && !(Grid(0, 3).hasGridAward && Grid(0, 3).gridData.combineAward_Rrandom.combineAward_Config.addAttrType is > 0 and < 13); i++)
             {
                 Messenger.Broadcast("Battle_EnterNextLayer");
             }
@@ -103,9 +103,11 @@ namespace Game.Tests
             Assert.DoesNotContain(Prompts(), p => p.StartsWith("组合奖励："));
             Engine.Wait(0.5f);
             Time.timeScale = 1;
+            BattleDataManager.Instance.current_HeroData.battleLastRoleData.revive = 0.5;
             Attack((0, 2));
             string name = ConfigManager.Attributes[award.combineAward_Config.addAttrType].attributeName;
             Assert.Contains(Prompts(), p => p.StartsWith("组合奖励：" + name + "+"));
+            Assert.Equal(0.5, BattleDataManager.Instance.current_HeroData.battleLastRoleData.revive, 4);
             Assert.Equal(award.combineAward_Config, BattleDataManager.Instance.myCombineAwards.Single().combineAward);
             Assert.False(Grid(0, 3).hasGridAward);
             Assert.Empty(Engine.Errors);
@@ -216,16 +218,28 @@ namespace Game.Tests
             Assert.Equal(coin + (int)(runCoin * 0.6f), PlayerData.coin.value);
             Transform uiRoot = Engine.Find("UIRoot").transform;
             Assert.Equal("UIMain", uiRoot.GetChild(uiRoot.childCount - 1).name);
+            Assert.False(Shown("UIBattle"));
+            Assert.Equal(1, Time.timeScale);
 
-            // A second run from the same lobby starts afresh on layer 1.
+            // A second run from the same lobby starts afresh on layer 1, and a third after it.
             Click("center/btnStartGame");
-            Engine.Wait(1);
+            Engine.Wait(3);
             Assert.Equal("第1层", TextOf("UIBattle/top/textMapLayer"));
             Attack((0, 0));
             Assert.Equal(ConfigManager.Maps[1].monsterExp, BattleDataManager.Instance.exp);
+            Click("bottom/btnRetreat");
+            Click("UIPromptBool/bg/btnConfirm");
+            Engine.Wait(0.5f);
+            Click("UIBattleOverStats/bg/btnOpenOverAward");
+            Click("UIBattleOverResult/bg/btnOk");
+            Click("center/btnStartGame");
+            Engine.Wait(3);
+            Assert.Equal("第1层", TextOf("UIBattle/top/textMapLayer"));
+            Assert.Empty(Engine.Errors);
 
+            long saved = PlayerData.exp.value;
             Restart();
-            Assert.Equal(exp + (int)(runExp * 0.6f), PlayerData.exp.value);
+            Assert.Equal(saved, PlayerData.exp.value);
             Assert.Equal(1, PlayerData.allMapLevel.GetMap(1).succeedMaxLayer);
             Assert.Empty(Engine.Errors);
         }

@@ -135,6 +135,11 @@ namespace Game.Tests
                 Click("paramParent/item(Clone)#2/btnAdd");
                 Assert.Equal(atk + 100, BattleDataManager.Instance.current_HeroData.battleLastRoleData.atk);
                 Assert.Equal((atk + 100).ToString("0.00"), TextOf("paramParent/item(Clone)#2/textValue"));
+                // An HP edit is kept, not healed back by the recompute.
+                double heroHp = BattleDataManager.Instance.current_HeroData.battleLastRoleData.HP;
+                Engine.Type("paramParent/item/InputField", "100");
+                Click("paramParent/item/btnReduce");
+                Assert.Equal(heroHp - 100, BattleDataManager.Instance.current_HeroData.battleLastRoleData.HP);
 
                 Click("changeTargets/togMonster");
                 BaseRoleData monster = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
