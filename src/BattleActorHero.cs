@@ -562,6 +562,8 @@ public class BattleActorHero : BattleActor
                 // always does.
                 if (UnityEngine.Random.value >= item.configSkill.prob)
                     continue;//概率判定
+                if (item.canUseCount <= 0)
+                    continue;
                 if (heroSkillIds.Contains(item.skill_ID))
                     continue;
 
@@ -588,7 +590,10 @@ public class BattleActorHero : BattleActor
                     {
                         // Attack-type once-skills fire only when effect[0] is 0.
                         if (item.configSkill.effect[0] == 0)
+                        {
                             UseAttackTypeSkill(item);
+                            item.canUseCount--;
+                        }
                     }
                     //固定时间
                     else if (item.configSkill.time > 0)
@@ -657,15 +662,13 @@ public class BattleActorHero : BattleActor
                     }
                     else
                     {
-                        // The use count drops on every pass that gets past the filters, even when
-                        // the threshold check fails and the buff is removed instead of added.
-                        item.canUseCount = (item.configSkill.once > 0) ? (item.canUseCount - 1) : item.canUseCount;
                         // Each skill keeps at most one buff, keyed by skill ID. Meeting the
                         // threshold again overwrites its value, and losing the threshold removes
-                        // it.
+                        // it. The use count drops only when the threshold is met.
                         var buffData = heroBattleData.buffDatas.buffs.FirstOrDefault(x => x.skillID == item.skill_ID);
                         if (v)//判定当前血量
                         {
+                            item.canUseCount = (item.configSkill.once > 0) ? (item.canUseCount - 1) : item.canUseCount;
                             if (buffData == null)
                             {
                                 BuffData data = new BuffData();
@@ -693,8 +696,8 @@ public class BattleActorHero : BattleActor
                 {
                     if (item.configSkill.once == 1)
                     {
-                        // This branch tests "below the ratio" for both 102 and 103.
-                        bool v = ratio < item.configSkill.condition[2];
+                        // 102 fires below the ratio and 103 above it.
+                        bool v = conditionId == 102 ? ratio < item.configSkill.condition[2] : ratio > item.configSkill.condition[2];
                         if (item.configSkill.effect[0] == 0)
                             if (v)
                             {
@@ -730,6 +733,7 @@ public class BattleActorHero : BattleActor
                     {
                         double hp = (item.isEffectRate ? item.skillEffectLastValue * heroBattleData.battleLastRoleData.HPMax : item.skillEffectLastValue);
                         AddHp(hp);
+                        item.canUseCount = (item.configSkill.once > 0) ? (item.canUseCount - 1) : item.canUseCount;
                     }
                 }
                 else
@@ -737,7 +741,10 @@ public class BattleActorHero : BattleActor
                     if (item.configSkill.effect[0] == 0)
                     {
                         if (!currentTarget.enemyData.isDie)
+                        {
                             UseAttackTypeSkill(item);
+                            item.canUseCount = (item.configSkill.once > 0) ? (item.canUseCount - 1) : item.canUseCount;
+                        }
                     }
                 }
             }

@@ -639,7 +639,7 @@ public class BattleActorMonster : BattleActor
             {
                 // conditionTarget 1 means the monster was hit, and 0 means the hero was hit by a
                 // normal attack. prob is compared against a uniform 0..1 roll.
-                if (item.configSkill.condition[1] == conditionTarget && UnityEngine.Random.value < item.configSkill.prob)
+                if (item.configSkill.condition[1] == conditionTarget && UnityEngine.Random.value < item.configSkill.prob && item.canUseCount > 0)
                 {
                     if (item.configSkill.target == 0)
                     {
@@ -663,6 +663,7 @@ public class BattleActorMonster : BattleActor
                             if (item.configSkill.effect[0] == 0)
                             {
                                 UseAttackTypeSkill(item);
+                                item.canUseCount--;
                             }
                         }
                         else
@@ -738,14 +739,14 @@ public class BattleActorMonster : BattleActor
                         }
                         else
                         {
-                            if (item.configSkill.once > 0)
-                                item.canUseCount--;
                             // A threshold buff is kept at one entry per skill id. It is added when
                             // the condition holds and removed when it stops holding, so it toggles
                             // as health crosses the line.
                             var findBuffData = enemyData.buffDatas.buffs.FirstOrDefault(x => x.skillID == item.skill_ID);
                             if (canUse)//到达条件有buff
                             {
+                                if (item.configSkill.once > 0)
+                                    item.canUseCount--;
                                 if (findBuffData == null)
                                 {
                                     BuffData buffData = new BuffData
@@ -775,9 +776,8 @@ public class BattleActorMonster : BattleActor
                     {
                         if (item.configSkill.once == 1)
                         {
-                            // Skills aimed at the hero always use the "below" test, whatever the
-                            // conditionId.
-                            bool canUse = hpPercent < item.configSkill.condition[2];
+                            // 102 fires below the threshold and 103 above it.
+                            bool canUse = conditionId == 102 ? hpPercent < item.configSkill.condition[2] : hpPercent > item.configSkill.condition[2];
 
                             if (item.configSkill.effect[0] == 0 && canUse)
                             {
@@ -830,6 +830,8 @@ public class BattleActorMonster : BattleActor
                             UseAttackTypeSkill(item);
                         }
                     }
+                    if (item.configSkill.once > 0)
+                        item.canUseCount--;
                 }
             }
         }
@@ -1119,7 +1121,12 @@ public class BattleActorMonster : BattleActor
 
     internal BeHurtInfo BeHurtSkillDamage(HeroBattleData heroBattleData, double skillDamage, int skillID = 0, bool isCanCrit = true)
     {
-        // Skill damage skips the invincible and no-hurt checks and does not trigger 104.
+        // Skill damage skips the no-hurt check and does not trigger 104.
+        if (enemyData.enemyStatusDatas.HasStatus(RoleStatusType.Invincibility))
+        {
+            ShowStatusName("无敌");
+            return new BeHurtInfo();
+        }
         BeHurtAnm();
 
         var info = enemyData.BeHurtSkillDamage(heroBattleData, skillDamage, isCanCrit, skillID);

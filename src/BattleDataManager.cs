@@ -286,9 +286,8 @@ public class BattleDataManager
                 {
                     // count - 1 是因为 创建 PlayerData_Equip 的时候 已经赋值为 1 了 一开始就出去的这几件装备
                     int remain = count - 1;
-                    // This loop only exits by paying out every copy or by exhausting
-                    // validEquipCount; when the budget is fractional it keeps rolling until one
-                    // roll succeeds.
+                    // This loop exits by paying out every copy or by exhausting validEquipCount;
+                    // a fractional budget gets one roll, and a miss spends it.
                     while (remain > 0)
                     {
                         if (validEquipCount <= 0f)
@@ -305,6 +304,10 @@ public class BattleDataManager
                                 break;
                             }
                         }
+                        else
+                        {
+                            validEquipCount = 0f;
+                        }
                     }
                     // A negative budget means the fractional chance was spent on the last copy, so
                     // no later equip types may be paid.
@@ -313,6 +316,11 @@ public class BattleDataManager
                         break;
                     }
                 }
+            }
+            else
+            {
+                // The fractional chance is rolled once; a miss pays nothing more.
+                break;
             }
         }
     }

@@ -346,7 +346,7 @@ public class BattleGridsManager : MonoBehaviour
     {
         if (isStart)
         {
-            dragEnterGrids.Clear();
+            ClearDragTargetPathway();
         }
         else
         {
@@ -386,8 +386,8 @@ public class BattleGridsManager : MonoBehaviour
                         return;
                     }
                 }
-                // Only a fully valid path is attacked. Its first grid is taken here, and the rest
-                // are consumed one by one after each kill.
+                // Only a fully valid path is attacked. Its first grid is taken here (after the
+                // kill if a fight runs), and the rest are consumed one by one after each kill.
                 AttackDragPathwayGrid();
                 Messenger.Broadcast("Battle_IsShow_btnClearDragPathway", true);
             }
@@ -1148,7 +1148,8 @@ public class BattleGridsManager : MonoBehaviour
 
     private void AttackDragPathwayGrid()
     {
-        if (dragEnterGrids.Count > 0)
+        // Only one fight at a time: while one runs, the path waits for its kill.
+        if (dragEnterGrids.Count > 0 && currentAtkGrid == null)
         {
             // The path is consumed from its head, so grids are attacked in the order they were
             // entered.

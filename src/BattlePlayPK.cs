@@ -228,15 +228,15 @@ public class BattlePlayPK : MonoBehaviour
         // above whatever its condition is.
         if ((int)skill.condition[0] == 1)
         {
-            // Both level-skill tables are cleared and rebuilt from every registered skill. This
-            // keeps re-leveling a skill from adding its bonus twice.
+            // Both level-skill tables are cleared and rebuilt from every registered condition 1
+            // skill. This keeps re-leveling a skill from adding its bonus twice.
             heroBattleData.levelSkillGetRoleData.ClearData();
             heroBattleData.levelSkillGetRoleDataRatio.ClearData();
 
             foreach (var item in BattleSkillDatas.InstHeroSkill.dicSkillIdAndSkillDatas)
             {
                 // Skills the hero already owns as its own skills are skipped in this rebuild.
-                if (!actorHero.heroSkillIds.Contains(item.Key))
+                if (!actorHero.heroSkillIds.Contains(item.Key) && (int)item.Value.configSkill.condition[0] == 1)
                 {
                     float[] effect = item.Value.configSkill.effect;
                     float effectRate = item.Value.configSkillLv.skillEffectRate;
@@ -249,13 +249,15 @@ public class BattlePlayPK : MonoBehaviour
                     int type = (int)effect[0];
                     if (type == 0)
                     {
-                        // Type 0 heals at once and is not stored in the tables, so a rebuild heals
-                        // again.
-                        actorHero.AddHp(value);
+                        // Type 0 heals at once and is not stored in the tables, so only the skill
+                        // just picked heals.
+                        if (item.Key == skill.skillId)
+                            actorHero.AddHp(value);
                     }
                     else if (type == 13)
                     {
-                        heroBattleData.AddRevive(value);
+                        if (item.Key == skill.skillId)
+                            heroBattleData.AddRevive(value);
                     }
                     else
                     {

@@ -234,12 +234,17 @@ namespace Game.Tests
             string owned = "防御+" + "10=>" + (10 * rate);
             Assert.Equal(new[] { owned, Describe(ConfigManager.Skills[905]) }.OrderBy(c => c), Cards("UIBattleSelectSkill").OrderBy(c => c));
 
-            // Picking it levels it; the revives the hero holds are kept.
+            // Picking it levels it; the revives the hero holds are kept. The heals and the other
+            // conditions' skills held are not applied again: only 902 of the rest raises attack.
             Hero.battleLastRoleData.revive = 0.5;
+            Hero.battleLastRoleData.HP = 100;
             string card = Engine.Dump().Split('\n').First(l => l.EndsWith("\"" + owned + "\""));
             Click(card.Substring(0, card.IndexOf("/textSkill_Info")) + "/btnSelectGet");
             Assert.Equal(2, BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(904).skill_Lv);
             Assert.Equal(0.5, Hero.battleLastRoleData.revive, 4);
+            Assert.Equal(100, Hero.battleLastRoleData.HP, 4);
+            Assert.Equal(0, Hero.levelSkillGetRoleData.atk);
+            Assert.Equal(ConfigManager.Skills[902].effect[2] * ConfigManager.SkillLvs[max].skillEffectRate, Hero.levelSkillGetRoleDataRatio.atk, 4);
             Assert.False(Shown("UIBattleSelectSkill"));
             Assert.Empty(Engine.Errors);
         }

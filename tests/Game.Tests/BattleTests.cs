@@ -352,6 +352,12 @@ namespace Game.Tests
             Assert.True(hit.isDodge);
             Assert.Equal(0, hit.lastDamage);
 
+            // An invincible monster takes no skill damage either.
+            double hp = monster.HP;
+            monsterData.enemyStatusDatas.AddStatus(RoleStatusType.Invincibility, 10);
+            actorMonster.BeHurtSkillDamage(heroData, 100);
+            Assert.Equal(hp, monster.HP);
+
             // The hero's side: defence, then the attacker's bonus less the reduction, at least 1.
             monster.atk = 60; monster.crit = 0; monster.addDamage = 5;
             hero.def = 50; hero.dodge = 0; hero.reduceDamage = 10; hero.reflect = 10; hero.HP = 300;
@@ -361,6 +367,144 @@ namespace Game.Tests
             Assert.Equal(265, hero.HP, 3);
             hero.reduceDamage = 1000;
             Assert.Equal(1, heroData.BeHurt(monsterData).lastDamage);
+        }
+
+        private static BattlePlayPK PK => AssetManager.Instance.GetUI<UIBattle>().GetComponentInChildren<BattlePlayPK>();
+
+        /// <summary>The skill shots on their way that show the name given.</summary>
+        private static int Shots(string skillName) => Engine.Dump().Split('\n').Count(l => l.EndsWith("  \"" + skillName + "\""));
+
+        /// <summary>Makes a skill of the table once-only and sure to fire, under the condition given.</summary>
+        private static string OnceOnly(int skillId, params float[] condition)
+        {
+            Configs.Skill skill = ConfigManager.Skills[skillId];
+            skill.once = 1;
+            skill.prob = 1;
+            if (condition.Length > 0)
+            {
+                skill.condition = condition;
+            }
+            return skill.skillName;
+        }
+
+        [Fact]
+        public void TheHerosOnceOnlySkillsFireOnceAndOnlyWhenTheirConditionHolds()
+        {
+            StartBattle();
+            Time.timeScale = 1;
+            // 103 above half HP, 104 on a hit, 105 on a dodge, and a 102 buff below 30 % HP.
+            string above = OnceOnly(915, 103, 0, 0.5f), onHit = OnceOnly(917), onDodge = OnceOnly(918), below = OnceOnly(914);
+            foreach (int id in new[] { 915, 917, 918, 914 })
+            {
+                BattleSkillDatas.InstHeroSkill.AddLevelsSkill(id, 1);
+            }
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0));
+            var heroData = BattleDataManager.Instance.current_HeroData;
+            var monsterData = BattleDataManager.Instance.current_MonsterData;
+            BaseRoleData hero = heroData.battleLastRoleData;
+            monsterData.lastEnemyData.HP = 1e6;
+            monsterData.lastEnemyData.dodge = 0;
+
+            PK.actorHero.BeHurt(monsterData);
+            PK.actorHero.BeHurt(monsterData);
+            Assert.Equal(1, Shots(above));
+            PK.actorMonster.BeHurt(heroData);
+            PK.actorMonster.BeHurt(heroData);
+            Assert.Equal(1, Shots(onHit));
+            hero.dodge = 1e9;
+            heroData.BeHurt(monsterData);
+            heroData.BeHurt(monsterData);
+            Assert.Equal(1, Shots(onDodge));
+
+            // The buff found full HP when the fight began, and still comes below 30 %.
+            double atk = hero.atk;
+            PK.actorHero.AddHp(-hero.HPMax * 0.8);
+            Assert.Equal(atk * (1 + ConfigManager.Skills[914].effect[2] * ConfigManager.SkillLvs[1].skillEffectRate), hero.atk, 3);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AMonstersOnceOnlySkillsFireOnceAndOnlyWhenTheirConditionHolds()
+        {
+            StartBattle();
+            Time.timeScale = 1;
+            string above = OnceOnly(915, 103, 0, 0.5f), onHit = OnceOnly(2201), onDodge = OnceOnly(2203);
+            OnceOnly(2104);
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0));
+            foreach (int id in new[] { 915, 2201, 2203, 2104 })
+            {
+                BattleActorMonster.bossSkillDatas.AddLevelsSkill(id, 1);
+            }
+            var heroData = BattleDataManager.Instance.current_HeroData;
+            BaseRoleData monster = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
+            heroData.battleLastRoleData.atk = 1;
+            // The opening skills run 0.1 s into the fight, at full HP.
+            Engine.Wait(0.2f);
+            Assert.Equal(1, Shots(above));
+
+            PK.actorMonster.BeHurt(heroData);
+            PK.actorMonster.BeHurt(heroData);
+            Assert.Equal(1, Shots(above));
+            Assert.Equal(1, Shots(onHit));
+            monster.dodge = 1e9;
+            PK.actorMonster.BeHurt(heroData);
+            PK.actorMonster.BeHurt(heroData);
+            Assert.Equal(1, Shots(onDodge));
+
+            // The buff (2104) found full HP at the start, and still comes below half.
+            double atk = monster.atk;
+            monster.HP = monster.HPMax * 0.2;
+            PK.actorMonster.BeHurt(heroData);
+            Assert.True(monster.atk > atk);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AFractionOfAnEquipIsPaidWithThatChanceOnce()
+        {
+            StartGame();
+            // Two copies of one equip and one of another at 50 %: one certain, a second half the time.
+            var run = BattleDataManager.CreateNewData();
+            run.AddEquip(5);
+            run.AddEquip(5);
+            run.AddEquip(9);
+            run.assetGetRate = 0.5f;
+            Assert.InRange(MeanEquipsPaid(run), 1.4, 1.6);
+
+            // One copy each of two equips at 25 %: half an equip, whichever comes first.
+            run = BattleDataManager.CreateNewData();
+            run.AddEquip(9);
+            run.AddEquip(5);
+            run.assetGetRate = 0.25f;
+            Assert.InRange(MeanEquipsPaid(run), 0.4, 0.6);
+        }
+
+        private static double MeanEquipsPaid(BattleDataManager run)
+        {
+            int paid = 0;
+            for (int i = 0; i < 1000; i++)
+            {
+                run.UpdateLastEquipAndItems();
+                paid += run.last_battleGetEquips.equips.Sum(e => e.equipCount);
+            }
+            return paid / 1000.0;
+        }
+
+        [Fact]
+        public void ANewPathDraggedAsTheHeroMovesOnWaitsForItsFirstFight()
+        {
+            StartBattle();
+            Engine.Drag("imgPlayerHero", EnemyAt(0, 0), EnemyAt(0, 1), EnemyAt(0, 2));
+            for (int i = 0; i < 600 && Grid(0, 0).gridData.gridState != LevelGridState.Kill; i++)
+            {
+                Engine.Step();
+            }
+            // Within the second the hero takes to move on, a new path replaces the old one.
+            Engine.Drag("imgPlayerHero", EnemyAt(1, 0), EnemyAt(1, 1));
+            Engine.Wait(0.5f);
+            Assert.Same(Grid(1, 0).enemyData, BattleDataManager.Instance.current_MonsterData);
+            Attack((1, 0), (1, 1));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
