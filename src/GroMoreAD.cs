@@ -201,11 +201,11 @@ public abstract class GroMoreAD<T> where T : class
         _isReady = true;
         MobileLog.Log("{0}[{1}] load success.", _className, UnitId);
         InvokeOnUnityThread(_loadSuccessCallback, new GroMoreNativeData());
-        // Play runs directly here, not on the main thread, so PlayUnit runs on whatever thread the
+        // Play is queued like the callbacks, so PlayUnit runs on the main thread whatever thread the
         // SDK used for the load callback.
         if (_autoPlay == true)
         {
-            Play();
+            UnityThread.QueueOnMainThread(() => Play());
         }
     }
 
@@ -250,8 +250,8 @@ public abstract class GroMoreAD<T> where T : class
     /// </summary>
     public void _rewarded(ABUAdapterRewardAdInfo info)
     {
-        MobileLog.Log("{0}[{1}] rewarded, "
-            + "RewardName : " + info.rewardName
+        MobileLog.Log("{0}[{1}] rewarded, {2}", _className, UnitId,
+            "RewardName : " + info.rewardName
             + ", RewardAmount : " + info.rewardAmount
             + ", TradeId : " + info.tradeId
             + ", Verify : " + info.verify
@@ -261,8 +261,7 @@ public abstract class GroMoreAD<T> where T : class
             + ", ErrorCode : " + info.errorCode
             + ", ErrorMsg : " + info.errorMsg
             + ", RewardType : " + info.rewardType
-            + ", RewardPropose : " + info.rewardPropose
-            , _className, UnitId);
+            + ", RewardPropose : " + info.rewardPropose);
         InvokeOnUnityThread(_rewardCallback, new GroMoreNativeData(0, "", info));
     }
 

@@ -165,14 +165,16 @@ public sealed class GroMoreInterstitial : GroMoreAD<GroMoreInterstitial>
 
         public void OnRewardVerify(bool rewardVerify, ABUAdapterRewardAdInfo rewardInfo)
         {
-            // The verify flag is not forwarded; only the info reaches OnReward.
-            ADEntity._rewarded(rewardInfo);
+            // Only a verified reward reaches OnReward.
+            if (rewardVerify)
+            {
+                ADEntity._rewarded(rewardInfo);
+            }
         }
 
         public void OnSkippedVideo()
         {
-            // A skip is treated like a close: flags reset and the close callback runs.
-            ADEntity._close();
+            // The ad still shows after a skip and OnAdClose follows, so nothing is raised from here.
         }
 
         public void OnVideoComplete()

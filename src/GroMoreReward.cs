@@ -82,9 +82,12 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
 
         public void OnRewardVerify(bool rewardVerify, ABUAdapterRewardAdInfo rewardInfo)
         {
-            // Only this overload, with reward info, raises OnReward; the bool-only overload just
-            // logs.
-            ADEntity._rewarded(rewardInfo);
+            // Only this overload, with reward info, raises OnReward, and only for a verified reward;
+            // the bool-only overload just logs.
+            if (rewardVerify)
+            {
+                ADEntity._rewarded(rewardInfo);
+            }
         }
 
         public void OnAdClose()
@@ -117,8 +120,7 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
 
         public void OnSkippedVideo()
         {
-            // A skip closes like OnAdClose; no reward is raised from here.
-            ADEntity._close();
+            // The ad still shows after a skip and OnAdClose follows, so nothing is raised from here.
         }
 
         public void OnVideoComplete()

@@ -12,7 +12,7 @@ namespace Game.Tests
         public void RewardAdRewardsWhatWasAskedThenCloses()
         {
             var events = new List<string>();
-            GroMoreManager.Instance.RewardLoadAndPlay("gold", 7, "")
+            GroMoreManager.Instance.RewardLoadAndPlay("{gold}", 7, "")
                 .OnReward(ret =>
                 {
                     var info = (ABUAdapterRewardAdInfo)ret.Data;
@@ -20,7 +20,7 @@ namespace Game.Tests
                 })
                 .OnClose(ret => events.Add("close"));
             Engine.Wait(0.2f);
-            Assert.Equal(new[] { "gold x7", "close" }, events);
+            Assert.Equal(new[] { "{gold} x7", "close" }, events);
         }
 
         [Fact]
