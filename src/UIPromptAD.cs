@@ -50,20 +50,20 @@ public class UIPromptAD : UIBase
 
     void OnClick_btnClose()
     {
-        AssetManager.Instance.Close<UIPromptAttack>();
+        AssetManager.Instance.Close<UIPromptAD>();
         // The dialog closes before the callback runs, so the callback may open another dialog.
         onClickResult?.Invoke(false);
 
     }
     void OnClick_btnCancel()
     {
-        AssetManager.Instance.Close<UIPromptAttack>();
+        AssetManager.Instance.Close<UIPromptAD>();
         onClickResult?.Invoke(false);
     }
 
     void OnClick_btnAttack()
     {
-        AssetManager.Instance.Close<UIPromptAttack>();
+        AssetManager.Instance.Close<UIPromptAD>();
         // True means the player chose to watch; both close paths pass false.
         onClickResult?.Invoke(true);
     }

@@ -49,19 +49,19 @@ public class UIPromptBool : UIBase
 
     void OnClick_btnClose()
     {
-        AssetManager.Instance.Close<UIPromptAttack>();
+        AssetManager.Instance.Close<UIPromptBool>();
         // The dialog closes before the callback runs, so the callback may open another dialog.
         onClickResult?.Invoke(false);
     }
     void OnClick_btnCancel()
     {
-        AssetManager.Instance.Close<UIPromptAttack>();
+        AssetManager.Instance.Close<UIPromptBool>();
         onClickResult?.Invoke(false);
     }
 
     void OnClick_btnAttack()
     {
-        AssetManager.Instance.Close<UIPromptAttack>();
+        AssetManager.Instance.Close<UIPromptBool>();
         // True means agree; both close and cancel pass false.
         onClickResult?.Invoke(true);
     }

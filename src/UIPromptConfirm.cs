@@ -44,11 +44,12 @@ public class UIPromptConfirm : UIBase
         var btn = textTrans.Find("btnConfirm").GetComponent<UIButton>();
         // Clearing first stops a reused item from firing handlers from earlier shows.
         btn.onClick.RemoveAllListeners();
+        // Set below from this show's arguments, so each notice fires the callback it was shown
+        // with.
+        System.Action onConfirm = null;
         btn.onClick.AddListener(() =>
         {
-            // The field is read at click time, so any visible notice fires the callback of the
-            // most recent show.
-            onClickConfirm?.Invoke();
+            onConfirm?.Invoke();
 
             textTrans.SetAsFirstSibling();
             textTrans.gameObject.SetActive(false);
@@ -60,6 +61,7 @@ public class UIPromptConfirm : UIBase
         {
             onClickConfirm = args[1] as System.Action;
         }
+        onConfirm = onClickConfirm;
     }
 
 }

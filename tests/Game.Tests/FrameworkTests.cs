@@ -88,5 +88,18 @@ namespace Game.Tests
             Assert.Same(dialog, AssetManager.Instance.GetUI<UIPromptBool>());
             Assert.Null(AssetManager.Instance.GetUI<UIShop>());
         }
+
+        [Fact]
+        public void PromptsCloseThemselvesOnAnAnswer()
+        {
+            EnterLobby();
+            AssetManager.Instance.Open<UIPromptAD>("ad", (System.Action<bool>)(b => { }));
+            AssetManager.Instance.Open<UIPromptBool>("bool", (System.Action<bool>)(b => { }));
+            Engine.Step();
+            Click("UIPromptAD/btnClose");
+            Click("UIPromptBool/bg/btnConfirm");
+            Assert.False(Shown("UIPromptAD"));
+            Assert.False(Shown("UIPromptBool"));
+        }
     }
 }

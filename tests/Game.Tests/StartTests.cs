@@ -35,6 +35,9 @@ namespace Game.Tests
             StartGame();
             Click("btnEnterGame");
             Assert.Contains("ID异常，即将退出！", Prompts());
+            // A later notice without a callback leaves the first one its own.
+            PlayerIdentityManager.SignInAsGuest();
+            Click("btnEnterGame");
             Click("UIPromptConfirm/promptItem/btnConfirm");
             Assert.True(Engine.QuitRequested);
 
