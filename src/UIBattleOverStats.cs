@@ -150,8 +150,8 @@ public class UIBattleOverStats : UIBase
                 string desc = configDesc != null ? configDesc.cn : "";
 
                 List<object> listValues = new List<object>();
-                // The values are added in order, so {1} ends up in slot 0 if the text has {1} but
-                // no {0}.
+                // Slot 0 holds the effect value and slot 1 the status duration; a text without {0}
+                // leaves slot 0 empty.
                 if (desc.Contains("{0}"))
                 {
                     if (lv > 0)
@@ -172,6 +172,10 @@ public class UIBattleOverStats : UIBase
                         float value = configSkill.effect[1] == 0f ? configSkill.effect[2] * 100 : configSkill.effect[2];
                         listValues.Add(value);
                     }
+                }
+                else
+                {
+                    listValues.Add("");
                 }
                 if (desc.Contains("{1}"))
                 {

@@ -230,8 +230,7 @@ public class UIBattleSkillDesc : UIBase {
                             }
                             resultValue= (float)Math.Round(resultValue, 2);
                           // The {0} value is added before {1}, so list order matches the
-                          // placeholder numbers. A text that uses only {1} would fail in
-                          // string.Format, because index 1 has no argument.
+                          // placeholder numbers.
                           listParms.Add(resultValue);
                         } else {
                             // Level 0 shows the base value, not scaled by level rate, and is
@@ -240,6 +239,9 @@ public class UIBattleSkillDesc : UIBase {
                             listParms.Add(resultValue);
                         }
 
+                    } else {
+                        // A text that uses only {1} still needs slot 0 filled.
+                        listParms.Add("");
                     }
 
 

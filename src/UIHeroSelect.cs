@@ -618,7 +618,8 @@ public class UIHeroSelect : UIBase
                 textCoin.color = isCanUpgradeCoin ? Color.white : Color.red;
                 textUnlockDiamond.color = isCanUpgradeDiamond ? Color.white : Color.red;
                 textUnlockDiamond.gameObject.SetActive(true);
-                btnUpgrade.gameObject.SetActive(true);
+                // A locked hero has no saved record to level, so only an owned one can upgrade.
+                btnUpgrade.gameObject.SetActive(isUnlock);
                 textExp.gameObject.SetActive(true);
                 textCoin.gameObject.SetActive(true);
             }
@@ -684,6 +685,11 @@ public class UIHeroSelect : UIBase
                             float val = skill.effect[1] == 0 ? skill.effect[2] * 100 : skill.effect[2];
                             list.Add(val);
                         }
+                    }
+                    else
+                    {
+                        // A text that uses only {1} still needs slot 0 filled.
+                        list.Add("");
                     }
                     if (skillDesc.Contains("{1}"))
                     {

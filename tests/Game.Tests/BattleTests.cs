@@ -133,7 +133,9 @@ namespace Game.Tests
         public void SkillAndAttributeViewsShowTheHeroAndTheMonster()
         {
             StartBattle();
+            ConfigManager.Descs["skill_1002"].cn = "昏迷{1}秒";
             Click("bottom/btnOpenSkillView");
+            Assert.Equal("昏迷0.5秒", TextOf("UIBattleSkillDesc/heroSkillView/textSkillDesc"));
             Assert.Equal(ConfigManager.Heros[1].heroName, TextOf("UIBattleSkillDesc/heroSkillView/roleNameBg/textRoleName"));
             Assert.Equal("【暂无对战怪物】", TextOf("UIBattleSkillDesc/monsterSkillView/roleNameBg/textRoleName"));
             Assert.Equal("没有技能", TextOf("UIBattleSkillDesc/monsterSkillView/textSkillDesc"));
@@ -209,6 +211,10 @@ namespace Game.Tests
             Assert.Equal("本次冒险，已通过<color=#FCCA5F>1/" + ConfigManager.Maps[1].bossLayers[2] + "</color>层", TextOf("UIBattleOverStats/bg/textMapLayerInfo"));
             Assert.Equal("本次冒险累计复活次数：<color=#FCCA5F>0</color>", TextOf("UIBattleOverStats/bg/textReviveInfo"));
             Assert.Equal("成功击破Boss数目：<color=#FCCA5F>0</color>", TextOf("UIBattleOverStats/bg/textKillBossInfo"));
+            ConfigManager.Descs["skill_1002"].cn = "昏迷{1}秒";
+            Click("UIBattleOverStats/bg/skillCardParent/skillCard(Clone)");
+            Click("UIBattleOverStats/bg/skillCardParent/skillCard");
+            Assert.Contains(Prompts(), p => p.EndsWith("<size=26>昏迷0.5秒</size>"));
 
             Click("UIBattleOverStats/bg/btnOpenOverAward");
             Assert.True(Shown("UIBattleOverResult/bg/imgEndTitle"));

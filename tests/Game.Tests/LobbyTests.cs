@@ -108,8 +108,10 @@ namespace Game.Tests
             EnterLobby();
             PlayerData.allHero.AddHero(2);
             PlayerData.InitRuntimeData();
+            ConfigManager.Descs["skill_1002"].cn = "昏迷{1}秒";
             Click("bottom/btnHero");
             Assert.Equal("见习勇士", TextOf("viewHeroDetails/textHeroName"));
+            Assert.Contains("昏迷0.5秒", TextOf("viewHeroDetails/textSkillDetails"));
             Assert.Equal(4, Find("viewHeroDetails/equipPoints").transform.childCount);
 
             Click("UIHeroSelect/btnRight");
@@ -121,6 +123,7 @@ namespace Game.Tests
             Assert.Equal(2, PlayerData.currentSelectedHeroID);
             Assert.True(Shown("viewHeroDetails/btnUnlock"));
             Assert.False(Shown("bottom/btnSelectHero"));
+            Assert.False(Shown("viewHeroDetails/btnUpgrade"));
 
             Click("heroCardParent/card");
             Assert.Equal(1, PlayerData.currentSelectedHeroID);
