@@ -206,6 +206,8 @@ public class UIShop : UIBase
             if (this.playerData_Shop.getCount == 0 || this.playerData_Shop.notGetBonusCount >= this.shopItemConfig.bonusMaxTimes - 1)
             {
                 this.isGetBonus = true;
+                // A guaranteed bonus ends the miss streak too.
+                this.playerData_Shop.notGetBonusCount = 0;
                 if (this.playerData_Shop.getCount == 0)
                 {
                     // Int Random.Range excludes the upper bound, so +1 makes the table range
@@ -226,8 +228,7 @@ public class UIShop : UIBase
                 if (isGetBonus)
                 {
                     this.awardMultiplyingPower = UnityEngine.Random.Range(this.shopItemConfig.otherBonusRate[0], this.shopItemConfig.otherBonusRate[1]+1);
-                    // A won bonus resets the miss streak; the guaranteed path leaves the streak
-                    // unchanged.
+                    // A won bonus resets the miss streak.
                     this.playerData_Shop.notGetBonusCount = 0;
                 }
                 else

@@ -68,6 +68,7 @@ namespace Game.Tests
             Assert.Equal("100%概率多倍奖励", TextOf("itemParent/3/textShopBonusPrompt"));
             WatchAdFor(3);
             Assert.Equal(10 + 10 * 2, PlayerData.diamond.value);
+            Assert.Equal(0, diamonds.notGetBonusCount);
 
             // An ordinary claim: x1 lengthens the streak, a won bonus (x2) ends it.
             diamonds.notGetBonusCount = 0;
