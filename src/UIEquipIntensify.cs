@@ -326,7 +326,7 @@ public class UIEquipIntensify : UIBase
 
     var i1 = 0;
     //设置数量
-    itemAry_consumablesSlot.UpdateItemCount(consumablesEquips.Count + PlayerData.allItems.items.Count);
+    itemAry_consumablesSlot.UpdateItemCount(consumablesEquips.Count);
 
     foreach (var cs in itemAry_consumablesSlot.items)
     {

@@ -134,6 +134,9 @@ public class XTimer
                     updateAction.UpdateTime();
                 else
                     Remove(updateAction);
+                // A timer that was removed leaves the next one at this index; it is updated next.
+                if (i < listUpdateAction.Count && listUpdateAction[i] != updateAction)
+                    i--;
             }
         }
     }
