@@ -12,7 +12,7 @@ internal class Skill_IconHelp
         var sprite = GameSettings.Instance.SA_BattleSkill_Icons.GetSprite(iconName);
         if (sprite == null)
         {
-            return GetSprite("915");
+            return GameSettings.Instance.SA_BattleSkill_Icons.GetSprite("915");
         }
         return sprite;
     }

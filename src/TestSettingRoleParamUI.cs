@@ -26,6 +26,9 @@ public class TestSettingRoleParamUI : MonoBehaviour
     {
         if (GameSettings.Instance.Mode != RuntimeMode.Debug)
         {
+            // Disabled first, so OnEnable and Start, which need the lookups below, don't run
+            // before the destroy.
+            enabled = false;
             Destroy(this);
             return;
         }

@@ -66,7 +66,11 @@ public class TopAssetUI : MonoBehaviour
             }
             else
             {
-                // Without animation the text is set directly and any running tween is left alone.
+                // Without animation a running tween is stopped and the text is set directly.
+                if (tweenerCore != null)
+                {
+                    tweenerCore.Kill();
+                }
                 text.SetText(targetValua.ToString());
                 cacheValue = targetValua;
             }

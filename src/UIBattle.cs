@@ -95,6 +95,8 @@ public class UIBattle : UIBase
         Battle_OnChangeTimeScale(1);
         btnAuto.gameObject.SetActive(true);
         btnCloseAuto.gameObject.SetActive(false);
+        // A new run starts without the blinking of a layer cleared before a retreat.
+        StopCanEnterNextLayer();
         // The top info is set right away and set again when the entry animation finishes.
         BattleUpdateTopInfo();
         ShowEnterAnm();
@@ -195,7 +197,15 @@ public class UIBattle : UIBase
 
     void Battle_ShowPromptCanEnterNextLayer()
     {
-        OnClick_btnEnterNextLayer();
+        // The button blinks until the player presses it; auto battle goes on by itself.
+        if (BattleDataManager.Instance.isAutoBattle)
+        {
+            OnClick_btnEnterNextLayer();
+        }
+        else
+        {
+            ShowCanEnterNextLayer();
+        }
     }
 
     void OnBattle_GameOver()

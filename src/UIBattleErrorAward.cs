@@ -90,6 +90,7 @@ public class UIBattleErrorAward : UIBase
         ShowBattleGetEquips(last_GetEquips.equips, last_GetItems.items);
 
         btnReceiveAward_Text.SetText("领取");
+        btnReceiveAward.interactable = true;
     }
 
     /// <summary>

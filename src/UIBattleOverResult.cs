@@ -91,6 +91,9 @@ public class UIBattleOverResult : UIBase
 
     private void ShowBattleGetEquips()
     {
+        // Refreshed before sizing and listing, so the slots and the later save all read the same
+        // equip and item lists.
+        BattleDataManager.Instance.UpdateLastEquipAndItems();
         // The slot count is equips plus items with a minimum of 8, so an empty reward still shows
         // 8 empty slots.
         maxSlotCount = (BattleDataManager.Instance.last_battleGetEquips.equips.Count +
@@ -105,9 +108,6 @@ public class UIBattleOverResult : UIBase
             item.SetActive_textEquipCount(false);
             item.SetActive_Equip(false);
         }
-        // Refreshed before listing, so the slots and the later save both read the same equip and
-        // item lists.
-        BattleDataManager.Instance.UpdateLastEquipAndItems();
         foreach (var item in BattleDataManager.Instance.last_battleGetEquips.equips)
         {
             var equipSlot = itemAry_EquipSlot.GetItem(i);

@@ -75,9 +75,9 @@ public class UIBattleSelectSkill : UIBase
                 skills.Add(descnum2);
                 if (skillConfig != null && skillConfig.status != null && skillConfig.status.Length >= 2)
                 {
-                    // skillLv comes from the next-level lookup above, so this line depends on that
-                    // lookup finding an entry.
-                    var status2 = skillConfig.status[1] * skillLv.statusTimeRate;
+                    // skillLv comes from the next-level lookup above; without an entry the time
+                    // stays empty, as the effect text does.
+                    var status2 = skillConfig.status[1] * skillLv?.statusTimeRate;
                     skills.Add(status2.ToString());
                 }
             }

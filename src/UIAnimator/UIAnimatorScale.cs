@@ -25,8 +25,12 @@ namespace UIAnimator
             // fires.
             if (rectTransform != null)
             {
-                // Snapping to the closed scale first makes every show start from the same size,
-                // even if a close was under way.
+                // A close under way is stopped, without its callbacks, and the snap to the closed
+                // scale makes every show start from the same size.
+                if (closeTweenerCore != null)
+                {
+                    closeTweenerCore.Kill();
+                }
                 rectTransform.localScale = localScale_Close;
                 showTweenerCore = rectTransform.DOScale(localScale_Open, animatorTime).OnComplete(() =>
                 {
@@ -39,7 +43,12 @@ namespace UIAnimator
         {
             if (rectTransform != null)
             {
-                // Close has no snap, so it shrinks from whatever scale the panel has now.
+                // A show under way is stopped, without its callbacks; close has no snap, so it
+                // shrinks from whatever scale the panel has now.
+                if (showTweenerCore != null)
+                {
+                    showTweenerCore.Kill();
+                }
                 closeTweenerCore = rectTransform.DOScale(localScale_Close, animatorTime).OnComplete(() =>
                 {
                     NotifyCloseComplete(onCloseComplete);

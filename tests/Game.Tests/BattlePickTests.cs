@@ -71,6 +71,7 @@ namespace Game.Tests
         {
             StartBattle();
             ClearLayer();
+            Click("UIBattle/btnEnterNextLayer");
             string[] cards = Cards("UIBattleSelectLayerAward");
             Assert.Equal(3, cards.Length);
             Assert.Equal(3, cards.Select(c => ParseAward(c).name).Distinct().Count());
@@ -181,6 +182,8 @@ namespace Game.Tests
             Click("UIBattleSelectSkill/bg/skillLayout/skillItem/btnSelectGet");
             Assert.False(Shown("UIBattleSelectSkill"));
             Assert.Equal(1, BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(first.skillId).skill_Lv);
+            Assert.False(Shown("UIBattleSelectLayerAward"));
+            Click("UIBattle/btnEnterNextLayer");
             Assert.True(Shown("UIBattleSelectLayerAward"));
             Click("UIBattleSelectLayerAward/bg/skillLayout/awardItem/btnSelectGet");
             Engine.Wait(1.5f);

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -59,6 +60,13 @@ namespace Game.Tests
             Attack((2, 2));
             Assert.Equal(ConfigManager.Maps[1].layerCoin, BattleDataManager.Instance.coin);
             Assert.True(hero.HP >= 100 + hero.HPMax * ConfigManager.Maps[1].layerAddHpProp - 50);
+            // The button blinks, and the awards wait until it is pressed.
+            Engine.Wait(0.2f);
+            Image btnEnterNextLayer = Find("UIBattle/btnEnterNextLayer").GetComponent<Image>();
+            Assert.NotEqual(Color.white, btnEnterNextLayer.color);
+            Assert.False(Shown("UIBattleSelectLayerAward"));
+            Click("UIBattle/btnEnterNextLayer");
+            Assert.Equal(Color.white, btnEnterNextLayer.color);
             Assert.True(Shown("UIBattleSelectLayerAward"));
             Click("UIBattleSelectLayerAward/bg/skillLayout/awardItem/btnSelectGet");
             Engine.Wait(1.5f);
@@ -178,6 +186,11 @@ namespace Game.Tests
         {
             StartBattle();
             Attack((0, 0));
+            // Nine drops, one more than the slots the view starts with.
+            for (int equipId = 1; equipId <= 9; equipId++)
+            {
+                BattleDataManager.Instance.AddEquip(equipId);
+            }
             Click("bottom/btnLevelAward");
             Assert.Equal("战利品", TextOf("UIBattleOverResult/bg/textTitle"));
             Assert.Equal(BattleDataManager.Instance.GetLast_exp().ToString(), TextOf("UIBattleOverResult/bg/AssetUI/Exp/textExp"));
@@ -187,6 +200,11 @@ namespace Game.Tests
             Assert.False(Shown("UIBattleOverResult"));
             Assert.Equal(exp, PlayerData.exp.value);
             Assert.False(BattleDataManager.Instance.isEnd);
+
+            // Shown again, it has a slot for each drop and no empty ones.
+            Click("bottom/btnLevelAward");
+            string slots = "Canvas/UIRoot/UIBattleOverResult/bg/Scroll View/Viewport/equipSlotParent/";
+            Assert.Equal(9, Engine.Dump().Split('\n').Count(l => l.StartsWith(slots) && !l.Substring(slots.Length).Contains('/')));
         }
 
         [Fact]
@@ -194,6 +212,7 @@ namespace Game.Tests
         {
             StartBattle();
             Attack((0, 0), (1, 0), (2, 0), (2, 1), (2, 2));
+            Click("UIBattle/btnEnterNextLayer");
             Click("UIBattleSelectLayerAward/bg/skillLayout/awardItem/btnSelectGet");
             Attack((0, 0));
             long exp = PlayerData.exp.value;

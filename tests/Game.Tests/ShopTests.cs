@@ -249,6 +249,14 @@ namespace Game.Tests
                 Assert.InRange(award.last_GetEquips.equips.Sum(e => e.equipCount), 0, 1);
             }
 
+            // Once claimed, a later batch shown on the same screen can be claimed too.
+            Engine.Step();
+            Click("UIBattleErrorAward/bg/btnReceiveAward");
+            PlayerData.cacheBattleAwardDatas = new BattleDataManager.BattleAwardDatas { isCanGet = true, coin = 10 };
+            AssetManager.Instance.Open<UIBattleErrorAward>();
+            Click("UIBattleErrorAward/bg/btnReceiveAward");
+            Assert.Equal(206, PlayerData.coin.value);
+
             PlayerData.cacheBattleAwardDatas.isCanGet = false;
             AssetManager.Instance.Open<UIBattleErrorAward>();
             Assert.False(Shown("UIBattleErrorAward"));
