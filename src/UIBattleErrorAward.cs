@@ -114,10 +114,10 @@ public class UIBattleErrorAward : UIBase
         double rate = getRate;
         foreach (var item in playerData_Equips)
         {
-            // A failed roll does not spend budget, so later equips still get their own roll.
+            // The roll is made once: a failed roll ends the payout.
             if (rate < 1)
             {
-                if (UnityEngine.Random.value >= rate) { continue; }
+                if (UnityEngine.Random.value >= rate) { break; }
             }
             PlayerData_Equip item1 = last_GetEquips.AddEquip(item.equipID);
             rate -= 1;

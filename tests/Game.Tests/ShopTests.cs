@@ -249,6 +249,15 @@ namespace Game.Tests
                 Assert.Equal(new[] { (2, 6) }, award.last_GetItems.items.Select(it => (it.itemID, it.itemCount)));
                 Assert.InRange(award.last_GetEquips.equips.Sum(e => e.equipCount), 0, 1);
             }
+            // The one equip comes with a 60 % chance, not a roll for each of the two.
+            UIBattleErrorAward shown = AssetManager.Instance.GetUI<UIBattleErrorAward>();
+            int paid = 0;
+            for (int i = 0; i < 1000; i++)
+            {
+                shown.UpdateLastEquipAndItems();
+                paid += shown.last_GetEquips.equips.Sum(e => e.equipCount);
+            }
+            Assert.InRange(paid / 1000.0, 0.5, 0.7);
 
             // Once claimed, a later batch shown on the same screen can be claimed too.
             Engine.Step();
