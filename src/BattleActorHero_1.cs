@@ -14,7 +14,7 @@ public class BattleActorHero_1 : BattleActorHero
     {
         base.LoadHeroSkills();
 
-        battleHeroSkillData_1002 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1002);
+        battleHeroSkillData_1002 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1002);
     }
     private void OnDisable()//当失活或被消灭时
     {

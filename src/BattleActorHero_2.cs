@@ -22,9 +22,9 @@ public class BattleActorHero_2 : BattleActorHero
     protected override void LoadHeroSkills()
     {
         base.LoadHeroSkills();
-        battleHeroSkillData_1011 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1011);
-        battleHeroSkillData_1012 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1012);
-        battleHeroSkillData_1013 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1013);
+        battleHeroSkillData_1011 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1011);
+        battleHeroSkillData_1012 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1012);
+        battleHeroSkillData_1013 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1013);
     }
 
     protected override void BeginNewBattle()

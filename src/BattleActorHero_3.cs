@@ -20,8 +20,8 @@ public class BattleActorHero_3 : BattleActorHero
     protected override void LoadHeroSkills()
     {
         base.LoadHeroSkills();
-        battleHeroSkillData_1022 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1022);
-        battleHeroSkillData_1023 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1023);
+        battleHeroSkillData_1022 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1022);
+        battleHeroSkillData_1023 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1023);
     }
 
     protected override void BeginNewBattle()

@@ -24,10 +24,10 @@ public class BattleActorHero_4 : BattleActorHero
     protected override void LoadHeroSkills()
     {
         base.LoadHeroSkills();
-        battleHeroSkillData_1031 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1031);
-        battleHeroSkillData_1032 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1032);
-        battleHeroSkillData_1033 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1033);
-        battleHeroSkillData_1034 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1034);
+        battleHeroSkillData_1031 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1031);
+        battleHeroSkillData_1032 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1032);
+        battleHeroSkillData_1033 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1033);
+        battleHeroSkillData_1034 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1034);
     }
 
     protected override void BeginNewBattle()

@@ -17,7 +17,7 @@ public class BattleActorHero_5 : BattleActorHero
     protected override void LoadHeroSkills()
     {
         base.LoadHeroSkills();
-        battleHeroSkillData_1042 = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(1042);
+        battleHeroSkillData_1042 = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(1042);
     }
 
     protected override void BeginNewBattle()

@@ -223,7 +223,7 @@ public class BattlePlayPK : MonoBehaviour
     private void Battle_OnSelectLevelSkill(Skill skill)
     {
         BattleSkillDatas.InstHeroSkill.AddLevelsSkill(skill.skillId, 0, true);
-        BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(skill.skillId);
+        BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(skill.skillId);
         // Only skills whose first condition is 1 change attributes. The skill is still registered
         // above whatever its condition is.
         if ((int)skill.condition[0] == 1)

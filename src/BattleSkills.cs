@@ -60,7 +60,7 @@ public class BattleSkillDatas
     /// </summary>
     /// <param name="skillId"></param>
     /// <returns></returns>
-    public BattleSkillData GetSkillsBysKillId(int skillId)
+    public BattleSkillData GetSkillsBySkillId(int skillId)
     {
         if (dicSkillIdAndSkillDatas.ContainsKey(skillId))
         {

@@ -46,7 +46,7 @@ public class UIBattleSelectSkill : UIBase
             Configs.Desc config_dec;
             ConfigManager.Descs.TryGetValue(skillConfig.desc, out config_dec);
             var desc = config_dec.cn;
-            var skillSave = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(skillConfig.skillId);
+            var skillSave = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(skillConfig.skillId);
             // When effect[1] is 1 the value is used as is; otherwise it is treated as a ratio and
             // shown as a percent, so 0.25 becomes 25.
             var effectNum1 = skillConfig.effect[1] == 1 ? skillConfig.effect[2] : skillConfig.effect[2] * 100;
@@ -372,7 +372,7 @@ public class UIBattleSelectSkill : UIBase
             }
             randomIndex = UnityEngine.Random.Range(0, list_skillIds.Count);
             var skillId = list_skillIds[randomIndex];
-            var battleSkillData = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(skillId);
+            var battleSkillData = BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(skillId);
             if (battleSkillData != null && battleSkillData.skill_Lv >= BattleDataManager.Instance.skillMaxLv)
             {
                 // Removing the maxed id keeps it from being drawn again and guarantees the loop

@@ -181,7 +181,7 @@ namespace Game.Tests
 
             Click("UIBattleSelectSkill/bg/skillLayout/skillItem/btnSelectGet");
             Assert.False(Shown("UIBattleSelectSkill"));
-            Assert.Equal(1, BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(first.skillId).skill_Lv);
+            Assert.Equal(1, BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(first.skillId).skill_Lv);
             Assert.False(Shown("UIBattleSelectLayerAward"));
             Click("UIBattle/btnEnterNextLayer");
             Assert.True(Shown("UIBattleSelectLayerAward"));
@@ -229,7 +229,7 @@ namespace Game.Tests
             Assert.Equal(common.Count, Find("debugSkillParent").transform.childCount);
             string item = Engine.Dump().Split('\n').First(l => l.EndsWith("\"" + ConfigManager.Skills[915].skillName + "915\\n\""));
             Click(item.Substring(0, item.IndexOf("/text")));
-            Assert.Equal(1, BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(915).skill_Lv);
+            Assert.Equal(1, BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(915).skill_Lv);
             Assert.False(Shown("UIBattleSelectSkill"));
 
             AssetManager.Instance.Open<UIBattleSelectSkill>();
@@ -243,7 +243,7 @@ namespace Game.Tests
             Hero.battleLastRoleData.HP = 100;
             string card = Engine.Dump().Split('\n').First(l => l.EndsWith("\"" + owned + "\""));
             Click(card.Substring(0, card.IndexOf("/textSkill_Info")) + "/btnSelectGet");
-            Assert.Equal(2, BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(904).skill_Lv);
+            Assert.Equal(2, BattleSkillDatas.InstHeroSkill.GetSkillsBySkillId(904).skill_Lv);
             Assert.Equal(0.5, Hero.battleLastRoleData.revive, 4);
             Assert.Equal(100, Hero.battleLastRoleData.HP, 4);
             Assert.Equal(0, Hero.levelSkillGetRoleData.atk);
