@@ -45,7 +45,7 @@ public class BattleGridsManager : MonoBehaviour
         internal bool hasGridAward { get; private set; }
 
         public Action<GridItem> onClickItem;
-        public Action<bool, GridItem> onToucheEnterMonsterArea;
+        public Action<bool, GridItem> onTouchEnterMonsterArea;
 
         public List<GridItem> needClearGrids { get; private set; }
         private static readonly StringBuilder stringBuilder = new StringBuilder();
@@ -89,9 +89,9 @@ public class BattleGridsManager : MonoBehaviour
             if (onClickItem != null) onClickItem.Invoke(this);
         }
 
-        internal void SeGridData(BattleMapGridData gridData, SpriteAtlas spriteAtlas, Action<bool, GridItem> onToucheEnterMonsterArea)
+        internal void SetGridData(BattleMapGridData gridData, SpriteAtlas spriteAtlas, Action<bool, GridItem> onTouchEnterMonsterArea)
         {
-            this.onToucheEnterMonsterArea = onToucheEnterMonsterArea;
+            this.onTouchEnterMonsterArea = onTouchEnterMonsterArea;
 
             this.gridData = gridData;
             this.spriteAtlas = spriteAtlas;
@@ -199,7 +199,7 @@ public class BattleGridsManager : MonoBehaviour
 
         private void OnTouchEnter(bool isEnter)
         {
-            if (onToucheEnterMonsterArea != null) onToucheEnterMonsterArea.Invoke(isEnter, this);
+            if (onTouchEnterMonsterArea != null) onTouchEnterMonsterArea.Invoke(isEnter, this);
         }
 
         private static readonly Dictionary<int, string> dicCombineAwardIconNames = new Dictionary<int, string>()
@@ -446,13 +446,13 @@ public class BattleGridsManager : MonoBehaviour
         }
     }
 
-    private void OnDragToMonster(GameObject obj)
+    private void OnDragToMonster(GameObject target)
     {
         foreach (var item in grids)
         {
             // The dragged-onto object is matched against each grid's enemy transform to find the
             // grid.
-            if (item.battleGridEnemy == obj.transform)
+            if (item.battleGridEnemy == target.transform)
             {
                 OnDragItemEndAttack(item);
                 return;
@@ -460,9 +460,9 @@ public class BattleGridsManager : MonoBehaviour
         }
     }
 
-    private void OnBattle_SetHeroIcon(Sprite arg1)
+    private void OnBattle_SetHeroIcon(Sprite sprite)
     {
-        imgPlayerHero.sprite = arg1;
+        imgPlayerHero.sprite = sprite;
         imgPlayerHero.SetNativeSize();
         // The hero sprite is shown at 70% of its native size.
         imgPlayerHero.rectTransform.sizeDelta *= 0.7f;
@@ -522,7 +522,7 @@ public class BattleGridsManager : MonoBehaviour
         }
     }
 
-    private void OnBattle_KillMonster(LevelEnemyData arg1)
+    private void OnBattle_KillMonster(LevelEnemyData enemyData)
     {
         battleDragHero.dragPkStyle.gameObject.SetActive(false);
         battleDragHero.dragPkStyle.DOKill();
@@ -534,7 +534,7 @@ public class BattleGridsManager : MonoBehaviour
         //判断是否是BOSS死亡，如果是，则移动到BOSS格进行进阶
         foreach (GridItem item in grids)
         {
-            if (item.enemyData == arg1)
+            if (item.enemyData == enemyData)
             {
                 lastKillGrid = item;
                 killGrids.Add(item);
@@ -546,9 +546,9 @@ public class BattleGridsManager : MonoBehaviour
                     var tempAward = battleMapLayerData.gridDatas[3, battleMapLayerData.currentPoint.y].combineAward_Rrandom;
                     if (tempAward != null)
                     {
-                        var isIndex00Die = battleMapLayerData.gridDatas[0, battleMapLayerData.currentPoint.y].enemyData.isDie;
-                        var isIndex11Die = battleMapLayerData.gridDatas[1, battleMapLayerData.currentPoint.y].enemyData.isDie;
-                        if (isIndex00Die && isIndex11Die)
+                        var isIndex0Die = battleMapLayerData.gridDatas[0, battleMapLayerData.currentPoint.y].enemyData.isDie;
+                        var isIndex1Die = battleMapLayerData.gridDatas[1, battleMapLayerData.currentPoint.y].enemyData.isDie;
+                        if (isIndex0Die && isIndex1Die)
                         {
                             Messenger.Broadcast("Battle_GetGridCombineAward", tempAward);
                             ClearCombineAwardGrid(grids[3, battleMapLayerData.currentPoint.y]);
@@ -562,9 +562,9 @@ public class BattleGridsManager : MonoBehaviour
                     var tempAward = battleMapLayerData.gridDatas[battleMapLayerData.currentPoint.x, 3].combineAward_Rrandom;
                     if (tempAward != null)
                     {
-                        var isIndex00Die = battleMapLayerData.gridDatas[battleMapLayerData.currentPoint.x, 0].enemyData.isDie;
-                        var isIndex11Die = battleMapLayerData.gridDatas[battleMapLayerData.currentPoint.x, 1].enemyData.isDie;
-                        if (isIndex00Die && isIndex11Die)
+                        var isIndex0Die = battleMapLayerData.gridDatas[battleMapLayerData.currentPoint.x, 0].enemyData.isDie;
+                        var isIndex1Die = battleMapLayerData.gridDatas[battleMapLayerData.currentPoint.x, 1].enemyData.isDie;
+                        if (isIndex0Die && isIndex1Die)
                         {
                             Messenger.Broadcast("Battle_GetGridCombineAward", tempAward);
                             ClearCombineAwardGrid(grids[battleMapLayerData.currentPoint.x, 3]);
@@ -646,12 +646,12 @@ public class BattleGridsManager : MonoBehaviour
         var tempBossExpAward = tempMapConfig.bossExp[index];
         var tempBossCoinAward = tempMapConfig.bossCoin[index];
         var tempBossDiamondAward = tempMapConfig.bossDiamond[index];
-        var tempBossStonedAward = tempMapConfig.bossStone[index];
+        var tempBossStoneAward = tempMapConfig.bossStone[index];
 
         BattleDataManager.Instance.AddExp(tempBossExpAward);
         BattleDataManager.Instance.AddCoin(tempBossCoinAward);
         BattleDataManager.Instance.AddDiamond(tempBossDiamondAward);
-        BattleDataManager.Instance.AddItem(1, tempBossStonedAward);
+        BattleDataManager.Instance.AddItem(1, tempBossStoneAward);
         var randomProp = tempMapConfig.bossEquipProp[index];
         // The equipment drop rolls only when Random.value (0 to 1) is at or below bossEquipProp. A
         // value of 1 always drops and 0 almost never does.
@@ -957,7 +957,7 @@ public class BattleGridsManager : MonoBehaviour
                 tempGridGO.transform.SetParent(battleGridParent, false);
                 tempGridGO.transform.localScale = Vector3.one;
                 GridItem tempGridItem = new GridItem(tempGridGO.transform);
-                tempGridItem.SeGridData(tempGridData, spriteAtlas, OnToucheEnterMonsterArea);
+                tempGridItem.SetGridData(tempGridData, spriteAtlas, OnTouchEnterMonsterArea);
                 tempGridItem.onClickItem = OnClickItem_ShowPrompt;
                 grids[y, x] = tempGridItem;
                 if ((x == levelMapSize.x - 1) && (y == levelMapSize.y - 1))
@@ -976,7 +976,7 @@ public class BattleGridsManager : MonoBehaviour
         UpdateCanAutoAttackList();
     }
 
-    private void OnToucheEnterMonsterArea(bool isEnter, GridItem gridItem)
+    private void OnTouchEnterMonsterArea(bool isEnter, GridItem gridItem)
     {
         if (battleDragHero.isStartDrag)
         {
@@ -1090,27 +1090,27 @@ public class BattleGridsManager : MonoBehaviour
         }
     }
 
-    private void OnClickItem_ShowPrompt(GridItem obj)
+    private void OnClickItem_ShowPrompt(GridItem gridItem)
     {
         if (isCanClickShow_CombineAwardAnm)
         {
             // A prompt is shown only for grids that still carry an award and have linked monsters.
             // Column 3 awards are cleared from the left and others from below.
-            if (obj.needClearGrids != null && obj.needClearGrids.Count > 0 && obj.isShowAnm == false && obj.hasGridAward)
+            if (gridItem.needClearGrids != null && gridItem.needClearGrids.Count > 0 && gridItem.isShowAnm == false && gridItem.hasGridAward)
             {
-                StartCoroutine(IE_CombineAwardAnm(obj.needClearGrids, obj));
+                StartCoroutine(IE_CombineAwardAnm(gridItem.needClearGrids, gridItem));
 
 
-                string str = obj.gridData.indexX == 3 ? "消灭左侧全部怪物自动获得该奖励！" : "消灭下面全部怪物自动获得该奖励！";
+                string str = gridItem.gridData.indexX == 3 ? "消灭左侧全部怪物自动获得该奖励！" : "消灭下面全部怪物自动获得该奖励！";
 
                 MonoSingleton<AssetManager>.Instance.Open<UIPrompt>(str);
             }
         }
     }
 
-    private void OnDragItemEndAttack(GridItem obj)
+    private void OnDragItemEndAttack(GridItem gridItem)
     {
-        Debug.Log(obj.gridData.gridState.ToString() + "," + "X=" + obj.gridData.indexX + ",Y=" + obj.gridData.indexY);
+        Debug.Log(gridItem.gridData.gridState.ToString() + "," + "X=" + gridItem.gridData.indexX + ",Y=" + gridItem.gridData.indexY);
         // Only one fight at a time. currentAtkGrid is set by AttackGrid and reset to null after
         // the kill.
         if (currentAtkGrid != null)
@@ -1122,7 +1122,7 @@ public class BattleGridsManager : MonoBehaviour
         }
         if (dragEnterGrids.Count <= 1)
         {
-            var state = obj.gridData.gridState;
+            var state = gridItem.gridData.gridState;
             if (state != LevelGridState.CanGo)
             {
                 MonoSingleton<AssetManager>.Instance.Open<UIPrompt>("该区域暂时不能到达！");
@@ -1143,7 +1143,7 @@ public class BattleGridsManager : MonoBehaviour
         ClearDragTargetPathway();
 
 
-        AttackGrid(obj);
+        AttackGrid(gridItem);
     }
 
     private void AttackDragPathwayGrid()
@@ -1169,36 +1169,36 @@ public class BattleGridsManager : MonoBehaviour
         dragEnterGrids.Clear();
     }
 
-    private void AttackGrid(GridItem obj)
+    private void AttackGrid(GridItem gridItem)
     {
         //判断上下左右方向
-        if (Mathf.Abs(imgPlayerHero.transform.position.y - obj.transform.position.y) > 0.2f)
+        if (Mathf.Abs(imgPlayerHero.transform.position.y - gridItem.transform.position.y) > 0.2f)
         {
-            battleDragHero.dragPkStyle.position = obj.transform.position - Vector3.up * 0.5f;
+            battleDragHero.dragPkStyle.position = gridItem.transform.position - Vector3.up * 0.5f;
         }
         else
         {
-            battleDragHero.dragPkStyle.position = obj.transform.position - Vector3.right * 0.5f;
+            battleDragHero.dragPkStyle.position = gridItem.transform.position - Vector3.right * 0.5f;
         }
 
         battleDragHero.dragPkStyle.DOScale(1.1f, 0.3f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
         battleDragHero.dragPkStyle.gameObject.SetActive(true);
-        obj.SetActive_gridRedLight(true);
+        gridItem.SetActive_gridRedLight(true);
         foreach (GridItem item in grids)
         {
             item.enemyIcon.transform.DOKill();
             item.enemyIcon.transform.localScale = Vector3.one;
         }
 
-        obj.SetActive_promptTargetPathWay(false);
+        gridItem.SetActive_promptTargetPathWay(false);
 
-        currentAtkGrid = obj;
+        currentAtkGrid = gridItem;
         currentAtkGridData = currentAtkGrid.gridData;
         //设置攻击的目标数据
         Messenger.Broadcast("Battle_SetAttackGrid", currentAtkGrid.enemyData);
         // The layer data is told which grid was entered. The kill handler later reads currentPoint
         // from it to check the award rows and columns.
-        battleMapLayerData.EnterGrid(obj.gridData.indexX, obj.gridData.indexY);
+        battleMapLayerData.EnterGrid(gridItem.gridData.indexX, gridItem.gridData.indexY);
         if (GameSettings.Instance.Mode == RuntimeMode.Editor)
         {
             TestSetBossSkills.testSkillIds.Clear();
