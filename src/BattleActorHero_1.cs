@@ -61,7 +61,6 @@ public class BattleActorHero_1 : BattleActorHero
     private void SkillHit_1002()
     {
         //计算伤害Monster 每隔interval 自动扣除 hp 
-        skillDamage_1002 = 0;
         skillDamage_1002 = battleHeroSkillData_1002.configSkill.effect[2] * battleHeroSkillData_1002.configSkillLv.skillEffectRate;
         // Abs keeps 1002 dealing positive damage even if the config value is negative.
         skillDamage_1002 = Math.Abs(skillDamage_1002);

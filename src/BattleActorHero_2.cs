@@ -126,7 +126,6 @@ public class BattleActorHero_2 : BattleActorHero
 
     private void SkillHit_1013()
     {
-        skillDamage_1013 = 0;
         skillDamage_1013 = battleHeroSkillData_1013.configSkill.effect[2] * battleHeroSkillData_1013.configSkillLv.skillEffectRate;
         // The absolute value keeps damage positive even when the config stores the amount as a
         // negative number.
@@ -159,7 +158,6 @@ public class BattleActorHero_2 : BattleActorHero
 
     private void SkillHit_1012()
     {
-        skillDamage_1012 = 0;
         skillDamage_1012 = battleHeroSkillData_1012.configSkill.effect[2] * battleHeroSkillData_1012.configSkillLv.skillEffectRate;
         skillDamage_1012 = Math.Abs(skillDamage_1012);
         currentTarget.BeHurtSkillDamage(heroBattleData, skillDamage_1012, battleHeroSkillData_1012.skill_ID);

@@ -60,7 +60,6 @@ public class BattleActorHero_3 : BattleActorHero
 
     private void SkillHit_1022()
     {
-        skillDamage_1022 = 0;
         skillDamage_1022 = battleHeroSkillData_1022.configSkill.effect[2] * battleHeroSkillData_1022.configSkillLv.skillEffectRate;
         skillDamage_1022 = Math.Abs(skillDamage_1022);
         currentTarget.BeHurtSkillDamage(heroBattleData, skillDamage_1022, battleHeroSkillData_1022.skill_ID);
@@ -92,7 +91,6 @@ public class BattleActorHero_3 : BattleActorHero
 
     private void SkillHit_1023()
     {
-        skillEffect_1023 = 0;
         skillEffect_1023 = battleHeroSkillData_1023.configSkill.effect[2] * battleHeroSkillData_1023.configSkillLv.skillEffectRate;
         skillEffect_1023 = Math.Abs(skillEffect_1023);
 

@@ -94,7 +94,6 @@ public class BattleActorHero_4 : BattleActorHero
 
     private void SkillHit_1034()
     {
-        skillDamage_1034 = 0;
         skillDamage_1034 = battleHeroSkillData_1034.configSkill.effect[2] * battleHeroSkillData_1034.configSkillLv.skillEffectRate;
         skillDamage_1034 = Math.Abs(skillDamage_1034);
         currentTarget.BeHurtSkillDamage(heroBattleData, skillDamage_1034, battleHeroSkillData_1034.skill_ID);
@@ -137,8 +136,7 @@ public class BattleActorHero_4 : BattleActorHero
     private void UseSkillEffect_1031()
     {
         if (battleHeroSkillData_1031.skill_Lv <= 0) return;
-        double skillEffect_1031 = 0;
-        skillEffect_1031 = battleHeroSkillData_1031.configSkill.effect[2] * battleHeroSkillData_1031.configSkillLv.skillEffectRate;
+        double skillEffect_1031 = battleHeroSkillData_1031.configSkill.effect[2] * battleHeroSkillData_1031.configSkillLv.skillEffectRate;
 
         int key = (int)battleHeroSkillData_1031.configSkill.effect[0];
         // A new debuff instance is made on each hit, so debuffs stack and each one is removed on

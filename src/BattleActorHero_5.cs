@@ -58,7 +58,6 @@ public class BattleActorHero_5 : BattleActorHero
 
     private void SkillHit_1042()
     {
-        skillDamage_1042 = 0;
         skillDamage_1042 = battleHeroSkillData_1042.configSkill.effect[2] * battleHeroSkillData_1042.configSkillLv.skillEffectRate;
         skillDamage_1042 = Math.Abs(skillDamage_1042);
 
