@@ -273,7 +273,7 @@ public class BattleActorHero : BattleActor
     private void On_actionBeHurtInfo(BeHurtInfo info)
     {
         if (!info.isDodge)
-            Messenger.Broadcast("ShowNumberText", textHpValue.transform.position, -info.lastDamage, (int)(info.isCrit ? 1 : 0));
+            Messenger.Broadcast("ShowNumberText", textHpValue.transform.position, -info.lastDamage, info.isCrit ? 1 : 0);
         //闪避
         if (info.isDodge)
         {

@@ -41,8 +41,7 @@ public class BattleActorHero_3 : BattleActorHero
             {
                 if (!heroBattleData.isDie && !currentTarget.enemyData.isDie)
                 {
-                    int skill_ID = battleHeroSkillData_1022.skill_ID;
-                    PlaySkillAudio(skill_ID);
+                    PlaySkillAudio(battleHeroSkillData_1022.skill_ID);
                     var skillStyle_1022 = GetSkillEffect("1022");
                     skillStyle_1022.transform.position = transform.position;
                     skillStyle_1022.gameObject.SetActive(true);

@@ -38,8 +38,7 @@ public class BattleActorHero_5 : BattleActorHero
             {
                 if (!heroBattleData.isDie && !currentTarget.enemyData.isDie)
                 {
-                    int skill_ID = battleHeroSkillData_1042.skill_ID;
-                    PlaySkillAudio(skill_ID);
+                    PlaySkillAudio(battleHeroSkillData_1042.skill_ID);
                     var skillStyle_1042 = GetSkillEffect("1042");
                     skillStyle_1042.transform.position = transform.position;
                     skillStyle_1042.gameObject.SetActive(true);

@@ -854,8 +854,7 @@ public class BattleActorMonster : BattleActor
         // arrives after skillMoveTime.
         if (currentTarget.heroBattleData.isDie == false)
         {
-            int tempSkillID = battleSkillData.skill_ID;
-            PlaySkillAudio(tempSkillID);
+            PlaySkillAudio(battleSkillData.skill_ID);
 
             var skillEff = GetSkillEffect(battleSkillData.skill_ID.ToString());
             skillEff.transform.position = transform.position;

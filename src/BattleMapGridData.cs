@@ -53,9 +53,7 @@ public class BattleMapGridData
         {
             if (bossData != null)
             {
-                var id = bossData.bossConfig.bossId;
-                var sprName = "boss_" + id;
-                return sprName;
+                return "boss_" + bossData.bossConfig.bossId;
             }
             return "";
         }

@@ -77,7 +77,7 @@ public class BattleMapLayerData
 
 
         // A null boss config means this layer has no boss, and bossType keeps its earlier value.
-        int bossBaseLayer = 0;Configs.Boss bossCfg = BattleDataManager.Instance.GetRandomBoss(levelNum, out bossBaseLayer, out int bossTypeIndex);
+        Configs.Boss bossCfg = BattleDataManager.Instance.GetRandomBoss(levelNum, out int bossBaseLayer, out int bossTypeIndex);
         hasBoss = bossCfg != null;
         if (hasBoss)
         {

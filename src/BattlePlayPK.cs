@@ -242,7 +242,7 @@ public class BattlePlayPK : MonoBehaviour
                     float effectRate = item.Value.configSkillLv.skillEffectRate;
                     // The config base value is multiplied by the level rate. For example, 10 × 1.5
                     // gives 15.
-                    float value = (float)(effect[2] * effectRate);
+                    float value = effect[2] * effectRate;
                     // effect[1] == 1 marks a flat value. Any other value goes to the ratio table.
                     BaseRoleData target = effect[1] == 1 ? heroBattleData.levelSkillGetRoleData : heroBattleData.levelSkillGetRoleDataRatio;
 
@@ -261,7 +261,7 @@ public class BattlePlayPK : MonoBehaviour
                     }
                     else
                     {
-                        target[(int)effect[0]] += value;
+                        target[type] += value;
                     }
                 }
             }
@@ -387,7 +387,7 @@ public class BattlePlayPK : MonoBehaviour
                 // fraction of max HP.
                 if (combineAward.isAttrNum == 0)
                 {
-                    double value = (double)heroBattleData.battleLastRoleData.HPMax * combineAwardValue;
+                    double value = heroBattleData.battleLastRoleData.HPMax * combineAwardValue;
                     actorHero.AddHp(value);
                 }
             }
