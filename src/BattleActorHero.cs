@@ -198,11 +198,11 @@ public class BattleActorHero : BattleActor
                     int valueType = (int)battleSkillData.configSkill.effect[0];//参数类型
                     float value = battleSkillData.configSkill.effect[2] * (battleSkillData.configSkillLv.skillEffectRate);//参数值
 
-                    if (valueType == 13)//复活 单独处理
+                    if (valueType == (int)AttributeType.Revive)//复活 单独处理
                     {
                         heroBattleData.AddRevive(value);
                     }
-                    else if (valueType == 0)//加血 单独处理
+                    else if (valueType == (int)AttributeType.HP)//加血 单独处理
                     {
                         // effect[1] of 0 means a ratio of max HP. Example: value 0.1 with HPMax
                         // 500 heals 50. Any other value is a flat amount.
@@ -317,9 +317,8 @@ public class BattleActorHero : BattleActor
                 {
                     Debug.Log("触发普攻击晕！");
                     float hitStunTime = (float)heroBattleData.battleLastRoleData.hitStunTime / 1000.0f;
-                    // 1001 is passed as the status type, and hitStunTime is converted from
-                    // milliseconds to seconds.
-                    currentTarget.AddStatus(new float[] { 1001, hitStunTime }, 1);
+                    // hitStunTime is converted from milliseconds to seconds.
+                    currentTarget.AddStatus(new float[] { (float)RoleStatusType.Stuned, hitStunTime }, 1);
                 }
                 OnHitTargetEnd(currentTarget, hitResult);
             }, 0.2f);
@@ -498,7 +497,7 @@ public class BattleActorHero : BattleActor
                         {
                             if (!IsCanUseSkill())
                                 return;
-                            if (item.changeParamType == 0)
+                            if (item.changeParamType == (int)AttributeType.HP)
                             {
                                 // When isEffectRate is set, the value is a fraction of max HP.
                                 // Example: 0.05 with HPMax 2000 heals 100.
@@ -569,7 +568,7 @@ public class BattleActorHero : BattleActor
 
                 if (item.configSkill.target == 0)
                 {
-                    if (item.changeParamType == 0)
+                    if (item.changeParamType == (int)AttributeType.HP)
                     {
                         double hp = (item.isEffectRate ? item.skillEffectLastValue * heroBattleData.battleLastRoleData.HPMax : item.skillEffectLastValue);
                         AddHp(hp);
@@ -650,7 +649,7 @@ public class BattleActorHero : BattleActor
                     else if (conditionId == 103)
                         v = ratio > item.configSkill.condition[2];
 
-                    if (item.changeParamType == 0)
+                    if (item.changeParamType == (int)AttributeType.HP)
                     {
                         //判定当前血量
                         if (v)
@@ -729,7 +728,7 @@ public class BattleActorHero : BattleActor
 
                 if (item.configSkill.target == 0)
                 {
-                    if (item.changeParamType == 0)
+                    if (item.changeParamType == (int)AttributeType.HP)
                     {
                         double hp = (item.isEffectRate ? item.skillEffectLastValue * heroBattleData.battleLastRoleData.HPMax : item.skillEffectLastValue);
                         AddHp(hp);

@@ -408,7 +408,7 @@ public class BattleActorMonster : BattleActor
             var skillEffectValueParam = item.configSkill.effect[2] * item.configSkillLv.skillEffectRate;
 
             //复活点
-            if (changeParamType == 13)
+            if (changeParamType == (int)AttributeType.Revive)
             {
                 enemyData.AddRevive(skillEffectValueParam);
             }
@@ -459,7 +459,7 @@ public class BattleActorMonster : BattleActor
                     int attType = (int)item.configSkill.effect[0];
                     var skillEffectValue = item.configSkill.effect[2] * item.configSkillLv.skillEffectRate;
 
-                    if (attType == 13)
+                    if (attType == (int)AttributeType.Revive)
                     {
                         enemyData.AddRevive(skillEffectValue);
                     }
@@ -471,7 +471,7 @@ public class BattleActorMonster : BattleActor
                         roleData[attType] += skillEffectValue;
                         AddHp(changeValue);
                     }
-                    else if (attType == 0)
+                    else if (attType == (int)AttributeType.HP)
                     {
                         double changeValue = item.configSkill.effect[1] == 0 ? skillEffectValue * getHpMax : skillEffectValue;
                         AddHp(changeValue);
@@ -519,7 +519,7 @@ public class BattleActorMonster : BattleActor
                     }
                     else
                     {
-                        if (item.changeParamType == 13)
+                        if (item.changeParamType == (int)AttributeType.Revive)
                         {
                             enemyData.AddRevive(item.skillEffectLastValue);
                         }
@@ -577,7 +577,7 @@ public class BattleActorMonster : BattleActor
                 return;
             }
 
-            if (item.changeParamType == 0)//生命值
+            if (item.changeParamType == (int)AttributeType.HP)//生命值
             {
                 double changeValue = item.isEffectRate ? item.skillEffectLastValue * enemyData.lastEnemyData.HPMax : item.skillEffectLastValue;
                 AddHp(changeValue);
@@ -643,7 +643,7 @@ public class BattleActorMonster : BattleActor
                 {
                     if (item.configSkill.target == 0)
                     {
-                        if (item.changeParamType == 0)//生命值
+                        if (item.changeParamType == (int)AttributeType.HP)//生命值
                         {
                             double changeValue = item.isEffectRate ? item.skillEffectLastValue * enemyData.lastEnemyData.HPMax : item.skillEffectLastValue;
                             AddHp(changeValue);
@@ -727,7 +727,7 @@ public class BattleActorMonster : BattleActor
                             canUse = hpPercent > item.configSkill.condition[2];
                         }
 
-                        if (item.changeParamType == 0)//生命值
+                        if (item.changeParamType == (int)AttributeType.HP)//生命值
                         {
                             if (canUse)
                             {
@@ -810,7 +810,7 @@ public class BattleActorMonster : BattleActor
 
                     if (item.configSkill.target == 0)
                     {
-                        if (item.changeParamType == 0)//生命值
+                        if (item.changeParamType == (int)AttributeType.HP)//生命值
                         {
                             double changeValue = item.isEffectRate ? item.skillEffectLastValue * getHpMax : item.skillEffectLastValue;
                             AddHp(changeValue);

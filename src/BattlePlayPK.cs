@@ -200,7 +200,7 @@ public class BattlePlayPK : MonoBehaviour
         float value = layerAwardData.isRate ? 0.01f * layerAwardData.value : layerAwardData.value;
 
         // Type 13 is handled as extra revives rather than as an index into the role data.
-        if (layerAwardData.type == 13)
+        if (layerAwardData.type == (int)AttributeType.Revive)
         {
             heroBattleData.AddRevive(value);
         }
@@ -247,14 +247,14 @@ public class BattlePlayPK : MonoBehaviour
                     BaseRoleData target = effect[1] == 1 ? heroBattleData.levelSkillGetRoleData : heroBattleData.levelSkillGetRoleDataRatio;
 
                     int type = (int)effect[0];
-                    if (type == 0)
+                    if (type == (int)AttributeType.HP)
                     {
                         // Type 0 heals at once and is not stored in the tables, so only the skill
                         // just picked heals.
                         if (item.Key == skill.skillId)
                             actorHero.AddHp(value);
                     }
-                    else if (type == 13)
+                    else if (type == (int)AttributeType.Revive)
                     {
                         if (item.Key == skill.skillId)
                             heroBattleData.AddRevive(value);
@@ -377,11 +377,11 @@ public class BattlePlayPK : MonoBehaviour
         if (combineAward.addAttrType < 100) //影响角色属性的
         {
             BaseRoleData baseRoleData = combineAward.isAttrNum == 1 ? heroBattleData.levelGetRoleData : heroBattleData.levelGetRoleDataRatio;
-            if (combineAward.addAttrType == 13)
+            if (combineAward.addAttrType == (int)AttributeType.Revive)
             {
                 heroBattleData.AddRevive(combineAwardValue);
             }
-            else if (combineAward.addAttrType == 0)
+            else if (combineAward.addAttrType == (int)AttributeType.HP)
             {
                 // A flat type-0 award is neither applied nor stored. A ratio award heals by that
                 // fraction of max HP.
@@ -394,7 +394,7 @@ public class BattlePlayPK : MonoBehaviour
             else
             {
                 baseRoleData[combineAward.addAttrType] += combineAwardValue;
-                if (combineAward.addAttrType == 0)
+                if (combineAward.addAttrType == (int)AttributeType.HP)
                 {
                     heroBattleData.battleLastRoleData.ClampHp();
                 }
