@@ -72,9 +72,9 @@ public class BattleActorHero : BattleActor
         heroBattleData.roleStatusDatas.onAddStatus = OnAddStatus;
     }
 
-    private void OnAddStatus(RoleStatusData obj)
+    private void OnAddStatus(RoleStatusData statusData)
     {
-        StartShowStatus(obj);
+        StartShowStatus(statusData);
     }
 
     /// <summary>使用开场技能</summary>
@@ -155,9 +155,9 @@ public class BattleActorHero : BattleActor
             // effect[1] selects the ratio table (0) or the flat table. effect[0] is the attribute
             // index, and effect[2] is scaled by the skill level rate.
             BaseRoleData roleData = item.configSkill.effect[1] == 0 ? heroBattleData.levelGetRoleDataRatio : heroBattleData.levelGetRoleData;//获取基数 0比率 1数量
-            int k = (int)item.configSkill.effect[0];//参数类型
+            int valueType = (int)item.configSkill.effect[0];//参数类型
             float value = item.configSkill.effect[2] * (item.configSkillLv.skillEffectRate);//参数值
-            roleData[k] += value;
+            roleData[valueType] += value;
             Debug.Log("使用了技能" + item.configSkill.skillName);
         }
     }
@@ -252,14 +252,14 @@ public class BattleActorHero : BattleActor
         foreach (int item in inbornSkills)
         {
             index++;
-            var Lv = PlayerData.GetSkillLv(heroBattleData.heroLobbyData.heroLvData, index);
-            var skillItem = BattleSkillDatas.InstHeroSkill.AddLevelsSkill(item, Lv, false);
+            var skillLv = PlayerData.GetSkillLv(heroBattleData.heroLobbyData.heroLvData, index);
+            var skillItem = BattleSkillDatas.InstHeroSkill.AddLevelsSkill(item, skillLv, false);
             if (skillItem == null)
             {
                 AssetManager.Instance.Open<UIPrompt>(string.Format("<color=red>加载英雄技能=>【{0} 失败</color>", item));
             }
             else
-                Debug.Log(string.Format("英雄技能=>【{0}】:Lv{1}", skillItem.skillName, Lv));
+                Debug.Log(string.Format("英雄技能=>【{0}】:Lv{1}", skillItem.skillName, skillLv));
         }
     }
 

@@ -155,8 +155,8 @@ public class BattleActorMonster : BattleActor
             List<int> acquiredSkills = bossData.bossConfig.acquiredSkills.ToList();
             for (int i = 0; i < bossData.bossConfig.acquiredSkillNum && acquiredSkills.Count > 0; i++)
             {
-                int sId = UnityEngine.Random.Range(0, acquiredSkills.Count);
-                int skillId = acquiredSkills[sId];
+                int index = UnityEngine.Random.Range(0, acquiredSkills.Count);
+                int skillId = acquiredSkills[index];
                 skillIds.Add(skillId);
                 acquiredSkills.Remove(skillId);
             }
@@ -205,12 +205,12 @@ public class BattleActorMonster : BattleActor
             if (ScriptableSingleton<GameSettings>.Instance.Mode != RuntimeMode.Debug || TestSetBossSkills.testSkillIds.Count <= 0)
             {
                 skillIds.Clear();
-                List<int> skillNum = new List<int>(bossData.bossConfig.inbornSkills);
-                while (skillIds.Count < totalSkillLv && skillNum.Count > 0)
+                List<int> inbornSkills = new List<int>(bossData.bossConfig.inbornSkills);
+                while (skillIds.Count < totalSkillLv && inbornSkills.Count > 0)
                 {
-                    int cid = UnityEngine.Random.Range(0, skillNum.Count);
-                    int sId = skillNum[cid];
-                    skillNum.Remove(sId);
+                    int cid = UnityEngine.Random.Range(0, inbornSkills.Count);
+                    int sId = inbornSkills[cid];
+                    inbornSkills.Remove(sId);
                     skillIds.Add(sId);
                 }
             }
@@ -232,12 +232,12 @@ public class BattleActorMonster : BattleActor
             {
                 skillLvs[i] = (byte)(skillLvs[i] + 1);
             }
-            List<int> temp = new List<int>(bossData.bossConfig.acquiredSkills);
-            while (skillIds.Count < skillLvs.Length && temp.Count > 0)
+            List<int> acquiredSkills = new List<int>(bossData.bossConfig.acquiredSkills);
+            while (skillIds.Count < skillLvs.Length && acquiredSkills.Count > 0)
             {
-                int cid = UnityEngine.Random.Range(0, temp.Count);
-                int sId = temp[cid];
-                temp.Remove(sId);
+                int cid = UnityEngine.Random.Range(0, acquiredSkills.Count);
+                int sId = acquiredSkills[cid];
+                acquiredSkills.Remove(sId);
                 skillIds.Add(sId);
             }
 
@@ -367,13 +367,12 @@ public class BattleActorMonster : BattleActor
     /// </summary>
     IEnumerator IE_UseBeginSkills()
     {
-        WaitForSeconds wait01 = new WaitForSeconds(1f);
-        WaitForSeconds wait001 = new WaitForSeconds(0.1f);
+        WaitForSeconds wait01 = new WaitForSeconds(0.1f);
 
-        List<BattleSkillData> ss = bossSkillDatas.GetSkillsByConditionId(1);
-        if (ss != null && ss.Count > 0)
+        List<BattleSkillData> battleSkillDatas = bossSkillDatas.GetSkillsByConditionId(1);
+        if (battleSkillDatas != null && battleSkillDatas.Count > 0)
         {
-            foreach (var item in ss)
+            foreach (var item in battleSkillDatas)
             {
                 if (item.skill_Lv > 0)
                 {
@@ -383,7 +382,7 @@ public class BattleActorMonster : BattleActor
                     enemyData.UpdateDatas();
                     UpdateShowAll();
 
-                    yield return wait001;
+                    yield return wait01;
                 }
             }
         }
@@ -442,15 +441,15 @@ public class BattleActorMonster : BattleActor
     /// <param name="conditionId">条件编号：1一直释放 2时间触发 3血量触发 4技能触发</param>
     public void UseSkillsByConditionId(int conditionId, string strLogTitle = "【技能】")
     {
-        List<BattleSkillData> cts = bossSkillDatas.GetSkillsByConditionId(conditionId);
+        List<BattleSkillData> battleSkillDatas = bossSkillDatas.GetSkillsByConditionId(conditionId);
         
-        if (cts != null && cts.Count > 0)
+        if (battleSkillDatas != null && battleSkillDatas.Count > 0)
         {
             // Highest effect type first, so heals (type 0) and max-hp changes (type 1) run after
             // other stat changes in the same pass. Stats are only recomputed after the loop.
-            cts = cts.OrderByDescending(item => item.configSkill.effect[0]).ToList();
+            battleSkillDatas = battleSkillDatas.OrderByDescending(item => item.configSkill.effect[0]).ToList();
 
-            foreach (var item in cts)
+            foreach (var item in battleSkillDatas)
             {
                 if (item.skill_Lv > 0)
                 {
@@ -494,15 +493,15 @@ public class BattleActorMonster : BattleActor
     /// </summary>
     void UseSkills_101()
     {
-        List<BattleSkillData> sb = bossSkillDatas.GetSkillsByConditionId(101);
+        List<BattleSkillData> battleSkillDatas = bossSkillDatas.GetSkillsByConditionId(101);
         
-        if (sb != null && sb.Count > 0)
+        if (battleSkillDatas != null && battleSkillDatas.Count > 0)
         {
             // Clears the stored timer list before new repeating timers are registered for this
             // fight.
             battleSkillTimers.Clear();
 
-            foreach (var item in sb)
+            foreach (var item in battleSkillDatas)
             {
                 if (item.configSkill.target == 0)
                 {
@@ -632,10 +631,10 @@ public class BattleActorMonster : BattleActor
     /// </summary>
     void UseSkills_104(float conditionTarget = 1)
     {
-        List<BattleSkillData> ac = bossSkillDatas.GetSkillsByConditionId(104);
-        if (ac != null && ac.Count > 0)
+        List<BattleSkillData> battleSkillDatas = bossSkillDatas.GetSkillsByConditionId(104);
+        if (battleSkillDatas != null && battleSkillDatas.Count > 0)
         {
-            foreach (var item in ac)
+            foreach (var item in battleSkillDatas)
             {
                 // conditionTarget 1 means the monster was hit, and 0 means the hero was hit by a
                 // normal attack. prob is compared against a uniform 0..1 roll.
@@ -702,14 +701,14 @@ public class BattleActorMonster : BattleActor
     /// <param name="conditionTarget">条件目标：1施加给怪物自身 0施加给主角</param>
     protected void UseSkills_102Or103(double hp, double hpMax, float conditionTarget = 1, int conditionId = 102)
     {
-        List<BattleSkillData> sb = bossSkillDatas.GetSkillsByConditionId(conditionId);
-        if (sb != null && sb.Count > 0)
+        List<BattleSkillData> battleSkillDatas = bossSkillDatas.GetSkillsByConditionId(conditionId);
+        if (battleSkillDatas != null && battleSkillDatas.Count > 0)
         {
             // Ratio of current to max health. For example, 1500 / 5000 = 0.3, which triggers a 102
             // skill with condition[2] 0.4 but not a 103 skill with the same threshold.
             double hpPercent = hp / hpMax;
 
-            foreach (var item in sb)
+            foreach (var item in battleSkillDatas)
             {
                 if (item.configSkill.condition[1] == conditionTarget && UnityEngine.Random.value < item.configSkill.prob && item.canUseCount > 0)
                 {
@@ -800,10 +799,10 @@ public class BattleActorMonster : BattleActor
     {
         // Called with target 0 when the hero dodges or is crit by this monster, and with target 1
         // for the mirrored hero-side events.
-        List<BattleSkillData> sb = bossSkillDatas.GetSkillsByConditionId(conditionId);
-        if (sb != null && sb.Count > 0)
+        List<BattleSkillData> battleSkillDatas = bossSkillDatas.GetSkillsByConditionId(conditionId);
+        if (battleSkillDatas != null && battleSkillDatas.Count > 0)
         {
-            foreach (var item in sb)
+            foreach (var item in battleSkillDatas)
             {
                 if (item.configSkill.condition[1] == conditionTarget && UnityEngine.Random.value < item.configSkill.prob && item.canUseCount > 0)
                 {
@@ -919,15 +918,15 @@ public class BattleActorMonster : BattleActor
         {
             Debug.LogError("这个资源路径为null" + stringBuilder.ToString());
         }
-        var obj = Instantiate(go);
+        var portrait = Instantiate(go);
 
         actorImg.enabled = false;
-        obj.transform.SetParent(actorImg.transform, false);
-        obj.transform.localScale = Vector3.one;
-        obj.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+        portrait.transform.SetParent(actorImg.transform, false);
+        portrait.transform.localScale = Vector3.one;
+        portrait.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
         //怪物头像图片
-        imgPortrait = obj.transform.Find("imgPortrait").GetComponent<Image>();
+        imgPortrait = portrait.transform.Find("imgPortrait").GetComponent<Image>();
 
         //攻击特效的获取
         if (attackEffPool == null)
@@ -944,9 +943,9 @@ public class BattleActorMonster : BattleActor
         }
     }
 
-    private void OnAddStatus(RoleStatusData obj)
+    private void OnAddStatus(RoleStatusData statusData)
     {
-        StartShowStatus(obj);
+        StartShowStatus(statusData);
     }
 
     private void On_actionBeHurtInfo(BeHurtInfo info)

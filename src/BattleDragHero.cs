@@ -21,7 +21,7 @@ public class BattleDragHero : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     Vector2 v2CanvasSize;
     Vector3 beginDrag_mousePosition;
-    Vector2 v3Rate;
+    Vector2 v2Rate;
     private void Awake()
     {
         dragPkStyle = transform.Find("dragPkStyle").GetComponent<RectTransform>();
@@ -42,8 +42,8 @@ public class BattleDragHero : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
             beginDrag_mousePosition = Input.mousePosition;
             // Converts screen pixels to canvas units, e.g. canvas width 1080 on a 540-pixel camera
             // gives 2, so each pointer pixel moves the marker two units.
-            v3Rate.x = v2CanvasSize.x / Camera.main.pixelWidth;
-            v3Rate.y = v2CanvasSize.y / Camera.main.pixelHeight;
+            v2Rate.x = v2CanvasSize.x / Camera.main.pixelWidth;
+            v2Rate.y = v2CanvasSize.y / Camera.main.pixelHeight;
 
             dragPkStyle.anchoredPosition = Vector2.zero;
             dragPkStyle.gameObject.SetActive(true);
@@ -62,8 +62,8 @@ public class BattleDragHero : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         if (isStartDrag)
         {
             Vector2 mOffset = eventData.delta;
-            mOffset.x *= v3Rate.x;
-            mOffset.y *= v3Rate.y;
+            mOffset.x *= v2Rate.x;
+            mOffset.y *= v2Rate.y;
             dragPkStyle.anchoredPosition += mOffset;
         }
     }

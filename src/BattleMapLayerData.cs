@@ -250,7 +250,7 @@ public class BattleMapLayerData
     /// <returns></returns>
     public List<BattleMapGridData> GetCanMoveGrids()
     {
-        List<BattleMapGridData> CanMoveGrids = new List<BattleMapGridData>();
+        List<BattleMapGridData> canMoveGrids = new List<BattleMapGridData>();
         var array = gridDatas;
         {
             int lengthRow = array.GetUpperBound(0);
@@ -261,14 +261,14 @@ public class BattleMapLayerData
                     BattleMapGridData item = array[row, col];
                     if (item.gridState == LevelGridState.CanGo)
                     {
-                        CanMoveGrids.Add(item);
+                        canMoveGrids.Add(item);
                         // Stops after two grids, the most that UpdateNextCanMoveGrid can open at
                         // once.
-                        if (CanMoveGrids.Count >= 2) return CanMoveGrids;
+                        if (canMoveGrids.Count >= 2) return canMoveGrids;
                     }
                 }
         }
-        return CanMoveGrids;
+        return canMoveGrids;
     }
     public BattleMapGridData GetGrid(Vector2Int index)
     {

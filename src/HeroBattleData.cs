@@ -274,12 +274,12 @@ public class HeroBattleData
   /// <summary>
   /// 英雄受到伤害
   /// </summary>
-  /// <param name="enemeyData"></param>
+  /// <param name="enemyData"></param>
   /// <returns></returns>
-  public BeHurtInfo BeHurt(LevelEnemyData enemeyData)
+  public BeHurtInfo BeHurt(LevelEnemyData enemyData)
   {
     // 获取怪物属性
-    BaseRoleData eData = enemeyData.lastEnemyData;
+    BaseRoleData eData = enemyData.lastEnemyData;
 
     // A dodge returns before crit and damage are worked out, and it still fires the callback with
     // isDodge set.
@@ -301,7 +301,7 @@ public class HeroBattleData
     // Defense is applied before damage modifiers here. The _Old skill variant applies them in the
     // other order.
     damage = battleLastRoleData.Def_Damage(damage);
-    damage = battleLastRoleData.Get_LastDamage(damage, enemeyData.lastEnemyData.addDamage);
+    damage = battleLastRoleData.Get_LastDamage(damage, enemyData.lastEnemyData.addDamage);
 
     // Invincibility or NoHurt zeroes the damage after the roll, so crit can still be reported with
     // 0 damage.
@@ -334,16 +334,16 @@ public class HeroBattleData
   /// <summary>
   /// 技能中受到伤害
   /// </summary>
-  /// <param name="enemeyData"></param>
+  /// <param name="enemyData"></param>
   /// <param name="skillDamage"></param>
   /// <returns></returns>
-  public BeHurtInfo BeHurtSkillDamage(LevelEnemyData enemeyData, double skillDamage, bool isCanCrit, int skill_ID)
+  public BeHurtInfo BeHurtSkillDamage(LevelEnemyData enemyData, double skillDamage, bool isCanCrit, int skill_ID)
   {
     // The skill path takes raw absolute damage, with no dodge, crit, defense or clamp, so HP can
     // go below 0.
     skillDamage = Math.Abs(skillDamage);
     
-    BaseRoleData eData = enemeyData.lastEnemyData;
+    BaseRoleData eData = enemyData.lastEnemyData;
     
     BeHurtInfo hurtInfo = new BeHurtInfo();
     hurtInfo.attackType = skill_ID;
@@ -362,11 +362,11 @@ public class HeroBattleData
   }
   
 
-  public BeHurtInfo BeHurtSkillDamage_Old(LevelEnemyData enemeyData, double skillDamage, bool isCanCrit, int skill_ID)
+  public BeHurtInfo BeHurtSkillDamage_Old(LevelEnemyData enemyData, double skillDamage, bool isCanCrit, int skill_ID)
   {
     if (skillDamage < 0) { skillDamage *= -1; }
 
-    BaseRoleData eData = enemeyData.lastEnemyData;
+    BaseRoleData eData = enemyData.lastEnemyData;
 
     bool isDodge = battleLastRoleData.IsDodge();
     BeHurtInfo hurtInfo = new BeHurtInfo();
