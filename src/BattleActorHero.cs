@@ -206,8 +206,8 @@ public class BattleActorHero : BattleActor
                     {
                         // effect[1] of 0 means a ratio of max HP. Example: value 0.1 with HPMax
                         // 500 heals 50. Any other value is a flat amount.
-                        double v = (battleSkillData.configSkill.effect[1] == 0 ? value * heroBattleData.battleLastRoleData.HPMax : value);//是否比率加成
-                        AddHp(v);
+                        double hp = (battleSkillData.configSkill.effect[1] == 0 ? value * heroBattleData.battleLastRoleData.HPMax : value);//是否比率加成
+                        AddHp(hp);
                     }
                     else
                     {
@@ -501,8 +501,8 @@ public class BattleActorHero : BattleActor
                             {
                                 // When isEffectRate is set, the value is a fraction of max HP.
                                 // Example: 0.05 with HPMax 2000 heals 100.
-                                double v = (item.isEffectRate ? item.skillEffectLastValue * heroBattleData.battleLastRoleData.HPMax : item.skillEffectLastValue);
-                                AddHp(v);
+                                double hp = (item.isEffectRate ? item.skillEffectLastValue * heroBattleData.battleLastRoleData.HPMax : item.skillEffectLastValue);
+                                AddHp(hp);
                                 if (item.configSkill.status != null)//异常状态
                                     AddStatus(item.configSkill.status, item.configSkillLv.statusTimeRate);
                             }
@@ -643,16 +643,16 @@ public class BattleActorHero : BattleActor
 					continue;
                 if (item.configSkill.target == 0)
                 {
-                    bool v = false;
+                    bool canUse = false;
                     if (conditionId == 102)
-                        v = ratio < item.configSkill.condition[2];
+                        canUse = ratio < item.configSkill.condition[2];
                     else if (conditionId == 103)
-                        v = ratio > item.configSkill.condition[2];
+                        canUse = ratio > item.configSkill.condition[2];
 
                     if (item.changeParamType == (int)AttributeType.HP)
                     {
                         //判定当前血量
-                        if (v)
+                        if (canUse)
                         {
                             double hp_ = (item.isEffectRate ? item.skillEffectLastValue * heroBattleData.battleLastRoleData.HPMax : item.skillEffectLastValue);
                             AddHp(hp_);
@@ -665,7 +665,7 @@ public class BattleActorHero : BattleActor
                         // threshold again overwrites its value, and losing the threshold removes
                         // it. The use count drops only when the threshold is met.
                         var buffData = heroBattleData.buffDatas.buffs.FirstOrDefault(x => x.skillID == item.skill_ID);
-                        if (v)//判定当前血量
+                        if (canUse)//判定当前血量
                         {
                             item.canUseCount = (item.configSkill.once > 0) ? (item.canUseCount - 1) : item.canUseCount;
                             if (buffData == null)
@@ -696,9 +696,9 @@ public class BattleActorHero : BattleActor
                     if (item.configSkill.once == 1)
                     {
                         // 102 fires below the ratio and 103 above it.
-                        bool v = conditionId == 102 ? ratio < item.configSkill.condition[2] : ratio > item.configSkill.condition[2];
+                        bool canUse = conditionId == 102 ? ratio < item.configSkill.condition[2] : ratio > item.configSkill.condition[2];
                         if (item.configSkill.effect[0] == 0)
-                            if (v)
+                            if (canUse)
                             {
                                 UseAttackTypeSkill(item);
                                 item.canUseCount = (item.configSkill.once > 0) ? (item.canUseCount - 1) : item.canUseCount;
