@@ -94,17 +94,17 @@ public class BattleSkillDatas
             dicLevelSkills.Add(conditionId, new Dictionary<int, BattleSkillData>());
         }
 
-        Dictionary<int, BattleSkillData> Dic = dicLevelSkills[conditionId];
+        Dictionary<int, BattleSkillData> conditionSkills = dicLevelSkills[conditionId];
         // The first add creates the entry in both dictionaries with the same object, so changes
         // through either one are seen by both. Later adds reuse that entry.
-        if (!Dic.ContainsKey(skillID))
+        if (!conditionSkills.ContainsKey(skillID))
         {
-            Dic.Add(skillID, new BattleSkillData() { skill_ID = skillID, skill_Lv = skillLv });
+            conditionSkills.Add(skillID, new BattleSkillData() { skill_ID = skillID, skill_Lv = skillLv });
 
-            dicSkillIdAndSkillDatas.Add(skillID, Dic[skillID]);
+            dicSkillIdAndSkillDatas.Add(skillID, conditionSkills[skillID]);
         }
 
-        BattleSkillData battleSkillData = Dic[skillID];
+        BattleSkillData battleSkillData = conditionSkills[skillID];
         if (isAddLv)
         {
             // The level is raised and then clamped to between 1 and skillMaxLv. A new skill added
