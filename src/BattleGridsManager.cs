@@ -658,26 +658,26 @@ public class BattleGridsManager : MonoBehaviour
         if (UnityEngine.Random.value <= randomProp)
         {
             //产生掉落
-            int[] temp = null;
+            int[] equipIds = null;
 
             // Index 1 draws from the big-boss pool and index 2 from the final-boss pool; every
             // other index draws from the small-boss pool.
             if (index == 1)
             {
-                temp = tempMapConfig.bigBossEquipIds;
+                equipIds = tempMapConfig.bigBossEquipIds;
             }
             else if (index == 2)
             {
-                temp = tempMapConfig.finalBossEquipIds;
+                equipIds = tempMapConfig.finalBossEquipIds;
             }
             else
             {
-                temp = tempMapConfig.smallBossEquipIds;
+                equipIds = tempMapConfig.smallBossEquipIds;
             }
 
-            if (temp != null)
+            if (equipIds != null)
             {
-                var id = RandomHelp.RandomItem(temp);
+                var id = RandomHelp.RandomItem(equipIds);
                 BattleDataManager.Instance.AddEquip(id);
             }
         }
@@ -1224,16 +1224,16 @@ public class BattleGridsManager : MonoBehaviour
         {
             var needClearGrids = new List<GridItem>();
             GridItem combineAwardGrid = null;
-            foreach (var tempGrids in grids)
+            foreach (var grid in grids)
             {
-                if (item.enemyGrids.Contains(tempGrids.enemyData))
+                if (item.enemyGrids.Contains(grid.enemyData))
                 {
-                    needClearGrids.Add(tempGrids);
+                    needClearGrids.Add(grid);
                 }
 
-                if (tempGrids.gridData == item.combineAwardGrid)
+                if (grid.gridData == item.combineAwardGrid)
                 {
-                    combineAwardGrid = tempGrids;
+                    combineAwardGrid = grid;
                     combineAwardGrid.SetActive_combineAward(false);
                 }
             }
