@@ -7,7 +7,7 @@ using ByteDance.Union;
 public class GroMoreReward : GroMoreAD<GroMoreReward>
 {
     private string _rewardName;
-    private int _rewawrdCount;
+    private int _rewardCount;
     private string _userId;
     private string _extra;
 
@@ -24,7 +24,7 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
     {
         _userId = userId;
         _rewardName = rewardId;
-        _rewawrdCount = rewardCount;
+        _rewardCount = rewardCount;
         _extra = extra;
     }
 
@@ -35,7 +35,7 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
             .SetCodeId(UnitId)
             .SetImageAcceptedSize(_size.x, _size.y)
             .SetRewardName(_rewardName)
-            .SetRewardAmount(_rewawrdCount)
+            .SetRewardAmount(_rewardCount)
             .SetUserID(_userId)
             .SetMediaExtra(_extra)
             .SetExpressIfCan(_express)
