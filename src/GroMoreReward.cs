@@ -17,13 +17,10 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
         _clickListener = new ClickListener(this);
     }
 
-    /// <summary>
-    /// rewardId is sent as the SDK reward name.
-    /// </summary>
-    public void SetRewardInfo(string userId, string rewardId, int rewardCount, string extra)
+    public void SetRewardInfo(string userId, string rewardName, int rewardCount, string extra)
     {
         _userId = userId;
-        _rewardName = rewardId;
+        _rewardName = rewardName;
         _rewardCount = rewardCount;
         _extra = extra;
     }
