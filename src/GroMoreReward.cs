@@ -7,7 +7,7 @@ using ByteDance.Union;
 public class GroMoreReward : GroMoreAD<GroMoreReward>
 {
     private string _rewardName;
-    private int _rewawrdCount;
+    private int _rewardCount;
     private string _userId;
     private string _extra;
 
@@ -17,14 +17,11 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
         _clickListener = new ClickListener(this);
     }
 
-    /// <summary>
-    /// rewardId is sent as the SDK reward name.
-    /// </summary>
-    public void SetRewardInfo(string userId, string rewardId, int rewardCount, string extra)
+    public void SetRewardInfo(string userId, string rewardName, int rewardCount, string extra)
     {
         _userId = userId;
-        _rewardName = rewardId;
-        _rewawrdCount = rewardCount;
+        _rewardName = rewardName;
+        _rewardCount = rewardCount;
         _extra = extra;
     }
 
@@ -35,7 +32,7 @@ public class GroMoreReward : GroMoreAD<GroMoreReward>
             .SetCodeId(UnitId)
             .SetImageAcceptedSize(_size.x, _size.y)
             .SetRewardName(_rewardName)
-            .SetRewardAmount(_rewawrdCount)
+            .SetRewardAmount(_rewardCount)
             .SetUserID(_userId)
             .SetMediaExtra(_extra)
             .SetExpressIfCan(_express)
