@@ -8,7 +8,7 @@ public class BaseRoleData {
     /// Crit multipliers are computed in GetCritResult without this constant; it is not read
     /// anywhere in this class.
     /// </summary>
-    public const float baseCritDamageRotio = 2f;
+    public const float baseCritDamageRatio = 2f;
     public double HP;
     public double HPMax;
     public double atk;

@@ -68,13 +68,13 @@ public class EquipBaseUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             // Assumes the child found is an EquipBaseUI; any other child means this returns null
             // and the next line throws.
-            EquipBaseUI resteEquipBaseUI = equipSlotPointParent.transform.GetComponentInChildren<EquipBaseUI>(true);
-            resteEquipBaseUI.InitFind();
-            resteEquipBaseUI.SetEquipData(playerEquipData);
-            resteEquipBaseUI.onClickDown = onClickDown;
-            resteEquipBaseUI.onClickUp = onClickUp;
-            resteEquipBaseUI.assetType = PlayerAssetType.Equip;
-            return resteEquipBaseUI;
+            EquipBaseUI resetEquipBaseUI = equipSlotPointParent.transform.GetComponentInChildren<EquipBaseUI>(true);
+            resetEquipBaseUI.InitFind();
+            resetEquipBaseUI.SetEquipData(playerEquipData);
+            resetEquipBaseUI.onClickDown = onClickDown;
+            resetEquipBaseUI.onClickUp = onClickUp;
+            resetEquipBaseUI.assetType = PlayerAssetType.Equip;
+            return resetEquipBaseUI;
         }
 
         EquipBaseUI equipBaseUIPrefab = Resources.Load<EquipBaseUI>("ui/Equip/equipBaseUI");
@@ -104,13 +104,13 @@ public class EquipBaseUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         if (equipSlotPointParent.transform.childCount > 0)
         {
-            EquipBaseUI resteEquipBaseUI = equipSlotPointParent.transform.GetComponentInChildren<EquipBaseUI>(true);
-            resteEquipBaseUI.InitFind();
-            resteEquipBaseUI.SetEquipData(item);
-            resteEquipBaseUI.onClickDown = onClickDown;
-            resteEquipBaseUI.onClickUp = onClickUp;
-            resteEquipBaseUI.assetType = PlayerAssetType.Item;
-            return resteEquipBaseUI;
+            EquipBaseUI resetEquipBaseUI = equipSlotPointParent.transform.GetComponentInChildren<EquipBaseUI>(true);
+            resetEquipBaseUI.InitFind();
+            resetEquipBaseUI.SetEquipData(item);
+            resetEquipBaseUI.onClickDown = onClickDown;
+            resetEquipBaseUI.onClickUp = onClickUp;
+            resetEquipBaseUI.assetType = PlayerAssetType.Item;
+            return resetEquipBaseUI;
         }
 
         EquipBaseUI equipBaseUIPrefab = Resources.Load<EquipBaseUI>("ui/Equip/equipBaseUI");

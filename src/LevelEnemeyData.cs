@@ -76,9 +76,9 @@ public class LevelEnemyData
       eData.bossNumGrowthAttributesED = new BaseEnemyData();
       eData.bossNumGrowthAttributesED.SetData(monsterConfig.bossNumGrowthAttributes);
 
-      BaseEnemyData _BaseEnmeyData;
-      BaseRoleData lastEnmeyData;
-      lastEnmeyData = eData.lastEnemyData = _BaseEnmeyData = new BaseEnemyData();
+      BaseEnemyData _BaseEnemyData;
+      BaseRoleData lastEnemyData;
+      lastEnemyData = eData.lastEnemyData = _BaseEnemyData = new BaseEnemyData();
 
       BaseRoleData baseE = eData.baseEnemyData;
       BaseRoleData layerE = eData.layerGrowthEnemyData;
@@ -91,17 +91,17 @@ public class LevelEnemyData
       {
         // Boss-count growth counts how many whole bossLayers[0] steps have been reached. Example:
         // step 10 at floor 25 gives 2.
-        _BaseEnmeyData[i + 1] = monsterConfig.initAttributes[i] + l * monsterConfig.layerGrowthAttributes[i] + (int)(levelLayer / bossBaseLayerM) * monsterConfig.bossNumGrowthAttributes[i];
+        _BaseEnemyData[i + 1] = monsterConfig.initAttributes[i] + l * monsterConfig.layerGrowthAttributes[i] + (int)(levelLayer / bossBaseLayerM) * monsterConfig.bossNumGrowthAttributes[i];
         // The attribute rate is applied only to the live panel. The cache copied next keeps the
         // unscaled value, so UpdateDatas drops the rate.
-        lastEnmeyData[i + 1] *= monsterAttrRate;
-        eData.cacheLastEnemyData[i + 1] = _BaseEnmeyData[i + 1];
+        lastEnemyData[i + 1] *= monsterAttrRate;
+        eData.cacheLastEnemyData[i + 1] = _BaseEnemyData[i + 1];
       }
       // HP starts equal to HPMax.
-      _BaseEnmeyData[0] = _BaseEnmeyData[1];
-      eData.cacheLastEnemyData[0] = _BaseEnmeyData[1];
+      _BaseEnemyData[0] = _BaseEnemyData[1];
+      eData.cacheLastEnemyData[0] = _BaseEnemyData[1];
 
-      _BaseEnmeyData.ClampAll();
+      _BaseEnemyData.ClampAll();
 
       return eData;
     }
@@ -359,9 +359,9 @@ public class LevelBossData : LevelEnemyData
 
       eData.layerGrowthEnemyData = new BaseEnemyData(bossConfigData.bossNumGrowthAttributes);
 
-      BaseEnemyData _BaseEnmeyData;
-      BaseRoleData lastEnmeyData;
-      lastEnmeyData = eData.lastEnemyData = _BaseEnmeyData = new BaseEnemyData();
+      BaseEnemyData _BaseEnemyData;
+      BaseRoleData lastEnemyData;
+      lastEnemyData = eData.lastEnemyData = _BaseEnemyData = new BaseEnemyData();
 
       int d = levelLayer / bossBaseLayerM;
 
@@ -375,14 +375,14 @@ public class LevelBossData : LevelEnemyData
       for (int i = 0; i < bossConfigData.initAttributes.Length; i++)
       {
         // A floor below bossBaseLayerM gives a negative growth term.
-        _BaseEnmeyData[i + 1] = (bossConfigData.initAttributes[i] + ((double)levelLayer / (double)bossBaseLayerM - 1) * bossConfigData.bossNumGrowthAttributes[i]);
-        lastEnmeyData[i + 1] *= monsterAttrRate;
-        eData.cacheLastEnemyData[i + 1] = _BaseEnmeyData[i + 1];
+        _BaseEnemyData[i + 1] = (bossConfigData.initAttributes[i] + ((double)levelLayer / (double)bossBaseLayerM - 1) * bossConfigData.bossNumGrowthAttributes[i]);
+        lastEnemyData[i + 1] *= monsterAttrRate;
+        eData.cacheLastEnemyData[i + 1] = _BaseEnemyData[i + 1];
       }
-      _BaseEnmeyData[0] = _BaseEnmeyData[1];
-      eData.cacheLastEnemyData[0] = _BaseEnmeyData[1];
+      _BaseEnemyData[0] = _BaseEnemyData[1];
+      eData.cacheLastEnemyData[0] = _BaseEnemyData[1];
 
-      _BaseEnmeyData.ClampAll();
+      _BaseEnemyData.ClampAll();
 
       return eData;
     }
@@ -408,9 +408,9 @@ public class LevelBossData : LevelEnemyData
 
     for (int i = bossLayers.Count - 1; i >= 0; i--)
     {
-      int buttleBaseLayerM = bossLayers[i];
+      int bossBaseLayerM = bossLayers[i];
       // A zero entry in bossLayers would throw here.
-      if (levelNum % buttleBaseLayerM == 0)
+      if (levelNum % bossBaseLayerM == 0)
       {
         int bossType = i + 1;
         bossTypeIndex = i;
@@ -423,7 +423,7 @@ public class LevelBossData : LevelEnemyData
         // types.
         if (bossConfigs != null && bossConfigs.Length > 0)
         {
-          bossBaseLayer = buttleBaseLayerM;
+          bossBaseLayer = bossBaseLayerM;
 
           if (bossConfigs.Length == 1) { return bossConfigs[0]; }
 

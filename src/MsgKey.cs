@@ -25,7 +25,7 @@ public class MsgKey
     public const string Battle_StartAuto = "Battle_StartAuto";
     public const string Battle_StopAuto = "Battle_StopAuto";
     public const string Battle_SetHeroIcon = "Battle_SetHeroIcon";
-    public const string Battle_AutoEnterNextLyaer = "Battle_AutoEnterNextLyaer";
+    public const string Battle_AutoEnterNextLayer = "Battle_AutoEnterNextLyaer";
     public const string Battle_ClickClearDragPathway = "Battle_ClickClearDragPathway";
     public const string Battle_IsShow_btnClearDragPathway = "Battle_IsShow_btnClearDragPathway";
     public const string Battle_OnSelectLevelSkill = "Battle_OnSelectLevelSkill";

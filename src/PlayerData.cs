@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class PlayerData : Saveable<PlayerData>
 {
-    public static string DonSaveField = "Test";
+    public static string DontSaveField = "Test";
     [SaveField(DefaultValue = 10)]
     public static int Lv = 12;
     [SaveField]

@@ -17,7 +17,7 @@ public class PlayerData_AllMapLevel
     /// Creates the map at layer 1 if missing, then overwrites the layer, so that default never
     /// survives this call.
     /// </summary>
-    public void UpdateMapSuccendLayer(int id, int currentMapLevelLayer)
+    public void UpdateMapSucceedLayer(int id, int currentMapLevelLayer)
     {
         var data = AddMap(id);
         data.mapLevelLayer = currentMapLevelLayer;

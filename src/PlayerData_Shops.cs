@@ -87,8 +87,8 @@ public class TimeSpanHelp
         // 86,400,000 maps to 1970-01-02 08:00.
         long t = timestamp * 10000;
         DateTime dateTimeStart = new DateTime(1970, 1, 1, 8, 0, 0);
-        long tricks = dateTimeStart.Ticks + t;
-        DateTime result = new DateTime(tricks);
+        long ticks = dateTimeStart.Ticks + t;
+        DateTime result = new DateTime(ticks);
         return result;
     }
 

@@ -13,7 +13,7 @@ public class TestSettingRoleParamUI : MonoBehaviour
     private Toggle togHero;
     private Toggle togMonster;
     private Transform testView;
-    private Transform btnOpenSetBossSkiil;
+    private Transform btnOpenSetBossSkill;
     private Transform debugSetBossSkills;
     private Button btnOpen;
     private ItemAry<ParamItem> itemAry;
@@ -38,12 +38,12 @@ public class TestSettingRoleParamUI : MonoBehaviour
         togHero = transform.Find("testView/changeTargets/togHero").GetComponent<Toggle>();
         togMonster = transform.Find("testView/changeTargets/togMonster").GetComponent<Toggle>();
         testView = transform.Find("testView");
-        btnOpenSetBossSkiil = transform.Find("btnOpenSetBossSkiil");
+        btnOpenSetBossSkill = transform.Find("btnOpenSetBossSkiil");
         debugSetBossSkills = transform.Find("DebugSetBossSkills");
         btnOpen = transform.Find("btnOpen").GetComponent<Button>();
         itemAry = new ItemAry<ParamItem>(paramParent);
         // Boss-skill controls start hidden and appear only on the open message.
-        btnOpenSetBossSkiil.gameObject.SetActive(false);
+        btnOpenSetBossSkill.gameObject.SetActive(false);
         debugSetBossSkills.gameObject.SetActive(false);
     }
 
@@ -90,13 +90,13 @@ public class TestSettingRoleParamUI : MonoBehaviour
     private void Battle_Test_ClearBossSkillIds()
     {
         // Clearing boss skills also hides their controls.
-        btnOpenSetBossSkiil.gameObject.SetActive(false);
+        btnOpenSetBossSkill.gameObject.SetActive(false);
         debugSetBossSkills.gameObject.SetActive(false);
     }
 
     private void Battle_Test_OpenOrClose_SetBossSkill()
     {
-        btnOpenSetBossSkiil.gameObject.SetActive(true);
+        btnOpenSetBossSkill.gameObject.SetActive(true);
     }
 
     private void Battle_SetAttackGrid(LevelEnemyData arg1)

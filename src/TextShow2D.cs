@@ -20,7 +20,7 @@ public class TextShow2D : MonoBehaviour
     public float animatorTime = 0.6f; //动画播放时间
     public Ease easeType = Ease.Linear; //动画类型
     public float randomX = 128; //随机 X 偏移范围 补偿
-    public float aniamtorScaleTime = 0.3f;
+    public float animatorScaleTime = 0.3f;
 
     public bool isAnimatorScale = false;
     public PrefabText[] prefabTexts = new PrefabText[1]; //不同类型的预制体
@@ -117,7 +117,7 @@ public class TextShow2D : MonoBehaviour
                 textCpt.transform.localScale = Vector3.zero;
                 // Scales up to the prefab's own scale rather than to one, so prefabs authored at
                 // another scale keep their size.
-                textCpt.transform.DOScale(prefabText.prefabText.transform.localScale, aniamtorScaleTime);
+                textCpt.transform.DOScale(prefabText.prefabText.transform.localScale, animatorScaleTime);
             }
 
             // The random horizontal shift lies in [-randomX/2, +randomX/2]; with the default of

@@ -20,7 +20,7 @@ public class TextShow3D : MonoBehaviour
     public Vector3 lookAtDir = Vector3.up; //看向摄像机 方向
     public Ease easeType = Ease.Linear; //动画类型
     public float randomX = 3; //随机 X 偏移范围 补偿
-    public float aniamtorScaleTime = 0.3f;
+    public float animatorScaleTime = 0.3f;
 
     public bool isAnimatorScale = false;
     public PrefabText[] prefabTexts = new PrefabText[1]; //不同类型的预制体
@@ -72,7 +72,7 @@ public class TextShow3D : MonoBehaviour
             if (isAnimatorScale)
             {
                 textCpt.transform.localScale = Vector3.zero;
-                textCpt.transform.DOScale(prefabText.prefabText.transform.localScale, aniamtorScaleTime);
+                textCpt.transform.DOScale(prefabText.prefabText.transform.localScale, animatorScaleTime);
             }
 
             // The random X shift is in local units: with randomX of 3 it falls between -1.5 and

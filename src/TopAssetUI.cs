@@ -49,19 +49,19 @@ public class TopAssetUI : MonoBehaviour
             this.anmTime = anmTime;
         }
 
-        public void SetData(long targetValua, bool isPlayAnm = true)
+        public void SetData(long targetValue, bool isPlayAnm = true)
         {
             if (isPlayAnm)
             {
                 // An unchanged value starts no tween, so repeated broadcasts with the same total
                 // do nothing.
-                isAnm = targetValua != cacheValue;
+                isAnm = targetValue != cacheValue;
                 if (isAnm)
                 {
-                    TextAnm(text, cacheValue, targetValua);
+                    TextAnm(text, cacheValue, targetValue);
                     // cacheValue jumps to the target at once; a second call during the animation
                     // counts up from this new target, not from the number on screen.
-                    cacheValue = targetValua;
+                    cacheValue = targetValue;
                 }
             }
             else
@@ -71,8 +71,8 @@ public class TopAssetUI : MonoBehaviour
                 {
                     tweenerCore.Kill();
                 }
-                text.SetText(targetValua.ToString());
-                cacheValue = targetValua;
+                text.SetText(targetValue.ToString());
+                cacheValue = targetValue;
             }
         }
 
