@@ -53,7 +53,7 @@ public class PlayerData_AllMapLevel
         }
     }
 
-    internal int GetSucceendMapCount()
+    internal int GetSucceedMapCount()
     {
         if (maps != null && maps.Count > 0)
         {

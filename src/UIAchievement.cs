@@ -156,7 +156,7 @@ public class UIAchievement : UIBase
                     break;
                 case 2: //通过多少个关卡 param 1 一个大关卡为一个
                     taskText = string.Format(taskText, taskConfig.param1);
-                    currentCount = PlayerData.allMapLevel.GetSucceendMapCount();
+                    currentCount = PlayerData.allMapLevel.GetSucceedMapCount();
                     taskProgress = currentCount / (float)taskConfig.param1;
                     imgProgressBar.fillAmount = taskProgress;
                     stringBuilder.Clear();
