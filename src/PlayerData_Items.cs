@@ -19,7 +19,7 @@ public class PlayerData_Items
         var data = items.FirstOrDefault(x => x.itemID == itemID);
         if (data != null)
         {
-            data.AddEquipNum(addCount);
+            data.AddItemNum(addCount);
             return;
         }
         var playerData_Item = new PlayerData_Item() { itemID = itemID, itemCount = addCount };
@@ -71,11 +71,11 @@ public class PlayerData_Item
             return null;
     }
 
-    public void AddEquipNum(int value = 1)
+    public void AddItemNum(int value = 1)
     {
         itemCount += value;
     }
-    public void ReduceEquipNum(int value = 1)
+    public void ReduceItemNum(int value = 1)
     {
         itemCount -= value;
     }

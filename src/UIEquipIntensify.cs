@@ -247,7 +247,7 @@ public class UIEquipIntensify : UIBase
     {
       if (consumablesEquip.itemData != null)
       {
-        consumablesEquip.itemData.ReduceEquipNum(consumablesEquip.currentUseCount);
+        consumablesEquip.itemData.ReduceItemNum(consumablesEquip.currentUseCount);
       }
       else if (consumablesEquip.equipData != null)
       {
