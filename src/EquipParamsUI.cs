@@ -11,7 +11,7 @@ using static UnitConfigHelper;
 public class EquipParamsUI : MonoBehaviour
 {
     private ItemAry<ParamItem> itemAry_ParamItem;
-    private readonly StringBuilder stringBuilder2 = new StringBuilder();
+    private readonly StringBuilder stringBuilder = new StringBuilder();
 
     private void Awake()
     {
@@ -71,38 +71,38 @@ public class EquipParamsUI : MonoBehaviour
     /// <summary>
     /// infos holds attribute id, value type and value; type 0 means a ratio shown as a percentage.
     /// </summary>
-    private string ShowEquipEffectInfo(float[] infos, bool isUnlock, int needStar, ParamItem itemBaseUI)
+    private string ShowEquipEffectInfo(float[] infos, bool isUnlock, int needStar, ParamItem paramItem)
     {
         if (infos == null || infos.Length == 0)
         {
             return "";
         }
-        stringBuilder2.Clear();
+        stringBuilder.Clear();
         // An unknown attribute id leaves attribute null, and the row stays hidden.
         ConfigManager.Attributes.TryGetValue((int)infos[0], out Configs.Attribute attribute);
         if (attribute != null)
         {
             if (needStar > 0)
             {
-                itemBaseUI.ShowStar(needStar);
+                paramItem.ShowStar(needStar);
             }
-            stringBuilder2.Append(attribute.attributeName).Append(": +");
+            stringBuilder.Append(attribute.attributeName).Append(": +");
 
             if (infos[1] == 0)
             {
                 // A ratio of 0.125 shows as "12.50%".
-                stringBuilder2.Append((infos[2] * 100).ToString("F2")).Append("%");
+                stringBuilder.Append((infos[2] * 100).ToString("F2")).Append("%");
             }
             else
             {
-                stringBuilder2.Append(infos[2]);
+                stringBuilder.Append(infos[2]);
             }
             if (!isUnlock)
             {
-                stringBuilder2.Append("<color=#03D5E6>").Append("（未激活）</color>");
+                stringBuilder.Append("<color=#03D5E6>").Append("（未激活）</color>");
             }
-            itemBaseUI.SetParamText(stringBuilder2.ToString());
-            return stringBuilder2.ToString();
+            paramItem.SetParamText(stringBuilder.ToString());
+            return stringBuilder.ToString();
         }
         return "";
     }

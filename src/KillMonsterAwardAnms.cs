@@ -178,10 +178,9 @@ public class KillMonsterAwardAnms : MonoBehaviour
 
 
     /// <summary>
-    /// arg1 is the item id and arg2 the count. The first hidden slot is used. When every slot is
-    /// busy, the pickup shows no animation.
+    /// The first hidden slot is used. When every slot is busy, the pickup shows no animation.
     /// </summary>
-    private void Battle_OnAdd_Item(int arg1, int arg2)
+    private void Battle_OnAdd_Item(int itemID, int itemCount)
     {
         foreach (var item in itemAry_EquipSlot.items)
         {
@@ -189,8 +188,8 @@ public class KillMonsterAwardAnms : MonoBehaviour
             {
                 PlayerData_Item data = new PlayerData_Item() 
                 { 
-                    itemID = arg1,
-                    itemCount = arg2
+                    itemID = itemID,
+                    itemCount = itemCount
                 };
                 item.UpdateEquipUI(data);
                 item.Set_textEquipCount(data.itemCount);
@@ -241,7 +240,7 @@ public class KillMonsterAwardAnms : MonoBehaviour
 
 
     TweenerCore<Vector3, Vector3, VectorOptions> tweenerCore_anmCoin;
-    private void Battle_OnAddCoin(int arg1)
+    private void Battle_OnAddCoin(int amount)
     {
         // Completing the running tween fires its OnComplete, which hides the panel. The panel is
         // then shown again and restarted, so two tweens never drive it at once. The first call has
@@ -252,7 +251,7 @@ public class KillMonsterAwardAnms : MonoBehaviour
         // 1.4s. So pickups that arrive together start at different heights.
         anmCoin.anchoredPosition3D = beginPoint + Vector3.up * 50f;
         anmCoin.gameObject.SetActive(true);
-        textCoin.SetText("+" + arg1.ToString());
+        textCoin.SetText("+" + amount.ToString());
         tweenerCore_anmCoin = anmCoin.DOAnchorPos3D(endPoint, animationTime + 0.2f).SetEase(easeType).OnComplete(() =>
         {
             anmCoin.gameObject.SetActive(false);
@@ -261,12 +260,12 @@ public class KillMonsterAwardAnms : MonoBehaviour
 
 
     TweenerCore<Vector3, Vector3, VectorOptions> tweenerCore_anmExp;
-    private void Battle_OnAddExp(int arg1)
+    private void Battle_OnAddExp(int amount)
     {
         tweenerCore_anmExp?.Complete();
         anmExp.anchoredPosition3D = beginPoint;
         anmExp.gameObject.SetActive(true);
-        textExp.SetText("+" + arg1.ToString());
+        textExp.SetText("+" + amount.ToString());
         tweenerCore_anmExp = anmExp.DOAnchorPos3D(endPoint, animationTime).SetEase(easeType).OnComplete(() =>
         {
             anmExp.gameObject.SetActive(false);
@@ -275,12 +274,12 @@ public class KillMonsterAwardAnms : MonoBehaviour
 
 
     TweenerCore<Vector3, Vector3, VectorOptions> tweenerCore_anmDiamond;
-    private void Battle_OnAddDiamond(int arg1)
+    private void Battle_OnAddDiamond(int amount)
     {
         tweenerCore_anmDiamond?.Complete();
         anmDiamond.anchoredPosition3D = beginPoint + Vector3.up * 100f;
         anmDiamond.gameObject.SetActive(true);
-        textDiamond.SetText("+" + arg1.ToString());
+        textDiamond.SetText("+" + amount.ToString());
         tweenerCore_anmDiamond = anmDiamond.DOAnchorPos3D(endPoint, animationTime + 0.4f).SetEase(easeType).OnComplete(() =>
         {
             anmDiamond.gameObject.SetActive(false);

@@ -83,7 +83,7 @@ public class LevelEnemyData
       BaseRoleData baseE = eData.baseEnemyData;
       BaseRoleData layerE = eData.layerGrowthEnemyData;
       // Growth per floor starts at floor 1, so floor 1 gets none.
-      int l = levelLayer - 1;
+      int growthLayers = levelLayer - 1;
       double bossBaseLayerM = BattleDataManager.Instance.mapConfig.bossLayers[0];
       double monsterAttrRate = BattleDataManager.Instance.mapConfig.monsterAttrRate;
       eData.cacheLastEnemyData = new BaseEnemyData();
@@ -91,7 +91,7 @@ public class LevelEnemyData
       {
         // Boss-count growth counts how many whole bossLayers[0] steps have been reached. Example:
         // step 10 at floor 25 gives 2.
-        _BaseEnemyData[i + 1] = monsterConfig.initAttributes[i] + l * monsterConfig.layerGrowthAttributes[i] + (int)(levelLayer / bossBaseLayerM) * monsterConfig.bossNumGrowthAttributes[i];
+        _BaseEnemyData[i + 1] = monsterConfig.initAttributes[i] + growthLayers * monsterConfig.layerGrowthAttributes[i] + (int)(levelLayer / bossBaseLayerM) * monsterConfig.bossNumGrowthAttributes[i];
         // The attribute rate is applied only to the live panel. The cache copied next keeps the
         // unscaled value, so UpdateDatas drops the rate.
         lastEnemyData[i + 1] *= monsterAttrRate;

@@ -261,11 +261,11 @@ public class PlayerData_BattleAD
             // fresh Init after the clock recovers clears the error again.
             var lastTime = TimeSpanHelp.GetDateTimeMilliseconds(lastResetTime);
             var datetime = System.DateTime.Now;
-            var sub = TimeSpanHelp.GetTimeStampMilliseconds(datetime);
+            var nowStamp = TimeSpanHelp.GetTimeStampMilliseconds(datetime);
             // A current stamp below the stored one means the device clock was set back. The counts
             // are reset and the error is kept for HasErrorTime, so winding the clock back cannot
             // restore used views.
-            if (sub < lastResetTime)
+            if (nowStamp < lastResetTime)
             {
                 errorInfo = "时间异常！";
                 ResetAllAdNum();
@@ -354,10 +354,10 @@ public class PlayerData_Currency
         return canCost;
     }
 
-    internal void Add(int coin, bool isNotify = true)
+    internal void Add(int addValue, bool isNotify = true)
     {
         // The absolute value is added, so a negative amount still increases the balance.
-        value += Mathf.Abs(coin);
+        value += Mathf.Abs(addValue);
         if (isNotify)
         {
             Messenger.Broadcast("UpdateTopAssetUI");

@@ -10,7 +10,7 @@ public class TestEquipListHelp : MonoBehaviour
 {
     [SerializeField] Transform paramParent;
     ItemAry<ParamItem> itemAry;
-    UIEquipList uIEquipList;
+    UIEquipList uiEquipList;
 
     void Awake()
     {
@@ -25,7 +25,7 @@ public class TestEquipListHelp : MonoBehaviour
 
     void Start()
     {
-        uIEquipList = GetComponentInParent<UIEquipList>();
+        uiEquipList = GetComponentInParent<UIEquipList>();
         UpdateShow();
     }
 
@@ -36,22 +36,22 @@ public class TestEquipListHelp : MonoBehaviour
         itemAry.UpdateItemCount(14);
         itemAry.SetActiveAll(false);
         int index = 0;
-        foreach (var configA in ConfigManager.Equips.Values)
+        foreach (var equipConfig in ConfigManager.Equips.Values)
         {
             var item = itemAry.GetItem(index);
-            item.SetData(configA);
+            item.SetData(equipConfig);
             item.onClick = OnClick_Item;
             item.SetActive(true);
             index++;
         }
     }
 
-    private void OnClick_Item(ParamItem obj)
+    private void OnClick_Item(ParamItem item)
     {
         // Null when this panel is not under a UIEquipList, so clicks are ignored there.
-        if (uIEquipList != null)
+        if (uiEquipList != null)
         {
-            uIEquipList.TestAddEquip(obj.equipConfig.equipId);
+            uiEquipList.TestAddEquip(item.equipConfig.equipId);
         }
     }
 

@@ -99,7 +99,7 @@ public class TestSettingRoleParamUI : MonoBehaviour
         btnOpenSetBossSkill.gameObject.SetActive(true);
     }
 
-    private void Battle_SetAttackGrid(LevelEnemyData arg1)
+    private void Battle_SetAttackGrid(LevelEnemyData enemyData)
     {
         btnOpen.gameObject.SetActive(true);
     }
@@ -110,17 +110,17 @@ public class TestSettingRoleParamUI : MonoBehaviour
         btnOpen.gameObject.SetActive(false);
     }
 
-    private void OnTog_Monster(bool arg0)
+    private void OnTog_Monster(bool isOn)
     {
-        if (arg0)
+        if (isOn)
         {
             UpdateShow(battlePlayPK.actorMonster.enemyData.lastEnemyData, battlePlayPK.actorMonster);
         }
     }
 
-    private void OnTog_Hero(bool arg0)
+    private void OnTog_Hero(bool isOn)
     {
-        if (arg0)
+        if (isOn)
         {
             UpdateShow(battlePlayPK.actorHero.heroBattleData.battleLastRoleData, battlePlayPK.actorHero);
         }
@@ -149,7 +149,7 @@ public class TestSettingRoleParamUI : MonoBehaviour
         }
     }
 
-    private void OnClick_Item(bool obj)
+    private void OnClick_Item(bool isAdd)
     {
         // Rebuilds from the same data object, so new values show only if that object reflects the
         // change.

@@ -152,8 +152,8 @@ public class TextShow2D : MonoBehaviour
     {
         // The instance is activated here because pooled texts stay active and are hidden only by
         // zero scale.
-        var newTimer = Object.Instantiate(prefabText);
-        newTimer.gameObject.SetActive(true);
-        return newTimer;
+        var newText = Object.Instantiate(prefabText);
+        newText.gameObject.SetActive(true);
+        return newText;
     }
 }

@@ -47,7 +47,7 @@ public class TextShow3D : MonoBehaviour
         Messenger.RemoveListener<Vector3, int, int>(nameof(ShowNumberText), ShowNumberText);
     }
 
-    void ShowNumberText(Vector3 arg1, int arg2, int typeIndex)
+    void ShowNumberText(Vector3 point, int value, int typeIndex)
     {
         // Creates queues up to typeIndex so the pool can be indexed by type; negative indices fall
         // through to the range check.
@@ -65,8 +65,8 @@ public class TextShow3D : MonoBehaviour
             textCpt.transform.SetParent(this.transform, false);
             // The world position is set after parenting with worldPositionStays false, so the text
             // lands exactly on the given point.
-            textCpt.transform.position = arg1;
-            textCpt.text = arg2.ToString();
+            textCpt.transform.position = point;
+            textCpt.text = value.ToString();
             // Pooled texts are deactivated on completion, so each reuse has to turn them back on.
             textCpt.gameObject.SetActive(true);
             if (isAnimatorScale)

@@ -86,7 +86,7 @@ namespace JalleLix
         {
             // GUILayout.Window returns the rect after dragging and layout, so assigning it back
             // keeps the move. windowID must differ from other IMGUI windows.
-            windowRect = GUILayout.Window(windowID, windowRect, GuiWindow_1, "Time Scale");
+            windowRect = GUILayout.Window(windowID, windowRect, GuiWindow, "Time Scale");
         }
 
         bool isSetFontSize;
@@ -95,7 +95,7 @@ namespace JalleLix
         float runSpeed;
         string btnContent = "";
 
-        void GuiWindow_1(int id)
+        void GuiWindow(int id)
         {
             if (!isSetFontSize)
             {

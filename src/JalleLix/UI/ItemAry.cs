@@ -42,9 +42,9 @@ namespace JalleLix.UI
             {
                 var item = parent.GetChild(i);
 
-                T itemTow = new T();
-                itemTow.InitFind(item);
-                ary[i] = itemTow;
+                T newItem = new T();
+                newItem.InitFind(item);
+                ary[i] = newItem;
             }
             return ary.ToList();
         }
