@@ -168,8 +168,7 @@ public class BaseRoleData {
         for (int i = 0; i < strList.Length; i++) {
             // Fields that do not parse become 0 rather than failing. For example, "100,x,60" gives
             // 100, 0, 60. Fewer than 13 fields makes SetData throw.
-            double temp = 0;
-            double.TryParse(strList[i], out temp);
+            double.TryParse(strList[i], out double temp);
             datas[i] = temp;
         }
         SetData(datas);
@@ -329,5 +328,5 @@ public class BaseRoleData {
     /// Calculates the reflect value back to the attacker.
     /// </summary>
     public double Get_ReflectValue(double lastDamage) => 
-        lastDamage * (reflect * 0.009999999776482582) + 0;
+        lastDamage * (reflect * 0.01f);
 }

@@ -191,7 +191,7 @@ public class ConfigManager
             if (isDictionary)
             {
                 //如果获取的是字典类型，需要处理Key
-                var attributes = item.GetCustomAttributes((typeof(ConfigKey)), true);
+                var attributes = item.GetCustomAttributes(typeof(ConfigKey), true);
 
                 if (attributes.Length == 0)
                 {

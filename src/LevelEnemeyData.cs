@@ -59,8 +59,7 @@ public class LevelEnemyData
   {
     var monsters = ConfigManager.Monsters;
     if (monsters == null) { return null; }
-    Configs.Monster monsterConfig = null;
-    monsters.TryGetValue(monsterID, out monsterConfig);
+    monsters.TryGetValue(monsterID, out Configs.Monster monsterConfig);
     if (monsterConfig != null)
     {
 
@@ -80,8 +79,6 @@ public class LevelEnemyData
       BaseRoleData lastEnemyData;
       lastEnemyData = eData.lastEnemyData = _BaseEnemyData = new BaseEnemyData();
 
-      BaseRoleData baseE = eData.baseEnemyData;
-      BaseRoleData layerE = eData.layerGrowthEnemyData;
       // Growth per floor starts at floor 1, so floor 1 gets none.
       int growthLayers = levelLayer - 1;
       double bossBaseLayerM = BattleDataManager.Instance.mapConfig.bossLayers[0];
@@ -197,8 +194,7 @@ public class LevelEnemyData
     // 获取英雄属性
     BaseRoleData pData = heroLevelData.battleLastRoleData;
 
-    BeHurtInfo hurtInfo;
-    hurtInfo = new BeHurtInfo();
+    BeHurtInfo hurtInfo = new BeHurtInfo();
 
     bool isDodge = lastEnemyData.IsDodge();
     if (isDodge)
@@ -239,8 +235,7 @@ public class LevelEnemyData
 
     BaseRoleData pData = heroLevelData.battleLastRoleData;
 
-    BeHurtInfo hurtInfo;
-    hurtInfo = new BeHurtInfo();
+    BeHurtInfo hurtInfo = new BeHurtInfo();
     hurtInfo.attackType = skill_ID;
 
     hurtInfo.lastDamage = skillDamage;
@@ -261,8 +256,7 @@ public class LevelEnemyData
 
     BaseRoleData pData = heroLevelData.battleLastRoleData;
 
-    BeHurtInfo hurtInfo;
-    hurtInfo = new BeHurtInfo();
+    BeHurtInfo hurtInfo = new BeHurtInfo();
     hurtInfo.attackType = skill_ID;
 
     bool isDodge = lastEnemyData.IsDodge();
@@ -365,17 +359,13 @@ public class LevelBossData : LevelEnemyData
 
       int d = levelLayer / bossBaseLayerM;
 
-      BaseRoleData baseE = eData.baseEnemyData;
-      BaseRoleData layerE = eData.layerGrowthEnemyData;
-      int l = levelLayer - 1;
-
       double steps = BattleDataManager.Instance.mapConfig.bossLayers[0];
       double monsterAttrRate = BattleDataManager.Instance.mapConfig.monsterAttrRate;
       eData.cacheLastEnemyData = new BaseEnemyData();
       for (int i = 0; i < bossConfigData.initAttributes.Length; i++)
       {
         // A floor below bossBaseLayerM gives a negative growth term.
-        _BaseEnemyData[i + 1] = (bossConfigData.initAttributes[i] + ((double)levelLayer / (double)bossBaseLayerM - 1) * bossConfigData.bossNumGrowthAttributes[i]);
+        _BaseEnemyData[i + 1] = (bossConfigData.initAttributes[i] + ((double)levelLayer / bossBaseLayerM - 1) * bossConfigData.bossNumGrowthAttributes[i]);
         lastEnemyData[i + 1] *= monsterAttrRate;
         eData.cacheLastEnemyData[i + 1] = _BaseEnemyData[i + 1];
       }

@@ -288,7 +288,7 @@ public class PlayerData_BattleAD
         battleAuto_AdCount = 0;
         for (var i = 0; i < battleSpeed_AdCounts.Count; i++)
         {
-            battleSpeed_AdCounts[i] = (int)(i == (int)Battle_OnClickSpeed.NormalSpeed ? 1 : 0);
+            battleSpeed_AdCounts[i] = i == (int)Battle_OnClickSpeed.NormalSpeed ? 1 : 0;
         }
     }
     private void UpdateLastResetTime()

@@ -88,8 +88,7 @@ public class TimeSpanHelp
         long t = timestamp * 10000;
         DateTime dateTimeStart = new DateTime(1970, 1, 1, 8, 0, 0);
         long ticks = dateTimeStart.Ticks + t;
-        DateTime result = new DateTime(ticks);
-        return result;
+        return new DateTime(ticks);
     }
 
     public static long GetTimeStampMilliseconds(DateTime dt)

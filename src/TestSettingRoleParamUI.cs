@@ -144,7 +144,7 @@ public class TestSettingRoleParamUI : MonoBehaviour
                 var data = baseRoleData[i];
                 item.SetData(configA, data, battleActor);
                 item.onClickChange = OnClick_Item;
-                item.SetActive(true); ;
+                item.SetActive(true);
             }
         }
     }
@@ -187,20 +187,16 @@ public class TestSettingRoleParamUI : MonoBehaviour
         private void OnClick_btnAdd()
         {
             double.TryParse(inputField.text, out double v);
-            var a = v;
             // The sign comes from the button, not the input: entering -5 and pressing Add adds 5.
             // Unparsable input gives 0.
-            a = Math.Abs(a);
-            ChangeParam(a);
+            ChangeParam(Math.Abs(v));
             onClickChange?.Invoke(true);
         }
 
         private void OnClick_btnReduce()
         {
             double.TryParse(inputField.text, out double v);
-            var a = v;
-            a = -Math.Abs(a);
-            ChangeParam(a);
+            ChangeParam(-Math.Abs(v));
             onClickChange?.Invoke(false);
         }
 

@@ -95,7 +95,6 @@ public class TextShow3D : MonoBehaviour
     Text CreateNewText(Text prefabText)
     {
         // No SetActive call is made here; the caller activates the text right after creation.
-        var newTimer = Instantiate(prefabText);
-        return newTimer;
+        return Instantiate(prefabText);
     }
 }
