@@ -146,7 +146,7 @@ public class BaseRoleData {
     }
 
     /// <summary>
-    /// This must match the number of cases in the indexer and the loop bound in ClampAll.
+    /// This must match the number of cases in the indexer.
     /// </summary>
     public int paramLength => 14;
 
@@ -194,7 +194,7 @@ public class BaseRoleData {
         ClampHp();
         // Starts at 2 because HP and HPMax were handled above. ConfigManager.Attributes must use
         // the indexer order and hold at least 14 entries.
-        for (int i = 2; i < 14; i++)
+        for (int i = 2; i < paramLength; i++)
         {
             Configs.Attribute attribute = ConfigManager.Attributes[i];
             this[i] = MathfHelp.Clamp(this[i], attribute.min, attribute.max == 0 ? Int32.MaxValue : attribute.max);

@@ -211,7 +211,7 @@ public class EquipBaseUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     /// <param name="eventData"></param>
     public void OnPointerClick(PointerEventData eventData)
     {
-        MonoSingleton<SoundManager>.Instance.PlaySound("btn_");
+        MonoSingleton<SoundManager>.Instance.PlaySound(AudioPaths.btn_);
         onClickUp?.Invoke(this);
     }
 
