@@ -8,7 +8,7 @@ public class BaseRoleData {
     /// Crit multipliers are computed in GetCritResult without this constant; it is not read
     /// anywhere in this class.
     /// </summary>
-    public const float baseCritDamageRotio = 2f;
+    public const float baseCritDamageRatio = 2f;
     public double HP;
     public double HPMax;
     public double atk;
@@ -146,7 +146,7 @@ public class BaseRoleData {
     }
 
     /// <summary>
-    /// This must match the number of cases in the indexer and the loop bound in ClampAll.
+    /// This must match the number of cases in the indexer.
     /// </summary>
     public int paramLength => 14;
 
@@ -168,8 +168,7 @@ public class BaseRoleData {
         for (int i = 0; i < strList.Length; i++) {
             // Fields that do not parse become 0 rather than failing. For example, "100,x,60" gives
             // 100, 0, 60. Fewer than 13 fields makes SetData throw.
-            double temp = 0;
-            double.TryParse(strList[i], out temp);
+            double.TryParse(strList[i], out double temp);
             datas[i] = temp;
         }
         SetData(datas);
@@ -195,7 +194,7 @@ public class BaseRoleData {
         ClampHp();
         // Starts at 2 because HP and HPMax were handled above. ConfigManager.Attributes must use
         // the indexer order and hold at least 14 entries.
-        for (int i = 2; i < 14; i++)
+        for (int i = 2; i < paramLength; i++)
         {
             Configs.Attribute attribute = ConfigManager.Attributes[i];
             this[i] = MathfHelp.Clamp(this[i], attribute.min, attribute.max == 0 ? Int32.MaxValue : attribute.max);
@@ -329,5 +328,5 @@ public class BaseRoleData {
     /// Calculates the reflect value back to the attacker.
     /// </summary>
     public double Get_ReflectValue(double lastDamage) => 
-        lastDamage * (reflect * 0.009999999776482582) + 0;
+        lastDamage * (reflect * 0.01f);
 }

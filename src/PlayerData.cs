@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class PlayerData : Saveable<PlayerData>
 {
-    public static string DonSaveField = "Test";
+    public static string DontSaveField = "Test";
     [SaveField(DefaultValue = 10)]
     public static int Lv = 12;
     [SaveField]
@@ -261,11 +261,11 @@ public class PlayerData_BattleAD
             // fresh Init after the clock recovers clears the error again.
             var lastTime = TimeSpanHelp.GetDateTimeMilliseconds(lastResetTime);
             var datetime = System.DateTime.Now;
-            var sub = TimeSpanHelp.GetTimeStampMilliseconds(datetime);
+            var nowStamp = TimeSpanHelp.GetTimeStampMilliseconds(datetime);
             // A current stamp below the stored one means the device clock was set back. The counts
             // are reset and the error is kept for HasErrorTime, so winding the clock back cannot
             // restore used views.
-            if (sub < lastResetTime)
+            if (nowStamp < lastResetTime)
             {
                 errorInfo = "时间异常！";
                 ResetAllAdNum();
@@ -288,7 +288,7 @@ public class PlayerData_BattleAD
         battleAuto_AdCount = 0;
         for (var i = 0; i < battleSpeed_AdCounts.Count; i++)
         {
-            battleSpeed_AdCounts[i] = (int)(i == (int)Battle_OnClickSpeed.NormalSpeed ? 1 : 0);
+            battleSpeed_AdCounts[i] = i == (int)Battle_OnClickSpeed.NormalSpeed ? 1 : 0;
         }
     }
     private void UpdateLastResetTime()
@@ -354,10 +354,10 @@ public class PlayerData_Currency
         return canCost;
     }
 
-    internal void Add(int coin, bool isNotify = true)
+    internal void Add(int addValue, bool isNotify = true)
     {
         // The absolute value is added, so a negative amount still increases the balance.
-        value += Mathf.Abs(coin);
+        value += Mathf.Abs(addValue);
         if (isNotify)
         {
             Messenger.Broadcast("UpdateTopAssetUI");

@@ -13,7 +13,7 @@ public class TestSettingRoleParamUI : MonoBehaviour
     private Toggle togHero;
     private Toggle togMonster;
     private Transform testView;
-    private Transform btnOpenSetBossSkiil;
+    private Transform btnOpenSetBossSkill;
     private Transform debugSetBossSkills;
     private Button btnOpen;
     private ItemAry<ParamItem> itemAry;
@@ -38,12 +38,12 @@ public class TestSettingRoleParamUI : MonoBehaviour
         togHero = transform.Find("testView/changeTargets/togHero").GetComponent<Toggle>();
         togMonster = transform.Find("testView/changeTargets/togMonster").GetComponent<Toggle>();
         testView = transform.Find("testView");
-        btnOpenSetBossSkiil = transform.Find("btnOpenSetBossSkiil");
+        btnOpenSetBossSkill = transform.Find("btnOpenSetBossSkiil");
         debugSetBossSkills = transform.Find("DebugSetBossSkills");
         btnOpen = transform.Find("btnOpen").GetComponent<Button>();
         itemAry = new ItemAry<ParamItem>(paramParent);
         // Boss-skill controls start hidden and appear only on the open message.
-        btnOpenSetBossSkiil.gameObject.SetActive(false);
+        btnOpenSetBossSkill.gameObject.SetActive(false);
         debugSetBossSkills.gameObject.SetActive(false);
     }
 
@@ -90,16 +90,16 @@ public class TestSettingRoleParamUI : MonoBehaviour
     private void Battle_Test_ClearBossSkillIds()
     {
         // Clearing boss skills also hides their controls.
-        btnOpenSetBossSkiil.gameObject.SetActive(false);
+        btnOpenSetBossSkill.gameObject.SetActive(false);
         debugSetBossSkills.gameObject.SetActive(false);
     }
 
     private void Battle_Test_OpenOrClose_SetBossSkill()
     {
-        btnOpenSetBossSkiil.gameObject.SetActive(true);
+        btnOpenSetBossSkill.gameObject.SetActive(true);
     }
 
-    private void Battle_SetAttackGrid(LevelEnemyData arg1)
+    private void Battle_SetAttackGrid(LevelEnemyData enemyData)
     {
         btnOpen.gameObject.SetActive(true);
     }
@@ -110,17 +110,17 @@ public class TestSettingRoleParamUI : MonoBehaviour
         btnOpen.gameObject.SetActive(false);
     }
 
-    private void OnTog_Monster(bool arg0)
+    private void OnTog_Monster(bool isOn)
     {
-        if (arg0)
+        if (isOn)
         {
             UpdateShow(battlePlayPK.actorMonster.enemyData.lastEnemyData, battlePlayPK.actorMonster);
         }
     }
 
-    private void OnTog_Hero(bool arg0)
+    private void OnTog_Hero(bool isOn)
     {
-        if (arg0)
+        if (isOn)
         {
             UpdateShow(battlePlayPK.actorHero.heroBattleData.battleLastRoleData, battlePlayPK.actorHero);
         }
@@ -144,12 +144,12 @@ public class TestSettingRoleParamUI : MonoBehaviour
                 var data = baseRoleData[i];
                 item.SetData(configA, data, battleActor);
                 item.onClickChange = OnClick_Item;
-                item.SetActive(true); ;
+                item.SetActive(true);
             }
         }
     }
 
-    private void OnClick_Item(bool obj)
+    private void OnClick_Item(bool isAdd)
     {
         // Rebuilds from the same data object, so new values show only if that object reflects the
         // change.
@@ -187,20 +187,16 @@ public class TestSettingRoleParamUI : MonoBehaviour
         private void OnClick_btnAdd()
         {
             double.TryParse(inputField.text, out double v);
-            var a = v;
             // The sign comes from the button, not the input: entering -5 and pressing Add adds 5.
             // Unparsable input gives 0.
-            a = Math.Abs(a);
-            ChangeParam(a);
+            ChangeParam(Math.Abs(v));
             onClickChange?.Invoke(true);
         }
 
         private void OnClick_btnReduce()
         {
             double.TryParse(inputField.text, out double v);
-            var a = v;
-            a = -Math.Abs(a);
-            ChangeParam(a);
+            ChangeParam(-Math.Abs(v));
             onClickChange?.Invoke(false);
         }
 

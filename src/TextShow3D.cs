@@ -20,7 +20,7 @@ public class TextShow3D : MonoBehaviour
     public Vector3 lookAtDir = Vector3.up; //看向摄像机 方向
     public Ease easeType = Ease.Linear; //动画类型
     public float randomX = 3; //随机 X 偏移范围 补偿
-    public float aniamtorScaleTime = 0.3f;
+    public float animatorScaleTime = 0.3f;
 
     public bool isAnimatorScale = false;
     public PrefabText[] prefabTexts = new PrefabText[1]; //不同类型的预制体
@@ -47,7 +47,7 @@ public class TextShow3D : MonoBehaviour
         Messenger.RemoveListener<Vector3, int, int>(nameof(ShowNumberText), ShowNumberText);
     }
 
-    void ShowNumberText(Vector3 arg1, int arg2, int typeIndex)
+    void ShowNumberText(Vector3 point, int value, int typeIndex)
     {
         // Creates queues up to typeIndex so the pool can be indexed by type; negative indices fall
         // through to the range check.
@@ -65,14 +65,14 @@ public class TextShow3D : MonoBehaviour
             textCpt.transform.SetParent(this.transform, false);
             // The world position is set after parenting with worldPositionStays false, so the text
             // lands exactly on the given point.
-            textCpt.transform.position = arg1;
-            textCpt.text = arg2.ToString();
+            textCpt.transform.position = point;
+            textCpt.text = value.ToString();
             // Pooled texts are deactivated on completion, so each reuse has to turn them back on.
             textCpt.gameObject.SetActive(true);
             if (isAnimatorScale)
             {
                 textCpt.transform.localScale = Vector3.zero;
-                textCpt.transform.DOScale(prefabText.prefabText.transform.localScale, aniamtorScaleTime);
+                textCpt.transform.DOScale(prefabText.prefabText.transform.localScale, animatorScaleTime);
             }
 
             // The random X shift is in local units: with randomX of 3 it falls between -1.5 and
@@ -95,7 +95,6 @@ public class TextShow3D : MonoBehaviour
     Text CreateNewText(Text prefabText)
     {
         // No SetActive call is made here; the caller activates the text right after creation.
-        var newTimer = Instantiate(prefabText);
-        return newTimer;
+        return Instantiate(prefabText);
     }
 }
