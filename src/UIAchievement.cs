@@ -104,7 +104,7 @@ public class UIAchievement : UIBase
             if (taskConfigData.awardStone > 0)
             {
                 //增加石头
-                PlayerData.allItems.AddItem((short)BAG_TYPE.STONE, taskConfigData.awardStone);
+                PlayerData.allItems.AddItem((int)BAG_TYPE.STONE, taskConfigData.awardStone);
             }
 
             if (taskConfigData.awardEquip > 0)

@@ -24,8 +24,8 @@ public class UIBattleAttributeDesc : UIBase
 
     private void InitFind(Transform transform)
     {
-        heroInfoParent = transform.Find("view/heroInfoParent").GetComponent<Transform>();
-        monsterInfoParent = transform.Find("view/monsterInfoParent").GetComponent<Transform>();
+        heroInfoParent = transform.Find("view/heroInfoParent");
+        monsterInfoParent = transform.Find("view/monsterInfoParent");
         btnClose = transform.Find("btnClose").GetComponent<UIButton>();
         textHeroName = transform.Find("view/textHeroName").GetComponent<UIText>();
         textMonsterName = transform.Find("view/textMonsterName").GetComponent<UIText>();
@@ -116,15 +116,13 @@ public class UIBattleAttributeDesc : UIBase
         itemAry.UpdateItemCount(roleData.paramLength);
         itemAry.SetActiveAll(false);
         int i = 0;
-        int parmType = 0;
         for (int p = 2; p < roleData.paramLength; p++)
         {
             var item = itemAry.GetItem(i);
             item.SetActive(true);
             // The attribute index doubles as the E_AttributeID value passed to SetData for icon
             // and name lookup.
-            parmType = p;
-            item.SetData(parmType, roleData[p]);
+            item.SetData(p, roleData[p]);
             i += 1;
         }
     }
@@ -186,7 +184,7 @@ public class UIBattleAttributeDesc : UIBase
             imgIcon.SetNativeSize();
             stringBuilder.Clear();
             //传入参数是实际值一千倍
-            if (paramType == (int)E_AttributeID.生命恢复) { v = (double)(v * 0.001f); }
+            if (paramType == (int)E_AttributeID.生命恢复) { v = v * 0.001f; }
             string attributeName = ConfigManager.Attributes[paramType].attributeName;
             // The life attribute always shows the fixed label "生命" instead of its configured name.
             if (paramType == (int)E_AttributeID.生命)

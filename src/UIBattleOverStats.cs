@@ -91,7 +91,6 @@ public class UIBattleOverStats : UIBase
         itemAry.UpdateItemCount(roleData.paramLength);
         itemAry.SetActiveAll(false);
         int index = 0;
-        int attrType = 0;
         for (int type = 1; type < roleData.paramLength; type++)
         {
             if (type == 12)
@@ -101,8 +100,7 @@ public class UIBattleOverStats : UIBase
             UIBattleAttributeDesc.ItemAttribute item = itemAry.GetItem(index);
 
             item.SetActive(true);
-            attrType = type;
-            item.SetData(attrType, roleData[type]);
+            item.SetData(type, roleData[type]);
 
             index++;
         }
@@ -229,8 +227,8 @@ public class UIBattleOverStats : UIBase
         textReviveInfo = transform.Find("bg/textReviveInfo").GetComponent<UIText>();
         textKillBossInfo = transform.Find("bg/textKillBossInfo").GetComponent<UIText>();
 
-        skillCardParent = transform.Find("bg/skillCardParent").GetComponent<Transform>();
-        heroInfoParent = transform.Find("bg/heroInfoParent").GetComponent<Transform>();
+        skillCardParent = transform.Find("bg/skillCardParent");
+        heroInfoParent = transform.Find("bg/heroInfoParent");
         btnOpenOverAward = transform.Find("bg/btnOpenOverAward").GetComponent<UIButton>();
         if (itemArySkills == null)
         {

@@ -56,7 +56,7 @@ public class UIBattleSelectLayerAward : UIBase
     {
         textTitle1 = transform.Find("bg/textTitle1").GetComponent<Text>();
         textTitle2 = transform.Find("bg/textTitle2").GetComponent<Text>();
-        skillLayout = transform.Find("bg/skillLayout").GetComponent<Transform>();
+        skillLayout = transform.Find("bg/skillLayout");
         btnADRandom = transform.Find("bg/btnADRandom").GetComponent<UIButton>();
         imgADRandomSkillsCD = btnADRandom.transform.Find("imgADRandomSkillsCD").GetComponent<Image>();
         imgADRandomSkillsCD.gameObject.SetActive(false);

@@ -152,7 +152,7 @@ public class UIBattleSelectSkill : UIBase
     {
         textTitle1 = transform.Find("bg/textTitle1").GetComponent<Text>();
         textTitle2 = transform.Find("bg/textTitle2").GetComponent<Text>();
-        this.skillLayout = transform.Find("bg/skillLayout").GetComponent<Transform>();
+        this.skillLayout = transform.Find("bg/skillLayout");
         btnADRandomSkills = transform.Find("bg/btnADRandomSkills").GetComponent<UIButton>();
         imgADRandomSkillsCD = btnADRandomSkills.transform.Find("imgADRandomSkillsCD").GetComponent<Image>();
         imgADRandomSkillsCD.gameObject.SetActive(false);

@@ -274,7 +274,7 @@ public class UIBattleSkillDesc : UIBase {
         private void InitFind(Transform transform) {
             textRoleName = transform.Find("roleNameBg/textRoleName").GetComponent<UIText>();
             textSkillName = transform.Find("textSkillName").GetComponent<UIText>();
-            skillCardParent = transform.Find("skillCardParent").GetComponent<Transform>();
+            skillCardParent = transform.Find("skillCardParent");
             skillCardParentContentSizeFitter = transform.Find("skillCardParent").GetComponent<ContentSizeFitter>();
 
             textSkillDesc = transform.Find("textSkillDesc").GetComponent<UIText>();

@@ -165,9 +165,8 @@ public class UIBattleSpeedSetting : MonoBehaviour {
             var item =  itemAry_SpeedItem.GetItem(i);
 
             var speed = speeds[i];
-            int index = i;
 
-            item.SetData(speed, index);
+            item.SetData(speed, i);
             item.SetActive(true);
 
             item.onSelectItem =  OnSelectItem;

@@ -90,8 +90,7 @@ public class UICDKeyAward : UIBase {
             foreach (var equipId in cdkeyDatas.awardEquip) {
                 // Each equipment ID in the list is shown as its own slot with count 1; repeated
                 // IDs give repeated slots.
-                int count = 1;
-                playerData_Equips.Add(new PlayerData_Equip { equipCount = count, equipID = equipId });
+                playerData_Equips.Add(new PlayerData_Equip { equipCount = 1, equipID = equipId });
             }
         }
 
