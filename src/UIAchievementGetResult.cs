@@ -141,7 +141,7 @@ public class UIAchievementGetResult : UIBase
         {
             playerData_Items.Add(new PlayerData_Item()
             {
-                itemID = 1,//装备碎片id是1
+                itemID = (int)BAG_TYPE.STONE,//装备碎片id是1
                 itemCount = resultData.awardStone,//装备碎片奖励数量
             });
 

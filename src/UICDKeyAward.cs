@@ -97,7 +97,7 @@ public class UICDKeyAward : UIBase {
 
 
         if (cdkeyDatas.awardStone > 0) {
-            playerData_Items.Add(new PlayerData_Item { itemID = 1, itemCount = cdkeyDatas.awardStone });
+            playerData_Items.Add(new PlayerData_Item { itemID = (int)BAG_TYPE.STONE, itemCount = cdkeyDatas.awardStone });
         }
 
         this.ShowBattleGetEquips(playerData_Equips, playerData_Items);
