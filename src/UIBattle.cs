@@ -438,9 +438,9 @@ public class UIBattle : UIBase
     private void OnClick_btnRetreat()
     {
 
-        System.Action<bool> onResult = (isAtk) =>
+        System.Action<bool> onResult = (isRetreat) =>
         {
-            if (isAtk)
+            if (isRetreat)
             {
                 // A short wait makes the retreat show results almost at once. It uses the same
                 // rate rules as game over, and the prompt text states those rates.

@@ -94,8 +94,8 @@ public class UIBattleAttributeDesc : UIBase
 
         if (BattleDataManager.Instance.current_MonsterData != null)
         {
-            BaseRoleData monsterDatas = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
-            RefreshView(monsterItemAry, monsterDatas);
+            BaseRoleData monsterData = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
+            RefreshView(monsterItemAry, monsterData);
             textMonsterName.SetText(BattleActorMonster.monsterName);
         }
         else

@@ -119,7 +119,7 @@ public class UIBattleErrorAward : UIBase
             {
                 if (UnityEngine.Random.value >= rate) { break; }
             }
-            PlayerData_Equip item1 = last_GetEquips.AddEquip(item.equipID);
+            PlayerData_Equip addedEquip = last_GetEquips.AddEquip(item.equipID);
             rate -= 1;
             // After one granted unit the budget goes negative and the loop stops, so at most one
             // equip is ever granted.
@@ -138,7 +138,7 @@ public class UIBattleErrorAward : UIBase
                         if (UnityEngine.Random.value >= rate) { continue; }
                     }
 
-                    item1.AddEquipNum(1);
+                    addedEquip.AddEquipNum(1);
                     i--;
                     rate -= 1;
                     if (rate < 0) { break; }

@@ -73,8 +73,8 @@ public class UIBattleOverStats : UIBase
         imgQuality.sprite = spriteQuality;
         imgQuality.SetNativeSize();
 
-        Sprite spriteA = GameSettings.Instance.SA_MapAndHero.GetSprite(battleData.currentHeroConfig.heroActorName);
-        imgHeroIcon.sprite = spriteA;
+        Sprite spriteHero = GameSettings.Instance.SA_MapAndHero.GetSprite(battleData.currentHeroConfig.heroActorName);
+        imgHeroIcon.sprite = spriteHero;
         imgHeroIcon.SetNativeSize();
         ShowSkills(BattleSkillDatas.InstHeroSkill.dicSkillIdAndSkillDatas);
         ShowParams(itemAryParams, battleData.current_HeroData.battleLastRoleData);

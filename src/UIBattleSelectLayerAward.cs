@@ -123,22 +123,22 @@ public class UIBattleSelectLayerAward : UIBase
         for (int i = 0; i < listRandomIndexs.Count; i++)
         {
             int dataIndex = listRandomIndexs[i];
-            BattleLayerAwardData skillData = configLayerAwardDatas[dataIndex];
+            BattleLayerAwardData layerAwardData = configLayerAwardDatas[dataIndex];
             float valueRandom = UnityEngine.Random.Range(BattleDataManager.Instance.mapConfig.layerAddRandAttr[0], BattleDataManager.Instance.mapConfig.layerAddRandAttr[1]);
            
             valueRandom = (float)Math.Round(valueRandom, 2);
             
-            skillData.value = valueRandom;
+            layerAwardData.value = valueRandom;
             // The revive reward uses one twentieth of the roll. For example, a roll of 10 gives
             // +0.5.
-            if (skillData.type == 13)
+            if (layerAwardData.type == 13)
             {//复活
-                skillData.value = skillData.value / 20;
-                skillData.value = (float)Math.Round(skillData.value, 2);
+                layerAwardData.value = layerAwardData.value / 20;
+                layerAwardData.value = (float)Math.Round(layerAwardData.value, 2);
             }
 
             AwardItemUI item = skillItems.GetItem(i);
-            item.SetData(skillData);
+            item.SetData(layerAwardData);
             item.SetActive(true);
             item.onClickItem = OnClickItem;
         }
@@ -285,8 +285,8 @@ public class UIBattleSelectLayerAward : UIBase
             string desc = string.Format(layerAwardData.info, layerAwardData.value);
 
             textSkill_Info.SetText(desc);
-            Sprite spriteHeroA = Skill_IconHelp.GetSprite(layerAwardData.iconName);
-            imgSkill_Icon.sprite = spriteHeroA;
+            Sprite spriteIcon = Skill_IconHelp.GetSprite(layerAwardData.iconName);
+            imgSkill_Icon.sprite = spriteIcon;
             imgSkill_Icon.SetNativeSize();
         }
     }

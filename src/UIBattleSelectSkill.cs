@@ -43,22 +43,22 @@ public class UIBattleSelectSkill : UIBase
         internal void SetData(Skill skillConfig)
         {
             this.skillConfig = skillConfig;
-            Configs.Desc config_dec;
-            ConfigManager.Descs.TryGetValue(skillConfig.desc, out config_dec);
-            var desc = config_dec.cn;
+            Configs.Desc configDesc;
+            ConfigManager.Descs.TryGetValue(skillConfig.desc, out configDesc);
+            var desc = configDesc.cn;
             var skillSave = BattleSkillDatas.InstHeroSkill.GetSkillsBysKillId(skillConfig.skillId);
             // When effect[1] is 1 the value is used as is; otherwise it is treated as a ratio and
             // shown as a percent, so 0.25 becomes 25.
             var effectNum1 = skillConfig.effect[1] == 1 ? skillConfig.effect[2] : skillConfig.effect[2] * 100;
-            var descnum2 = "";
-            List<string> skills = new List<string>();
+            var effectText = "";
+            List<string> descValues = new List<string>();
             if (skillSave == null)
             {
-                descnum2 = effectNum1.ToString();
-                skills.Add(descnum2);
+                effectText = effectNum1.ToString();
+                descValues.Add(effectText);
                 if (skillConfig != null && skillConfig.status != null && skillConfig.status.Length >= 2)
                 {
-                    skills.Add(skillConfig.status[1].ToString());
+                    descValues.Add(skillConfig.status[1].ToString());
                 }
             }
             else
@@ -70,20 +70,20 @@ public class UIBattleSelectSkill : UIBase
                     // Shows current and next-level values as "old=>new"; with a base of 20 and
                     // rates 1 and 1.2 this reads "20=>24". If there is no next level the text
                     // stays empty.
-                    descnum2 = $"{effectNum1 * skillSave.configSkillLv.skillEffectRate}=>{effectNum1 * skillLv.skillEffectRate}";
+                    effectText = $"{effectNum1 * skillSave.configSkillLv.skillEffectRate}=>{effectNum1 * skillLv.skillEffectRate}";
                 }
-                skills.Add(descnum2);
+                descValues.Add(effectText);
                 if (skillConfig != null && skillConfig.status != null && skillConfig.status.Length >= 2)
                 {
                     // skillLv comes from the next-level lookup above; without an entry the time
                     // stays empty, as the effect text does.
-                    var status2 = skillConfig.status[1] * skillLv?.statusTimeRate;
-                    skills.Add(status2.ToString());
+                    var statusTime = skillConfig.status[1] * skillLv?.statusTimeRate;
+                    descValues.Add(statusTime.ToString());
                 }
             }
             // The description text is a format string whose placeholders take the effect value
             // first and the status duration second.
-            textSkill_Info.SetText(string.Format(desc, skills.ToArray()));
+            textSkill_Info.SetText(string.Format(desc, descValues.ToArray()));
             var sprite_Icon = Skill_IconHelp.GetSprite(skillConfig.skillId.ToString());
             imgSkill_Icon.sprite = sprite_Icon;
             imgSkill_Icon.SetNativeSize();

@@ -34,7 +34,7 @@ public class UIBattleSkillDesc : UIBase {
         Messenger.RemoveListener<LevelEnemyData>("Battle_SetAttackGrid", OnSetAttackGrid);
     }
 
-    private void OnSetAttackGrid(LevelEnemyData arg1) {
+    private void OnSetAttackGrid(LevelEnemyData enemyData) {
         // Waits 0.1 s once before reading the monster's name and skills, so the panel sees the
         // values set after the attack grid event rather than the previous monster's.
         XTimer.In(0.1f, 1, x => {
@@ -43,7 +43,7 @@ public class UIBattleSkillDesc : UIBase {
         });
     }
 
-    private void Battle_OnSelectLevelSkill(Configs.Skill arg1) {
+    private void Battle_OnSelectLevelSkill(Configs.Skill skill) {
         // Only the hero list is refreshed here; the monster list changes through OnSetAttackGrid.
         skillViewUI_Hero.SetData(BattleSkillDatas.InstHeroSkill.dicSkillIdAndSkillDatas, heroName);
     }
@@ -162,15 +162,15 @@ public class UIBattleSkillDesc : UIBase {
             // invisible.
             itemAry.SetActiveAll(false);
             foreach (var item in dicSkillIdAndSkillDatas) {
-                SkillMiniCardItem item1 = itemAry.GetItem(n);
+                SkillMiniCardItem cardItem = itemAry.GetItem(n);
                 var skillData = item.Value;
 
-                item1.SetData(skillData);
-                item1.onClick_ToggleItem = OnClick_ToggleItem;
+                cardItem.SetData(skillData);
+                cardItem.onClick_ToggleItem = OnClick_ToggleItem;
                 // Only the first card starts on; dictionary order decides which skill that is.
-                item1.toggle.isOn = n == 0;
+                cardItem.toggle.isOn = n == 0;
 
-                item1.SetActive(true);
+                cardItem.SetActive(true);
                 n++;
 
             }
@@ -216,7 +216,7 @@ public class UIBattleSkillDesc : UIBase {
                     ConfigManager.Descs.TryGetValue(skill.desc, out desc);
 
                     string text = desc != null ? desc.cn : "";
-                    var listParms = new List<object>();
+                    var listParams = new List<object>();
 
                     if (text.Contains("{0}")) {
                        
@@ -231,17 +231,17 @@ public class UIBattleSkillDesc : UIBase {
                             resultValue= (float)Math.Round(resultValue, 2);
                           // The {0} value is added before {1}, so list order matches the
                           // placeholder numbers.
-                          listParms.Add(resultValue);
+                          listParams.Add(resultValue);
                         } else {
                             // Level 0 shows the base value, not scaled by level rate, and is
                             // marked as locked below.
                             float resultValue = skill.effect[1] == 0 ? skill.effect[2] * 100 : skill.effect[2];
-                            listParms.Add(resultValue);
+                            listParams.Add(resultValue);
                         }
 
                     } else {
                         // A text that uses only {1} still needs slot 0 filled.
-                        listParms.Add("");
+                        listParams.Add("");
                     }
 
 
@@ -251,13 +251,13 @@ public class UIBattleSkillDesc : UIBase {
                             float resultValue = skill.status[1] *  ConfigManager.SkillLvs[skill_Lv].statusTimeRate;
                             resultValue = (float)Math.Round(resultValue, 2);
                             
-                            listParms.Add(resultValue);
+                            listParams.Add(resultValue);
                         } else {
-                            listParms.Add(skill.status[1]);
+                            listParams.Add(skill.status[1]);
                         }
 
                     }
-                    text=string.Format(text, listParms.ToArray());
+                    text=string.Format(text, listParams.ToArray());
 
                     // Skills at level 0 or below are shown with a red locked prefix; their text
                     // still uses base values.
@@ -309,14 +309,14 @@ public class UIBattleSkillDesc : UIBase {
 
         }
 
-        private void OnClick_ToggleItem(bool arg0) {
+        private void OnClick_ToggleItem(bool isOn) {
             // The owner is notified on both on and off; the sound plays only when the card turns
             // on.
-            this.onClick_ToggleItem?.Invoke(this, arg0);
+            this.onClick_ToggleItem?.Invoke(this, isOn);
 
 
 
-            if (arg0) {
+            if (isOn) {
                 MonoSingleton<SoundManager>.Instance.PlaySound("btn_");
             }
 
@@ -331,8 +331,8 @@ public class UIBattleSkillDesc : UIBase {
 
             textSkillLv.SetText("Lv" + skillData.skill_Lv.ToString());
 
-            var sprit_skill_Icon= Skill_IconHelp.GetSprite(skillData.configSkill.skillId.ToString());
-            imgSkill_Icon.sprite = sprit_skill_Icon;
+            var sprite_Icon= Skill_IconHelp.GetSprite(skillData.configSkill.skillId.ToString());
+            imgSkill_Icon.sprite = sprite_Icon;
         }
     }
 } /* UIBattleSkillDesc : UIBase */

@@ -147,10 +147,10 @@ public class UIBattleSpeedSetting : MonoBehaviour {
             textSpeed.SetText($"速度 x {this.speed}");
         }
 
-        internal void SetToggleIsOn(bool v) {
+        internal void SetToggleIsOn(bool isOn) {
             // Sets the toggle without raising OnTog, so the time scale is not changed by this
             // call.
-            toggle.SetIsOnWithoutNotify(v);
+            toggle.SetIsOnWithoutNotify(isOn);
         }
     }
 
@@ -186,17 +186,17 @@ public class UIBattleSpeedSetting : MonoBehaviour {
         }
     }
 
-    private void OnClickItem_Unlock(SpeedItem obj) {
+    private void OnClickItem_Unlock(SpeedItem speedItem) {
         Refresh();
     }
 
-    private void OnSelectItem(SpeedItem sItem, bool isSelect) {
+    private void OnSelectItem(SpeedItem speedItem, bool isSelect) {
         if (isSelect) {
            // Time.timeScale changes the game globally, not only this panel; it stays set until
            // another speed is selected.
-           Time.timeScale = sItem.speed;
+           Time.timeScale = speedItem.speed;
             Messenger.Broadcast<float>("Battle_OnChangeTimeScale",
-                sItem.speed);
+                speedItem.speed);
         }
     }
 
