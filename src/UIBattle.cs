@@ -162,7 +162,7 @@ public class UIBattle : UIBase
         Messenger.AddListener("Battle_UpdateTopInfo", BattleUpdateTopInfo);
         Messenger.AddListener("Battle_GameOver", OnBattle_GameOver);
         Messenger.AddListener("Battle_ShowPromptCanEnterNextLayer", Battle_ShowPromptCanEnterNextLayer);
-        Messenger.AddListener("Battle_AutoEnterNextLyaer", Battle_AutoEnterNextLyaer);
+        Messenger.AddListener("Battle_AutoEnterNextLyaer", Battle_AutoEnterNextLayer);
         Messenger.AddListener<float>("Battle_OnChangeTimeScale", Battle_OnChangeTimeScale);
         Messenger.AddListener<bool>("Battle_IsShow_btnClearDragPathway", Battle_IsShow_btnClearDragPathway);
     }
@@ -172,7 +172,7 @@ public class UIBattle : UIBase
         Messenger.RemoveListener("Battle_UpdateTopInfo", BattleUpdateTopInfo);
         Messenger.RemoveListener("Battle_GameOver", OnBattle_GameOver);
         Messenger.RemoveListener("Battle_ShowPromptCanEnterNextLayer", Battle_ShowPromptCanEnterNextLayer);
-        Messenger.RemoveListener("Battle_AutoEnterNextLyaer", Battle_AutoEnterNextLyaer);
+        Messenger.RemoveListener("Battle_AutoEnterNextLyaer", Battle_AutoEnterNextLayer);
         Messenger.RemoveListener<float>("Battle_OnChangeTimeScale", Battle_OnChangeTimeScale);
         Messenger.RemoveListener<bool>("Battle_IsShow_btnClearDragPathway", Battle_IsShow_btnClearDragPathway);
     }
@@ -190,7 +190,7 @@ public class UIBattle : UIBase
         btnBattleSpeed_Text.SetText(timeScale < 1 ? "未加速" : string.Format("加速 x{0}", timeScale));
     }
 
-    void Battle_AutoEnterNextLyaer()
+    void Battle_AutoEnterNextLayer()
     {
         OnClick_btnEnterNextLayer();
     }

@@ -147,7 +147,7 @@ public class UIBattleAttributeDesc : UIBase
         /// Maps an attribute ID to its icon sprite name, and every index RefreshView can pass needs
         /// an entry or the lookup throws.
         /// </summary>
-        private static readonly Dictionary<int, string> idAndIcnoNames = new Dictionary<int, string>
+        private static readonly Dictionary<int, string> idAndIconNames = new Dictionary<int, string>
         {
             { (int)E_AttributeID.胜率    , "101"},
             { (int)E_AttributeID.生命    , "101"},
@@ -205,7 +205,7 @@ public class UIBattleAttributeDesc : UIBase
         {
             if (!dicIconSprites.ContainsKey(paramType))
             {
-                Sprite sprite = Skill_IconHelp.GetSprite(idAndIcnoNames[paramType]);
+                Sprite sprite = Skill_IconHelp.GetSprite(idAndIconNames[paramType]);
                 dicIconSprites.Add(paramType, sprite);
                 return sprite;
             }
