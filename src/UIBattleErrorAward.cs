@@ -212,7 +212,7 @@ public class UIBattleErrorAward : UIBase
 
     private void UIEventAdd()
     {
-        btnReceiveAward.onClick.AddListener(OnClick_btnOk);
+        btnReceiveAward.onClick.AddListener(OnClick_btnReceiveAward);
         btnCloseBg.onClick.AddListener(OnClick_btnCloseBg);
     }
 
@@ -222,7 +222,7 @@ public class UIBattleErrorAward : UIBase
         onClose?.Invoke();
     }
 
-    private void OnClick_btnOk()
+    private void OnClick_btnReceiveAward()
     {
 
         Debug.Log("领取异常关卡奖励");

@@ -191,7 +191,7 @@ public class UICDKeyAward : UIBase {
     }
 
     private void UIEventAdd() {
-        btnReceiveAward.onClick.AddListener(OnClick_btnOk);
+        btnReceiveAward.onClick.AddListener(OnClick_btnReceiveAward);
         btnCloseBg.onClick.AddListener(OnClick_btnCloseBg);
     }
 
@@ -203,7 +203,7 @@ public class UICDKeyAward : UIBase {
         onClose?.Invoke();
     }
 
-    private void OnClick_btnOk() {
+    private void OnClick_btnReceiveAward() {
         MonoSingleton<AssetManager>.Instance.Close<UICDKeyAward>();
     }
 } /* UICDKeyAward : UIBase */
