@@ -24,8 +24,8 @@ public class UIBattleAttributeDesc : UIBase
 
     private void InitFind(Transform transform)
     {
-        heroInfoParent = transform.Find("view/heroInfoParent").GetComponent<Transform>();
-        monsterInfoParent = transform.Find("view/monsterInfoParent").GetComponent<Transform>();
+        heroInfoParent = transform.Find("view/heroInfoParent");
+        monsterInfoParent = transform.Find("view/monsterInfoParent");
         btnClose = transform.Find("btnClose").GetComponent<UIButton>();
         textHeroName = transform.Find("view/textHeroName").GetComponent<UIText>();
         textMonsterName = transform.Find("view/textMonsterName").GetComponent<UIText>();
@@ -94,8 +94,8 @@ public class UIBattleAttributeDesc : UIBase
 
         if (BattleDataManager.Instance.current_MonsterData != null)
         {
-            BaseRoleData monsterDatas = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
-            RefreshView(monsterItemAry, monsterDatas);
+            BaseRoleData monsterData = BattleDataManager.Instance.current_MonsterData.lastEnemyData;
+            RefreshView(monsterItemAry, monsterData);
             textMonsterName.SetText(BattleActorMonster.monsterName);
         }
         else
@@ -116,15 +116,13 @@ public class UIBattleAttributeDesc : UIBase
         itemAry.UpdateItemCount(roleData.paramLength);
         itemAry.SetActiveAll(false);
         int i = 0;
-        int parmType = 0;
         for (int p = 2; p < roleData.paramLength; p++)
         {
             var item = itemAry.GetItem(i);
             item.SetActive(true);
             // The attribute index doubles as the E_AttributeID value passed to SetData for icon
             // and name lookup.
-            parmType = p;
-            item.SetData(parmType, roleData[p]);
+            item.SetData(p, roleData[p]);
             i += 1;
         }
     }
@@ -149,7 +147,7 @@ public class UIBattleAttributeDesc : UIBase
         /// Maps an attribute ID to its icon sprite name, and every index RefreshView can pass needs
         /// an entry or the lookup throws.
         /// </summary>
-        private static readonly Dictionary<int, string> idAndIcnoNames = new Dictionary<int, string>
+        private static readonly Dictionary<int, string> idAndIconNames = new Dictionary<int, string>
         {
             { (int)E_AttributeID.胜率    , "101"},
             { (int)E_AttributeID.生命    , "101"},
@@ -186,7 +184,7 @@ public class UIBattleAttributeDesc : UIBase
             imgIcon.SetNativeSize();
             stringBuilder.Clear();
             //传入参数是实际值一千倍
-            if (paramType == (int)E_AttributeID.生命恢复) { v = (double)(v * 0.001f); }
+            if (paramType == (int)E_AttributeID.生命恢复) { v = v * 0.001f; }
             string attributeName = ConfigManager.Attributes[paramType].attributeName;
             // The life attribute always shows the fixed label "生命" instead of its configured name.
             if (paramType == (int)E_AttributeID.生命)
@@ -207,7 +205,7 @@ public class UIBattleAttributeDesc : UIBase
         {
             if (!dicIconSprites.ContainsKey(paramType))
             {
-                Sprite sprite = Skill_IconHelp.GetSprite(idAndIcnoNames[paramType]);
+                Sprite sprite = Skill_IconHelp.GetSprite(idAndIconNames[paramType]);
                 dicIconSprites.Add(paramType, sprite);
                 return sprite;
             }

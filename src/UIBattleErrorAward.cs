@@ -119,7 +119,7 @@ public class UIBattleErrorAward : UIBase
             {
                 if (UnityEngine.Random.value >= rate) { break; }
             }
-            PlayerData_Equip item1 = last_GetEquips.AddEquip(item.equipID);
+            PlayerData_Equip addedEquip = last_GetEquips.AddEquip(item.equipID);
             rate -= 1;
             // After one granted unit the budget goes negative and the loop stops, so at most one
             // equip is ever granted.
@@ -138,7 +138,7 @@ public class UIBattleErrorAward : UIBase
                         if (UnityEngine.Random.value >= rate) { continue; }
                     }
 
-                    item1.AddEquipNum(1);
+                    addedEquip.AddEquipNum(1);
                     i--;
                     rate -= 1;
                     if (rate < 0) { break; }
@@ -212,7 +212,7 @@ public class UIBattleErrorAward : UIBase
 
     private void UIEventAdd()
     {
-        btnReceiveAward.onClick.AddListener(OnClick_btnOk);
+        btnReceiveAward.onClick.AddListener(OnClick_btnReceiveAward);
         btnCloseBg.onClick.AddListener(OnClick_btnCloseBg);
     }
 
@@ -222,7 +222,7 @@ public class UIBattleErrorAward : UIBase
         onClose?.Invoke();
     }
 
-    private void OnClick_btnOk()
+    private void OnClick_btnReceiveAward()
     {
 
         Debug.Log("领取异常关卡奖励");

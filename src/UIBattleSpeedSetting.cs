@@ -147,10 +147,10 @@ public class UIBattleSpeedSetting : MonoBehaviour {
             textSpeed.SetText($"速度 x {this.speed}");
         }
 
-        internal void SetToggleIsOn(bool v) {
+        internal void SetToggleIsOn(bool isOn) {
             // Sets the toggle without raising OnTog, so the time scale is not changed by this
             // call.
-            toggle.SetIsOnWithoutNotify(v);
+            toggle.SetIsOnWithoutNotify(isOn);
         }
     }
 
@@ -165,9 +165,8 @@ public class UIBattleSpeedSetting : MonoBehaviour {
             var item =  itemAry_SpeedItem.GetItem(i);
 
             var speed = speeds[i];
-            int index = i;
 
-            item.SetData(speed, index);
+            item.SetData(speed, i);
             item.SetActive(true);
 
             item.onSelectItem =  OnSelectItem;
@@ -187,17 +186,17 @@ public class UIBattleSpeedSetting : MonoBehaviour {
         }
     }
 
-    private void OnClickItem_Unlock(SpeedItem obj) {
+    private void OnClickItem_Unlock(SpeedItem speedItem) {
         Refresh();
     }
 
-    private void OnSelectItem(SpeedItem sItem, bool isSelect) {
+    private void OnSelectItem(SpeedItem speedItem, bool isSelect) {
         if (isSelect) {
            // Time.timeScale changes the game globally, not only this panel; it stays set until
            // another speed is selected.
-           Time.timeScale = sItem.speed;
+           Time.timeScale = speedItem.speed;
             Messenger.Broadcast<float>("Battle_OnChangeTimeScale",
-                sItem.speed);
+                speedItem.speed);
         }
     }
 

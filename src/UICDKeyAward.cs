@@ -90,15 +90,14 @@ public class UICDKeyAward : UIBase {
             foreach (var equipId in cdkeyDatas.awardEquip) {
                 // Each equipment ID in the list is shown as its own slot with count 1; repeated
                 // IDs give repeated slots.
-                int count = 1;
-                playerData_Equips.Add(new PlayerData_Equip { equipCount = count, equipID = equipId });
+                playerData_Equips.Add(new PlayerData_Equip { equipCount = 1, equipID = equipId });
             }
         }
 
 
 
         if (cdkeyDatas.awardStone > 0) {
-            playerData_Items.Add(new PlayerData_Item { itemID = 1, itemCount = cdkeyDatas.awardStone });
+            playerData_Items.Add(new PlayerData_Item { itemID = (int)BAG_TYPE.STONE, itemCount = cdkeyDatas.awardStone });
         }
 
         this.ShowBattleGetEquips(playerData_Equips, playerData_Items);
@@ -192,7 +191,7 @@ public class UICDKeyAward : UIBase {
     }
 
     private void UIEventAdd() {
-        btnReceiveAward.onClick.AddListener(OnClick_btnOk);
+        btnReceiveAward.onClick.AddListener(OnClick_btnReceiveAward);
         btnCloseBg.onClick.AddListener(OnClick_btnCloseBg);
     }
 
@@ -204,7 +203,7 @@ public class UICDKeyAward : UIBase {
         onClose?.Invoke();
     }
 
-    private void OnClick_btnOk() {
+    private void OnClick_btnReceiveAward() {
         MonoSingleton<AssetManager>.Instance.Close<UICDKeyAward>();
     }
 } /* UICDKeyAward : UIBase */
