@@ -147,13 +147,13 @@ public class UIEquipIntensify : UIBase
         float currentEquipStarExp = previewExp - upgradeCostEquipExp_Max;
 
         Configs.Item itemConfig;
-        ConfigManager.Items.TryGetValue(1, out itemConfig);
+        ConfigManager.Items.TryGetValue((int)BAG_TYPE.STONE, out itemConfig);
         // Item 1's param is the experience per stone, 10 if the config is missing; e.g. 35 surplus
         // at 10 each yields 3 stones, and the remaining 5 is lost.
         int intensifyStoneExp = itemConfig != null ? itemConfig.param : 10;
         int getIntensifyStoneCount = (int)currentEquipStarExp / intensifyStoneExp;
 
-        PlayerData.allItems.AddItem(1, getIntensifyStoneCount);
+        PlayerData.allItems.AddItem((int)BAG_TYPE.STONE, getIntensifyStoneCount);
         MonoSingleton<AssetManager>.Instance.Open<UIPrompt>($"强化成功，多余经验返还为强化石:{getIntensifyStoneCount}个！");
         int starLv = currentEquipData.starLv + 1;
         starLv = Mathf.Clamp(starLv, 0, equipQualityConfig.maxStar);
@@ -189,10 +189,10 @@ public class UIEquipIntensify : UIBase
         MonoSingleton<SoundManager>.Instance.PlaySound("chengJiuJiangLi");
         float currentEquipStarExp = previewExp - upgradeCostEquipExp_Max;
         Configs.Item itemConfig;
-        ConfigManager.Items.TryGetValue(1, out itemConfig);
+        ConfigManager.Items.TryGetValue((int)BAG_TYPE.STONE, out itemConfig);
         int intensifyStoneExp = itemConfig != null ? itemConfig.param : 10;
         int getIntensifyStoneCount = (int)currentEquipStarExp / intensifyStoneExp;
-        PlayerData.allItems.AddItem(1, getIntensifyStoneCount);
+        PlayerData.allItems.AddItem((int)BAG_TYPE.STONE, getIntensifyStoneCount);
         MonoSingleton<AssetManager>.Instance.Open<UIPrompt>($"强化成功，多余经验返还为强化石:{getIntensifyStoneCount}个！");
 
         // One copy leaves the old stack and a fresh entry is added at the new star with zero

@@ -266,7 +266,7 @@ public class UIEquipList : UIBase
 
     private void TestAddItem()
     {
-        PlayerData.allItems.AddItem(1, 10);
+        PlayerData.allItems.AddItem((int)BAG_TYPE.STONE, 10);
         InitFind();
         UpdateAllEquip(cacheShowParams);
     }
