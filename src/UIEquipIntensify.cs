@@ -302,7 +302,7 @@ public class UIEquipIntensify : UIBase
   private void ShowConsumablesList()
   {
     //显示材料列表
-    var equipsSo = PlayerData.allEquips;
+    var allEquips = PlayerData.allEquips;
     // The list is rebuilt only after a reset; otherwise the existing entries keep their selected
     // counts.
     if (consumablesEquips == null || consumablesEquips.Count <= 0)
@@ -313,7 +313,7 @@ public class UIEquipIntensify : UIBase
           consumablesEquips.Add(new IntensifyConsumablesEquipData() { currentUseCount = 0, itemData = item });
       }
 
-      foreach (var playerData_Equip in equipsSo.equips)
+      foreach (var playerData_Equip in allEquips.equips)
       {
         //不显示自身，并且装备该装备的英雄上装备 >0个 不能当作消耗材料
         if (playerData_Equip != currentEquipData || playerData_Equip.equipCount != 1)
@@ -324,7 +324,7 @@ public class UIEquipIntensify : UIBase
       }
     }
 
-    var i1 = 0;
+    var slotIndex = 0;
     //设置数量
     itemAry_consumablesSlot.UpdateItemCount(consumablesEquips.Count);
 
@@ -346,7 +346,7 @@ public class UIEquipIntensify : UIBase
     var count = 0;
     foreach (var item in consumablesEquips)
     {
-      var cs = itemAry_consumablesSlot.GetItem(i1);
+      var cs = itemAry_consumablesSlot.GetItem(slotIndex);
 
       if (item.equipData != null)
       {
@@ -371,7 +371,7 @@ public class UIEquipIntensify : UIBase
       cs.getButtonLongPress.onClickLongPress.AddListener((b) => OnLongPress_Slot(cs, b, item));
       cs.SetActive(true);
 
-      i1++;
+      slotIndex++;
     }
   }
 
@@ -575,10 +575,10 @@ public class UIEquipIntensify : UIBase
     if (equipStarConfig != null && currentEquipData.starLv < equipQualityConfig.maxStar)
     {
       isMaxStarLv = false;
-      float currentStarStro = equipStarConfig.upgradeCostEquipExp;
+      float starUpgradeExp = equipStarConfig.upgradeCostEquipExp;
       var currentCount = currentEquipData.starExp;
 
-      var amount = currentCount / currentStarStro;
+      var amount = currentCount / starUpgradeExp;
       imgStarExp.fillAmount = amount;
       textEquipNextStarLv.SetText(string.Format("下一级：{0}", currentEquipData.starLv + 1));
       if (equipStarConfig.upgradeCostEquipExp <= 0)
