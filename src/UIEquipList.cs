@@ -47,12 +47,12 @@ public class UIEquipList : UIBase
         cacheShowParams = args;
         // In EquipIntensifyOnly mode the tabs are usable and the bottom bar and close button are
         // hidden; any other mode inverts that.
-        var isLuDaCaller = equipInfoShowMode == UIEquipInfo.ShowMode.EquipIntensifyOnly;
-        tabParentCanvasGroup.interactable = isLuDaCaller;
-        btnEquipClassify.gameObject.SetActive(isLuDaCaller);
+        var isIntensifyOnly = equipInfoShowMode == UIEquipInfo.ShowMode.EquipIntensifyOnly;
+        tabParentCanvasGroup.interactable = isIntensifyOnly;
+        btnEquipClassify.gameObject.SetActive(isIntensifyOnly);
         btnEquipClassifyCancel.gameObject.SetActive(false);
-        btnClose.gameObject.SetActive(!isLuDaCaller);
-        bottom.gameObject.SetActive(!isLuDaCaller);
+        btnClose.gameObject.SetActive(!isIntensifyOnly);
+        bottom.gameObject.SetActive(!isIntensifyOnly);
 
 
         // args is cached first so the intensify-close message can rebuild with the same filter.
@@ -100,11 +100,11 @@ public class UIEquipList : UIBase
         }
 
 
-        var datas = PlayerData.allEquips;
+        var allEquips = PlayerData.allEquips;
         int index = 0;
         // Sized for every equip and item so GetItem(index) never runs past the pool; unused slots
         // stay as empty placeholders.
-        itemAry_EquipSlots.UpdateItemCount(datas.equips.Count + PlayerData.allItems.items.Count);
+        itemAry_EquipSlots.UpdateItemCount(allEquips.equips.Count + PlayerData.allItems.items.Count);
         foreach (var item in itemAry_EquipSlots.items)
         {
             // Every slot is reset to an active but blank state; slots past index keep this blank
@@ -113,7 +113,7 @@ public class UIEquipList : UIBase
             item.SetActive_textEquipCount(false);
             item.SetActive_Equip(false);
         }
-        foreach (var item in datas.equips)
+        foreach (var item in allEquips.equips)
         {
             if (current_equipType > 0)
             {
@@ -162,7 +162,7 @@ public class UIEquipList : UIBase
         }
     }
 
-    private void OnClickUp_Item(EquipBaseUI obj)
+    private void OnClickUp_Item(EquipBaseUI equipUI)
     {
         // Hides the bottom bar while the detail view is open; the intensify-close message rebuilds
         // the list.
@@ -170,22 +170,22 @@ public class UIEquipList : UIBase
         {
             bottom.gameObject.SetActive(false);
         }
-        if (obj.assetType == Lobby.PlayerAssetType.Item)
+        if (equipUI.assetType == Lobby.PlayerAssetType.Item)
         {
-            AssetManager.Instance.Open<UIEquipInfo>(obj.playerItemData, equipInfoShowMode);
+            AssetManager.Instance.Open<UIEquipInfo>(equipUI.playerItemData, equipInfoShowMode);
         }
     }
 
-    private void OnClickUp_Equip(EquipBaseUI obj)
+    private void OnClickUp_Equip(EquipBaseUI equipUI)
     {
         if (equipInfoShowMode == UIEquipInfo.ShowMode.EquipIntensifyOnly)
         {
             bottom.gameObject.SetActive(false);
         }
-        Debug.Log(obj.playerEquipData.GetConfig().equipName);
-        if (obj.assetType == Lobby.PlayerAssetType.Equip)
+        Debug.Log(equipUI.playerEquipData.GetConfig().equipName);
+        if (equipUI.assetType == Lobby.PlayerAssetType.Equip)
         {
-            AssetManager.Instance.Open<UIEquipInfo>(obj.playerEquipData, equipInfoShowMode);
+            AssetManager.Instance.Open<UIEquipInfo>(equipUI.playerEquipData, equipInfoShowMode);
         }
     }
 
