@@ -181,7 +181,7 @@ public class UIHeroSelect : UIBase
         itemCards.SetActiveAll(false);
         foreach (var item in ConfigManager.Heros)
         {
-            ItemHeroCard itemAry = itemCards.GetActiveFalseItem();
+            ItemHeroCard card = itemCards.GetActiveFalseItem();
             var config = item.Value;
 
             bool isUnlock = PlayerData.GetHeroLobbyData(config.heroId) != null;
@@ -189,20 +189,20 @@ public class UIHeroSelect : UIBase
             // keeps the card count equal to the hero count.
             try
             {
-                itemAry.SetData(config, isUnlock);
+                card.SetData(config, isUnlock);
             }
             catch (Exception e)
             {
                 UnityEngine.Debug.LogWarning("异常" + e.Message);
             }
 
-            itemAry.onClickHeroCard = OnClickHeroCard;
-            itemAry.SetActive(true);
+            card.onClickHeroCard = OnClickHeroCard;
+            card.SetActive(true);
 
             /// 如果是当前选择的默认上阵集火英雄
             if (PlayerData.currentSelectedHeroID == config.heroId)
             {
-                SelectCard(itemAry);
+                SelectCard(card);
             }
         }
     }
@@ -461,9 +461,9 @@ public class UIHeroSelect : UIBase
             int costDiamond = heroLobbyData.heroLvData.heroConfigData.unlockCostDiamond;
             // Runs when the yes/no prompt is answered. The hero is added only if Cost reports
             // success. The prompt is closed whichever way it was answered.
-            Action<bool> act = (isAtk) =>
+            Action<bool> act = (isConfirm) =>
             {
-                if (isAtk)
+                if (isConfirm)
                 {
                     if (PlayerData.diamond.Cost(costDiamond, (b) =>
                     {
@@ -652,10 +652,10 @@ public class UIHeroSelect : UIBase
                 ConfigManager.Skills.TryGetValue(item, out skill);
                 if (skill != null)
                 {
-                    int currenSkillLv = PlayerData.GetSkillLv(heroLobbyData.heroLvData, index);
-                    int nextSkLv = currenSkillLv + 1;
+                    int currentSkillLv = PlayerData.GetSkillLv(heroLobbyData.heroLvData, index);
+                    int nextSkLv = currentSkillLv + 1;
                     /// 技能下一级 需要英雄到达的级别
-                    int heroLv = PlayerData.GetSkillLvNeedHeroLv(heroLobbyData.heroLvData, index, currenSkillLv + 1);
+                    int heroLv = PlayerData.GetSkillLvNeedHeroLv(heroLobbyData.heroLvData, index, currentSkillLv + 1);
                     ConfigManager.Descs.TryGetValue(skill.desc, out Desc config_desc);
                     skillDesc = config_desc != null ? config_desc.cn : "";
                     List<object> list = new List<object>();
@@ -663,11 +663,11 @@ public class UIHeroSelect : UIBase
                     // the status duration.
                     if (skillDesc.Contains("{0}"))
                     {
-                        if (currenSkillLv > 0)
+                        if (currentSkillLv > 0)
                         {
                             // At level 0 the raw base value is shown. From level 1 the value is
                             // scaled by that level's rate and rounded to 2 decimals.
-                            float val = skill.effect[2] * ConfigManager.SkillLvs[currenSkillLv].skillEffectRate;
+                            float val = skill.effect[2] * ConfigManager.SkillLvs[currentSkillLv].skillEffectRate;
 
                             if (skill.effect[1] == 0)
                             {
@@ -693,9 +693,9 @@ public class UIHeroSelect : UIBase
                     }
                     if (skillDesc.Contains("{1}"))
                     {
-                        if (currenSkillLv > 0)
+                        if (currentSkillLv > 0)
                         {
-                            float val = skill.status[1] * ConfigManager.SkillLvs[currenSkillLv].statusTimeRate;
+                            float val = skill.status[1] * ConfigManager.SkillLvs[currentSkillLv].statusTimeRate;
                             val = (float)Math.Round(val, 2);
 
                             list.Add(val);
@@ -709,11 +709,11 @@ public class UIHeroSelect : UIBase
 
 
                     string msg = skillDetails_template.Replace("Skill_Name", skill.skillName)
-                        .Replace("Skill_Lv", currenSkillLv > 0 ? $"LV{currenSkillLv}" : "未解锁")
-                        .Replace("Skill_NextLv", currenSkillLv >= skillMaxLv ? "已满级" : $"LV{nextSkLv} 需要英雄等级 {heroLv}")
+                        .Replace("Skill_Lv", currentSkillLv > 0 ? $"LV{currentSkillLv}" : "未解锁")
+                        .Replace("Skill_NextLv", currentSkillLv >= skillMaxLv ? "已满级" : $"LV{nextSkLv} 需要英雄等级 {heroLv}")
                         .Replace("SkillDetails", skillDesc);
 
-                    if (currenSkillLv >= skillMaxLv)
+                    if (currentSkillLv >= skillMaxLv)
                     {
                         // Recolors the bracketed next-level part, which uses this color in the
                         // template, once the skill is maxed.
@@ -773,7 +773,7 @@ public class UIHeroSelect : UIBase
         }
 
         ItemAry<EquipSlot> itemAry_EquipSlot;
-        PlayerData_Hero currentHerData;
+        PlayerData_Hero currentHeroData;
         /// <summary>
         /// Slots get equip types 1, 2, 3… from their order under equipPoints. Each slot is reset,
         /// then filled from the hero's worn equipment. Locked heroes have no saved data, so their
@@ -781,7 +781,7 @@ public class UIHeroSelect : UIBase
         /// </summary>
         private void ShowEquips()
         {
-            currentHerData = PlayerData.allHero.GetHero(heroLobbyData.heroLvData.heroConfigData.heroId);
+            currentHeroData = PlayerData.allHero.GetHero(heroLobbyData.heroLvData.heroConfigData.heroId);
             int index = 1;
             foreach (var item in itemAry_EquipSlot.items)
             {
@@ -790,11 +790,11 @@ public class UIHeroSelect : UIBase
                 item.SetIsCanClickEquip(false);
                 index++;
             }
-            if (currentHerData != null)
+            if (currentHeroData != null)
             {
                 foreach (var item in itemAry_EquipSlot.items)
                 {
-                    var playerData_Equip = currentHerData.heroEquips.FirstOrDefault(equipData => equipData.equipType == item.equipType);
+                    var playerData_Equip = currentHeroData.heroEquips.FirstOrDefault(equipData => equipData.equipType == item.equipType);
                     if (playerData_Equip != null)
                     {
                         item.UpdateEquipUI(playerData_Equip);
@@ -815,7 +815,7 @@ public class UIHeroSelect : UIBase
                         {
                             /// 装备装载
                             UIEquipList.equipInfoShowMode = UIEquipInfo.ShowMode.EquipWear;
-                            AssetManager.Instance.Open<UIEquipList>(item.equipType, currentHerData.heroId);
+                            AssetManager.Instance.Open<UIEquipList>(item.equipType, currentHeroData.heroId);
                         }
                     });
                 }
@@ -836,14 +836,14 @@ public class UIHeroSelect : UIBase
                     // The inventory returns the worn instance, and it is added to the hero's list.
                     // Both changes are saved together.
                     PlayerData_Equip playerData_Equip = PlayerData.allEquips.EquipWear(equipData);
-                    currentHerData.heroEquips.Add(playerData_Equip);
+                    currentHeroData.heroEquips.Add(playerData_Equip);
                     SetData(heroLobbyData, isUnlock);
                     Saveable<PlayerData>.Save(true);
                     break;
                 case UIEquipInfo.ClickType.EquipStrip:
                     // Taking an item off moves it back to the inventory with its star level and
                     // star exp, then refreshes the view and saves.
-                    currentHerData.heroEquips.Remove(equipData);
+                    currentHeroData.heroEquips.Remove(equipData);
                     PlayerData.allEquips.AddEquip(equipData.equipID, equipData.starLv, equipData.starExp);
                     SetData(heroLobbyData, isUnlock);
                     Saveable<PlayerData>.Save(true);
