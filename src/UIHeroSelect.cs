@@ -576,9 +576,7 @@ public class UIHeroSelect : UIBase
 
             btnUpgrade.gameObject.SetActive(false);
 
-            configHeroLv = null;
             ConfigManager.HeroLvs.TryGetValue(heroLobbyData.heroLvData.heroLv, out configHeroLv);
-            configQuality = null;
             ConfigManager.HeroQualitys.TryGetValue(config.quality, out configQuality);
 
             /// 英雄等级小于最大等级
