@@ -119,7 +119,7 @@ public class UIHeroSelectAttributeDesc : UIBase
         /// Maps attribute type to icon name; types 0 and 1 share "101", and 11 and 12 share "111".
         /// A type missing here throws KeyNotFoundException in GetSprite.
         /// </summary>
-        private static readonly Dictionary<int, string> idAndIcnoNames = new Dictionary<int, string>()
+        private static readonly Dictionary<int, string> idAndIconNames = new Dictionary<int, string>()
         {
             {0, "101" },
             {1, "101" },
@@ -148,7 +148,7 @@ public class UIHeroSelectAttributeDesc : UIBase
             textAttribute = transform.Find("textAttribute").GetComponent<UIText>();
         }
 
-        internal void SetData(int paramType, double v)
+        internal void SetData(int paramType, double value)
         {
             imgIcon.sprite = GetSprite(paramType);
             imgIcon.SetNativeSize();
@@ -156,10 +156,10 @@ public class UIHeroSelectAttributeDesc : UIBase
             // Type 12 is stored at 1000x scale and shown divided, e.g. 1500 displays as 1.50.
             if (paramType == 12)
             {
-                v = v * 0.001f;
+                value = value * 0.001f;
             }
             // Type 1 is shown as a whole number; every other type uses two decimals.
-            stringBuilder.Append(ConfigManager.Attributes[paramType].attributeName).Append(":").Append(paramType == 1 ? ((long)v).ToString() : v.ToString("0.00"));
+            stringBuilder.Append(ConfigManager.Attributes[paramType].attributeName).Append(":").Append(paramType == 1 ? ((long)value).ToString() : value.ToString("0.00"));
             textAttribute.SetText(stringBuilder.ToString());
         }
 
@@ -169,9 +169,9 @@ public class UIHeroSelectAttributeDesc : UIBase
             // once.
             if (!dicIconSprites.ContainsKey(paramType))
             {
-                Sprite temp = Skill_IconHelp.GetSprite(idAndIcnoNames[paramType]);
-                dicIconSprites.Add(paramType, temp);
-                return temp;
+                Sprite sprite = Skill_IconHelp.GetSprite(idAndIconNames[paramType]);
+                dicIconSprites.Add(paramType, sprite);
+                return sprite;
             }
             else
             {
