@@ -208,14 +208,14 @@ public class UIMain : UIBase
     private void OnClick_btnOpenShop()
     {
         MonoSingleton<AssetManager>.Instance.Open<UIShop>();
-        UIShop ui = MonoSingleton<AssetManager>.Instance.GetUI<UIShop>();
-        UIMain uIMain = MonoSingleton<AssetManager>.Instance.GetUI<UIMain>();
-        if (ui != null && uIMain != null)
+        UIShop uiShop = MonoSingleton<AssetManager>.Instance.GetUI<UIShop>();
+        UIMain uiMain = MonoSingleton<AssetManager>.Instance.GetUI<UIMain>();
+        if (uiShop != null && uiMain != null)
         {
             // The shop is placed under the lobby's center area; worldPositionStays false keeps its
             // layout relative to the new parent.
-            ui.transform.SetParent(uIMain.centerViewParent, false);
-            ui.transform.localScale = Vector3.one;
+            uiShop.transform.SetParent(uiMain.centerViewParent, false);
+            uiShop.transform.localScale = Vector3.one;
         }
     }
 
