@@ -68,14 +68,14 @@ public class UIMainSetting : UIBase
         MonoSingleton<SoundManager>.Instance.UpdateMusicVolume(isOn ? 1 : 0);
     }
 
-    private void OnChange_sliderMusicVolume(float arg0)
+    private void OnChange_sliderMusicVolume(float volume)
     {
-        MonoSingleton<SoundManager>.Instance.UpdateMusicVolume(arg0);
+        MonoSingleton<SoundManager>.Instance.UpdateMusicVolume(volume);
     }
 
-    private void OnChange_sliderSoundVolume(float arg0)
+    private void OnChange_sliderSoundVolume(float volume)
     {
-        MonoSingleton<SoundManager>.Instance.UpdateSoundVolume(arg0);
+        MonoSingleton<SoundManager>.Instance.UpdateSoundVolume(volume);
     }
 
     private void OnClick_btnClearData()
