@@ -104,7 +104,7 @@ public class UIMapSelect : UIBase
         bool isUnlock;
         bool hasDiamond;
         bool hasSucceedPreMap;
-        string promotStr;
+        string promptStr;
         //初始化UI组件
         public ViewMapDetails(Transform transform)
         {
@@ -146,16 +146,16 @@ public class UIMapSelect : UIBase
             //1、前一个地图的所有关卡，玩家成功通关了一个(可配置通关数量)
             if (!hasSucceedPreMap)
             {
-                AssetManager.Instance.Open<UIPrompt>(promotStr);
+                AssetManager.Instance.Open<UIPrompt>(promptStr);
                 return;
             }
 
             // The id is captured here so the confirm callback unlocks the map shown when the
             // dialog opened.
             var mapId = mapData.mapId;
-            System.Action<bool> onClickAction = (isAtk) =>
+            System.Action<bool> onClickAction = (isConfirm) =>
                    {
-                       if (isAtk)
+                       if (isConfirm)
                        {
                            // Diamonds are charged again at confirm time. If the cost fails,
                            // nothing is unlocked.
@@ -210,10 +210,10 @@ public class UIMapSelect : UIBase
                 hasSucceedPreMap = preMapData != null && preMapData.succeedLevelCount > 0;
                 textUnlockPreMapId.color = hasSucceedPreMap ? Color.white : Color.red;
 
-                promotStr = $"需要先通关【{preMapCfg?.mapName}】";
-                // With no config for the previous map the hint stays blank, though promotStr is
+                promptStr = $"需要先通关【{preMapCfg?.mapName}】";
+                // With no config for the previous map the hint stays blank, though promptStr is
                 // still used by the unlock click.
-                textUnlockPreMapId.SetText(preMapCfg != null ? promotStr : "");
+                textUnlockPreMapId.SetText(preMapCfg != null ? promptStr : "");
                 redDot.gameObject.SetActive(false);
             }
             else
@@ -435,8 +435,8 @@ public class UIMapSelect : UIBase
         var siblingIndex = currentCard.transform.GetSiblingIndex();
         siblingIndex++;
         if (siblingIndex >= mapCardParent.childCount) siblingIndex = 0;
-        var leftCard = itemCards.items[siblingIndex];
-        SelectCard(leftCard);
+        var rightCard = itemCards.items[siblingIndex];
+        SelectCard(rightCard);
     }
     void OnClick_btnClose()
     {
