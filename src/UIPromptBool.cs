@@ -44,7 +44,7 @@ public class UIPromptBool : UIBase
     {
         btnClose.onClick.AddListener(OnClick_btnClose);
         btnCancel.onClick.AddListener(OnClick_btnCancel);
-        btnConfirm.onClick.AddListener(OnClick_btnAttack);
+        btnConfirm.onClick.AddListener(OnClick_btnConfirm);
     }
 
     void OnClick_btnClose()
@@ -59,7 +59,7 @@ public class UIPromptBool : UIBase
         onClickResult?.Invoke(false);
     }
 
-    void OnClick_btnAttack()
+    void OnClick_btnConfirm()
     {
         AssetManager.Instance.Close<UIPromptBool>();
         // True means agree; both close and cancel pass false.
