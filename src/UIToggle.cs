@@ -18,10 +18,10 @@ public class UIToggle : Toggle
     /// </summary>
     internal void UpdateStateStyle()
     {
-        var targetFilter = targetGraphic as Image;
-        if (targetFilter != null)
+        var targetImage = targetGraphic as Image;
+        if (targetImage != null)
         {
-            targetFilter.enabled = (!isOn);
+            targetImage.enabled = (!isOn);
         }
 
         var text = GetComponentInChildren<UIText>();
