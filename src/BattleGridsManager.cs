@@ -651,7 +651,7 @@ public class BattleGridsManager : MonoBehaviour
         BattleDataManager.Instance.AddExp(tempBossExpAward);
         BattleDataManager.Instance.AddCoin(tempBossCoinAward);
         BattleDataManager.Instance.AddDiamond(tempBossDiamondAward);
-        BattleDataManager.Instance.AddItem(1, tempBossStoneAward);
+        BattleDataManager.Instance.AddItem((int)BAG_TYPE.STONE, tempBossStoneAward);
         var randomProp = tempMapConfig.bossEquipProp[index];
         // The equipment drop rolls only when Random.value (0 to 1) is at or below bossEquipProp. A
         // value of 1 always drops and 0 almost never does.
