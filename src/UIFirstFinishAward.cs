@@ -152,7 +152,7 @@ public class UIFirstFinishAward : UIBase
 
     private void UIEventAdd()
     {
-        btnReceiveAward.onClick.AddListener(OnClick_btnOk);
+        btnReceiveAward.onClick.AddListener(OnClick_btnReceiveAward);
         btnCloseBg.onClick.AddListener(OnClick_btnCloseBg);
     }
 
@@ -168,7 +168,7 @@ public class UIFirstFinishAward : UIBase
         }
     }
 
-    private void OnClick_btnOk()
+    private void OnClick_btnReceiveAward()
     {
         // Checked again here because the button stays clickable even with the locked sprite.
         if (playerData_MapLevel.succeedLevelCount <= 0)

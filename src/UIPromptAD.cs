@@ -45,7 +45,7 @@ public class UIPromptAD : UIBase
     {
         btnClose.onClick.AddListener(OnClick_btnClose);
         btnCancel.onClick.AddListener(OnClick_btnCancel);
-        btnConfirm.onClick.AddListener(OnClick_btnAttack);
+        btnConfirm.onClick.AddListener(OnClick_btnConfirm);
     }
 
     void OnClick_btnClose()
@@ -61,7 +61,7 @@ public class UIPromptAD : UIBase
         onClickResult?.Invoke(false);
     }
 
-    void OnClick_btnAttack()
+    void OnClick_btnConfirm()
     {
         AssetManager.Instance.Close<UIPromptAD>();
         // True means the player chose to watch; both close paths pass false.
